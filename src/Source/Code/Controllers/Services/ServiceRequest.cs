@@ -1,0 +1,7 @@
+using MiniJSON;
+
+/// <summary>
+/// Represents a request sent to the server.
+/// </summary>
+public class ServiceRequest : IServiceRequest {
+}

@@ -1,0 +1,7 @@
+using MiniJSON;
+
+/// <summary>
+/// Represents a response to a ServiceRequest from the server.
+/// </summary>
+public class ServiceResponse : IServiceResponse {
+}

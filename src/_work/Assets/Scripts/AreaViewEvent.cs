@@ -1,0 +1,13 @@
+public class AreaViewEvent {
+	public const string ACCEPT_MISSION = "AreaViewEvent.ACCEPT_MISSION";
+	public const string MISSION_AREA_TAP = "AreaViewEvent.MISSION_AREA_TAP";
+	public const string MISSION_TAP = "AreaViewEvent.MISSION_TAP";
+	public const string LEADER_TAP = "AreaViewEvent.LEADER_TAP";
+	public const string EXTERNAL_LEADER_SELECTOR_CLOSE = "AreaViewEvent.EXTERNAL_LEADER_SELECTOR_CLOSE";	
+	public const string MISSION_CONFIRMATION_PANEL_ACCEPT = "AreaViewEvent.MISSION_CONFIRMATION_PANEL_ACCEPT";
+	public const string MISSION_CONFIRMATION_PANEL_CANCEL = "AreaViewEvent.MISSION_CONFIRMATION_PANEL_CANCEL";
+	public const string MISSION_CONFIRMATION_PANEL_CLOSE = "AreaViewEvent.MISSION_CONFIRMATION_PANEL_CLOSE";
+	public const string VICTORY_PANEL_CLOSED = "AreaViewEvent.VICTORY_PANEL_CLOSED";
+	public const string NEW_AREA_UNLOCK_ANIMATION_COMPLETE = "AreaViewEvent.NEW_AREA_UNLOCK_ANIMATION_COMPLETE";
+	public const string NEW_MISSION_UNLOCK_ANIMATION_COMPLETE = "AreaViewEvent.NEW_MISSION_UNLOCK_ANIMATION_COMPLETE";
+}

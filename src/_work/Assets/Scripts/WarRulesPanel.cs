@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class WarRulesPanel : GuildPanel {	
+	[SerializeField]
+	private WarRulesPanelView view;
+}
