@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Pellabex.Foundation.Services;
 
 using Pellabex.Social.Facebook;
 using Pellabex.Social.Facebook.Services;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Pellabex.Framework.Events;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System;
-using Pellabex.Framework.Events;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 
-using include.areaModels;
-using include.forwardMessages;
 
 public class MapMissionRegion : MonoBehaviour
 {

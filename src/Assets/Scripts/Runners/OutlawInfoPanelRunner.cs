@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Reflection;
-using Pellabex.Framework.Events;
 using Dustland;
 
 public class OutlawInfoPanelRunner : Dustland.Runner

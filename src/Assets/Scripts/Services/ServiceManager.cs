@@ -5,7 +5,6 @@ using System.Threading;
 using BestHTTP;
 using BestHTTP.Forms;
 using MiniJSON;
-using OC;
 
 public class ServiceManager
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
+using Pellabex.UI;
 
 public class WarDeclarationPanel : GuildPanel {	
 	private const string WAR_DECLARATION_PANEL_CONFIRMATION_POP_UP_ID = "WarDeclarationPanelConfirmationPromptPopUp";

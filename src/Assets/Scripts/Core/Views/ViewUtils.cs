@@ -8,7 +8,7 @@ using UnityEngine.UI;
 // ViewUtils
 // General purpose functions that various views can use without having to write their own.
 //----------------------------------------------------------------------------
-public class ViewUtils
+public static class ViewUtils
 {
 	// Height is varyable depending on the screen size, width is fixed by design.
 	public const float REF_WIDTH = 640.0f;
@@ -183,7 +183,7 @@ public class ViewUtils
 	// SetButtonInteractable
 	// Sets a button to be interactable or not, with optional tinting
 	//----------------------------------------------------------------------------
-	public static void SetButtonInteractable(Button button, bool interactable, bool tint = false)
+	public static void SetButtonInteractable(this Button button, bool interactable, bool tint = false)
 	{
 		if (button)
 		{
@@ -200,7 +200,7 @@ public class ViewUtils
 	// SetInputFieldInteractable
 	// Sets an input field to be interactable or not, with optional tinting
 	//----------------------------------------------------------------------------
-	public static void SetInputFieldInteractable(InputField inputField, bool interactable, bool tint = false)
+	public static void SetInputFieldInteractable(this InputField inputField, bool interactable, bool tint = false)
 	{
 		inputField.interactable = interactable;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Pellabex.Framework.Events;
 
 public class WarInformationComponent : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Pellabex.Framework.Events;
 using System.Collections.Generic;
 
 public class WarInformationPanel : MonoBehaviour

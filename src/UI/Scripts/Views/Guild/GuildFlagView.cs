@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Mythic.System;
 
 public class GuildFlagView : MonoBehaviour
 {

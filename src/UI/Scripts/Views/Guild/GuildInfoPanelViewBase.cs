@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Pellabex.Localisation;
 using Pellabex.Utils;
 using UnityEngine;
 using UnityEngine.UI;

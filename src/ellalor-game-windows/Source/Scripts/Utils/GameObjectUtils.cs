@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Reflection;
 
-public class GameObjectUtils
+public static class GameObjectUtils
 {
 	private const string PREFAB_BASE_PATH = "Prefabs/";
 
@@ -319,7 +319,7 @@ public class GameObjectUtils
 	}
 	
 	// given a gameobject we're currently on, return the first available gameobject that's a child of a parent with a Unity canvas component
-	public static GameObject GetParentCanvasGameObject (GameObject go)
+	public static GameObject GetParentCanvasGameObject (this GameObject go)
 	{
 		Transform parentTransform = go.transform.parent;
 		

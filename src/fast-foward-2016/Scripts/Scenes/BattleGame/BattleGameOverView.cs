@@ -3,8 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
-using FE2.Story;
-using FE2.Localization;
 
 public class BattleGameOverView : MonoBehaviour
 {

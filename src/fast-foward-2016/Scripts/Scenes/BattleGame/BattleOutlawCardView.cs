@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FE2.Story;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
 using UnityEngine;
-using com.evritra.starwars.services;
-using com.evritra.starwars.util.source;
 
 [RequireComponent(typeof(Animator))]
 public class MachineCanView :CanView, IMachineDrop 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Pellabex.Utils;
-using Pellabex.Utils.Prefabs;
 
 public class AreaView : MonoBehaviour
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Com.Dj.Lib;
 using UnityEngine;
 
 public class User

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Obderen.Core;
-using Mythic.Core;
 
 
 public class GuildLeaderboardPlayerRankView : GuildLeaderboardViewBase<PlayerRankLeaderboardEntry, GuildLeaderboardPlayerRankListItem>

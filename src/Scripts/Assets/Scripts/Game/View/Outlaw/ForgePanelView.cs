@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Pellabex.Unity.Audio;
 
 using System;
 

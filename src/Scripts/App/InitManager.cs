@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+
+using UnityEngine;
+
+/// <summary>
+/// The start of the app before and after login. Init ends with AppEvent.APP_INIT_COMPLETE, or AppEvent.APP_INIT_ERROR
+/// when a step fails; the Init* steps start the managers that need the signed-in user.
+/// </summary>
+public static class InitManager
+{
+	private const string LANGUAGE_PREF_KEY = "languageId";
+
+	////////////////////
+	// INIT METHODS
+	////////////////////
+
+	/// <summary>
+	/// Log categories from the admin settings, persistent model, events, services, then the static model;
+	/// once it is loaded: assets, localisation (the saved language, else English), DLS scripts.
+	/// </summary>
+	public static void Init()
+	{
+		try
+		{
+			LogUtils.categories = new List<LogUtils.Categories>(AppModel.Instance.AdminModel.logCategories ?? new LogUtils.Categories[0]);
+
+			PersistentModelManager.Init();
+			EventManager.Init();
+			ServiceManager.Init();
+		}
+		catch (Exception exception)
+		{
+			InitManager.Fail(exception);
+			return;
+		}
+
+		EventManager.AddListener(AppEvent.STATIC_MODEL_INIT_COMPLETE, InitManager.OnStaticModelInitComplete);
+		EventManager.AddListener(AppEvent.STATIC_MODEL_LOAD_ERROR, InitManager.OnStaticModelLoadError);
+		AppModel.Instance.LoadStaticModel(-1);
+	}
+
+	private static void OnStaticModelInitComplete(object source, Dictionary<string, object> data)
+	{
+		EventManager.RemoveListener(AppEvent.STATIC_MODEL_INIT_COMPLETE, InitManager.OnStaticModelInitComplete);
+		EventManager.RemoveListener(AppEvent.STATIC_MODEL_LOAD_ERROR, InitManager.OnStaticModelLoadError);
+
+		try
+		{
+			TokenAssetManager.Init();
+			LocalisationManager.Init(PlayerPrefs.GetString(LANGUAGE_PREF_KEY, LocalisationManager.LAN_EN_US));
+		}
+		catch (Exception exception)
+		{
+			InitManager.Fail(exception);
+			return;
+		}
+
+		EventManager.AddListener(AppEvent.DLS_INIT_COMPLETE, InitManager.OnDLSInitComplete);
+		EventManager.AddListener(AppEvent.DLS_INIT_ERROR, InitManager.OnDLSInitError);
+		DLSManager.Refresh();
+	}
+
+	private static void OnStaticModelLoadError(object source, Dictionary<string, object> data)
+	{
+		EventManager.RemoveListener(AppEvent.STATIC_MODEL_INIT_COMPLETE, InitManager.OnStaticModelInitComplete);
+		EventManager.RemoveListener(AppEvent.STATIC_MODEL_LOAD_ERROR, InitManager.OnStaticModelLoadError);
+		InitManager.Fail(null);
+	}
+
+	private static void OnDLSInitComplete(object source, Dictionary<string, object> data)
+	{
+		EventManager.RemoveListener(AppEvent.DLS_INIT_COMPLETE, InitManager.OnDLSInitComplete);
+		EventManager.RemoveListener(AppEvent.DLS_INIT_ERROR, InitManager.OnDLSInitError);
+
+		LogUtils.Log("InitManager :: App init complete", LogUtils.Categories.GENERAL);
+		EventManager.DispatchEvent(null, AppEvent.APP_INIT_COMPLETE);
+	}
+
+	private static void OnDLSInitError(object source, Dictionary<string, object> data)
+	{
+		EventManager.RemoveListener(AppEvent.DLS_INIT_COMPLETE, InitManager.OnDLSInitComplete);
+		EventManager.RemoveListener(AppEvent.DLS_INIT_ERROR, InitManager.OnDLSInitError);
+		InitManager.Fail(null);
+	}
+
+	private static void Fail(Exception exception)
+	{
+		if (exception != null)
+		{
+			LogUtils.LogException(exception, LogUtils.Categories.GENERAL);
+		}
+
+		LogUtils.LogError("InitManager :: App init error", LogUtils.Categories.GENERAL);
+		EventManager.DispatchEvent(null, AppEvent.APP_INIT_ERROR);
+	}
+
+	////////////////////
+	// POST LOGIN METHODS
+	////////////////////
+
+	public static void InitAnalyticManager()
+	{
+		AnalyticManager.Init(AppModel.Instance._User.Id);
+	}
+
+	public static void InitAdjustManager()
+	{
+		AdjustManager.Init();
+	}
+
+	public static void InitOmniataManager()
+	{
+		OmniataManager.Init();
+	}
+
+	public static void InitPushManager()
+	{
+		PushManager.Init();
+	}
+
+	public static void InitPlatformSocialManager()
+	{
+		PlatformSocialManager.Authenticate();
+	}
+
+	/// <summary>
+	/// The update service polling, and the paired watch's view of the user it keeps current.
+	/// </summary>
+	public static void InitUpdateManager()
+	{
+		UpdateManager.Init();
+		WatchManager.Init();
+	}
+
+	public static void InitMessageManager()
+	{
+		MessageManager.Init();
+	}
+
+	public static void InitIAPManager()
+	{
+		IAPManager.Init();
+	}
+}

@@ -1,0 +1,6 @@
+// What an off-screen marker points at: a point or the bounds of an object.
+public enum MapOffScreenMarkerTargetType
+{
+	Point,
+	Bounds
+}

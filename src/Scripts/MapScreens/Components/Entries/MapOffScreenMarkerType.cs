@@ -1,0 +1,6 @@
+// What an off-screen marker stands for.
+public enum MapOffScreenMarkerType
+{
+	War,
+	CurrentMission
+}

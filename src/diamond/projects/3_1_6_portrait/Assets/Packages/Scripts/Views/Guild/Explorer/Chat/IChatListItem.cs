@@ -1,0 +1,4 @@
+// Marks the list items of the guild chat.
+public interface IChatListItem
+{
+}

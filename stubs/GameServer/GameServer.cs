@@ -1,0 +1,189 @@
+// Stand-in for the game's server: serves each service name at http://127.0.0.1:PORT/<service name>, reading form fields and answering JSON.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using System.Threading;
+
+namespace GameServerStub
+{
+	public class GameServer
+	{
+		public const string SESSION_COOKIE = "session";
+
+		public ServerState State { get; private set; }
+
+		private readonly Dictionary<string, ServiceHandler> services = new Dictionary<string, ServiceHandler>();
+		private readonly HashSet<string> servicesWithoutSession = new HashSet<string>();
+		private HttpListener listener;
+		private Thread thread;
+
+		public GameServer(string staticModelPath)
+		{
+			State = new ServerState(new StaticModel(staticModelPath));
+			StartServices.Register(this);
+			AdminServices.Register(this);
+		}
+
+		// Adds a service; unless needsSession is false, a call without a known session cookie is answered 401.
+		public void AddService(string name, ServiceHandler handler, bool needsSession = true)
+		{
+			services[name] = handler;
+			if (!needsSession)
+			{
+				servicesWithoutSession.Add(name);
+			}
+		}
+
+		// Starts serving on 127.0.0.1; port 0 picks a free port. Returns the port.
+		public int Start(int port)
+		{
+			if (port == 0)
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
+			listener = new HttpListener();
+			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			listener.Start();
+			thread = new Thread(Serve);
+			thread.IsBackground = true;
+			thread.Start();
+			return port;
+		}
+
+		public void Stop()
+		{
+			listener.Close();
+			thread.Join();
+		}
+
+		private void Serve()
+		{
+			while (true)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = listener.GetContext();
+				}
+				catch (Exception)
+				{
+					return;
+				}
+				Answer(context);
+			}
+		}
+
+		private void Answer(HttpListenerContext context)
+		{
+			HttpListenerRequest request = context.Request;
+			HttpListenerResponse response = context.Response;
+			string name = request.Url.AbsolutePath.TrimStart('/');
+			int status = 200;
+			object reply;
+
+			try
+			{
+				lock (State)
+				{
+					ServiceHandler handler;
+					if (!services.TryGetValue(name, out handler))
+					{
+						throw new ServiceException(404, "unknown service " + name);
+					}
+					ServiceCall call = new ServiceCall(State, ReadForm(request), SessionUser(request));
+					if (call.User == null && !servicesWithoutSession.Contains(name))
+					{
+						throw new ServiceException(401, "no session");
+					}
+					reply = handler(call);
+					if (call.LoggedIn != null)
+					{
+						string session = ServerState.NewId();
+						State.Sessions[session] = call.LoggedIn;
+						response.AppendHeader("Set-Cookie", SESSION_COOKIE + "=" + session + "; Path=/");
+					}
+				}
+			}
+			catch (ServiceException e)
+			{
+				status = e.StatusCode;
+				reply = new Dictionary<string, object> { { "error", e.Message } };
+			}
+			catch (Exception e)
+			{
+				status = 500;
+				reply = new Dictionary<string, object> { { "error", e.Message } };
+			}
+
+			Console.WriteLine(request.HttpMethod + " /" + name + " " + status);
+			byte[] body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
+			response.StatusCode = status;
+			response.ContentType = "application/json";
+			response.ContentLength64 = body.Length;
+			response.OutputStream.Write(body, 0, body.Length);
+			response.Close();
+		}
+
+		private UserState SessionUser(HttpListenerRequest request)
+		{
+			Cookie cookie = request.Cookies[SESSION_COOKIE];
+			UserState user;
+			if (cookie != null && State.Sessions.TryGetValue(cookie.Value, out user))
+			{
+				return user;
+			}
+			return null;
+		}
+
+		// Form fields of a url-encoded or multipart body, by name, each value the JSON text the client sent.
+		private static Dictionary<string, string> ReadForm(HttpListenerRequest request)
+		{
+			Dictionary<string, string> fields = new Dictionary<string, string>();
+			if (!request.HasEntityBody)
+			{
+				return fields;
+			}
+			string body;
+			using (StreamReader reader = new StreamReader(request.InputStream, Encoding.UTF8))
+			{
+				body = reader.ReadToEnd();
+			}
+			string contentType = request.ContentType ?? string.Empty;
+
+			if (contentType.StartsWith("multipart/form-data"))
+			{
+				string boundary = "--" + Regex.Match(contentType, "boundary=\"?([^\";]+)").Groups[1].Value;
+				foreach (string part in body.Split(boundary))
+				{
+					int headerEnd = part.IndexOf("\r\n\r\n");
+					Match fieldName = Regex.Match(part, "name=\"([^\"]*)\"");
+					if (headerEnd < 0 || !fieldName.Success)
+					{
+						continue;
+					}
+					string value = part.Substring(headerEnd + 4);
+					fields[fieldName.Groups[1].Value] = value.EndsWith("\r\n") ? value.Substring(0, value.Length - 2) : value;
+				}
+			}
+			else
+			{
+				foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
+				{
+					int equals = pair.IndexOf('=');
+					string key = equals < 0 ? pair : pair.Substring(0, equals);
+					string value = equals < 0 ? string.Empty : pair.Substring(equals + 1);
+					fields[WebUtility.UrlDecode(key)] = WebUtility.UrlDecode(value);
+				}
+			}
+			return fields;
+		}
+	}
+}

@@ -1,0 +1,91 @@
+// The server's in-memory state: settings, users by private id, sessions, crash reports, and the static model it checks against.
+using System;
+using System.Collections.Generic;
+using System.Text.Json;
+
+namespace GameServerStub
+{
+	public class CrashReport
+	{
+		public string UserId;
+		public string Text;
+		public long CrashDateUnixTime;
+	}
+
+	public class ServerState
+	{
+		// Settings: init answers code 1 to a client whose version number is below MinVersionNumber.
+		public int MinVersionNumber = 0;
+		public string DefaultUserName = "Player";
+		public int StartingOil = 500;
+		public int StartingCobalt = 20;
+		public int StartingSlots = 20;
+
+		public readonly StaticModel StaticModel;
+		public readonly Dictionary<string, UserState> Users = new Dictionary<string, UserState>();
+		public readonly Dictionary<string, UserState> Sessions = new Dictionary<string, UserState>();
+		public readonly List<CrashReport> CrashReports = new List<CrashReport>();
+
+		private int publicIdCounter = 100000;
+
+		public ServerState(StaticModel staticModel)
+		{
+			StaticModel = staticModel;
+		}
+
+		public static string NewId()
+		{
+			return Guid.NewGuid().ToString("N");
+		}
+
+		// A level 1 user with the starting currencies and the level's full energy; tutorial not done, no outlaws.
+		public UserState CreateUser()
+		{
+			UserState user = new UserState();
+			user.Id = NewId();
+			user.PrivateId = NewId();
+			user.PublicId = (++publicIdCounter).ToString();
+			user.Name = DefaultUserName;
+			user.Level = 1;
+			user.Energy = MaxEnergy(user);
+			user.EnergyDate = DateTime.UtcNow;
+			user.Oil = StartingOil;
+			user.Cobalt = StartingCobalt;
+			user.Slots = StartingSlots;
+			Users[user.PrivateId] = user;
+			return user;
+		}
+
+		public int MaxEnergy(UserState user)
+		{
+			JsonElement? userLevel = StaticModel.UserLevel(user.Level);
+			return userLevel.HasValue ? StaticModel.Int(userLevel.Value, "energyTotal") : 0;
+		}
+
+		// Gives the user a new outlaw of that static-model id at its base level; an id the static model lacks is refused.
+		public UserOutlawState AwardOutlaw(UserState user, string outlawId)
+		{
+			JsonElement? smOutlaw = StaticModel.Find("SMOutlaw", outlawId);
+			if (!smOutlaw.HasValue)
+			{
+				throw new ServiceException(400, "unknown outlaw " + outlawId);
+			}
+			UserOutlawState outlaw = new UserOutlawState();
+			outlaw.Id = NewId();
+			outlaw.OutlawId = outlawId;
+			outlaw.Level = StaticModel.Int(smOutlaw.Value, "levelBase");
+			user.Outlaws.Add(outlaw);
+			return outlaw;
+		}
+	}
+
+	public class ServiceException : Exception
+	{
+		public readonly int StatusCode;
+
+		public ServiceException(int statusCode, string message) : base(message)
+		{
+			StatusCode = statusCode;
+		}
+	}
+}

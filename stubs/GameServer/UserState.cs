@@ -1,0 +1,104 @@
+// One user kept by the server, written out in the shape User.Parse and UserOutlaw.Parse read.
+using System;
+using System.Collections.Generic;
+
+namespace GameServerStub
+{
+	public class UserOutlawState
+	{
+		public string Id;
+		public string OutlawId;
+		public int Xp;
+		public int Level;
+		public int AbilityLevel;
+
+		public Dictionary<string, object> ToJson()
+		{
+			return new Dictionary<string, object>
+			{
+				{ "_id", Id },
+				{ "_outlaw", OutlawId },
+				{ "xp", Xp },
+				{ "level", Level },
+				{ "abilityLevel", AbilityLevel }
+			};
+		}
+	}
+
+	public class UserState
+	{
+		public string Id;
+		public string PrivateId;
+		public string PublicId;
+		public string Name;
+		public int Xp;
+		public int Level;
+		public int Energy;
+		public DateTime EnergyDate;
+		public int Oil;
+		public int Cobalt;
+		public int Respect;
+		public int Slots;
+		public int GuildTokens;
+		public int ConsecutiveLoses;
+		public bool NameSelected;
+		public bool StarterSelected;
+		public bool TutorialComplete;
+		public bool FirstSquadSet;
+		public bool FirstOutlawBuilt;
+		public List<UserOutlawState> Outlaws = new List<UserOutlawState>();
+		public List<string> Squad = new List<string>();
+		public List<string> Missions = new List<string>();
+		public List<string> XPItems = new List<string>();
+		public string MigrationToken;
+
+		// Adds the energy recovered since EnergyDate, one point per recoveryRate ms up to maxEnergy; returns the ms since the last point.
+		public int RecoverEnergy(DateTime now, int recoveryRate, int maxEnergy)
+		{
+			if (Energy >= maxEnergy || recoveryRate <= 0)
+			{
+				EnergyDate = now;
+				return 0;
+			}
+			int points = (int)((now - EnergyDate).TotalMilliseconds / recoveryRate);
+			Energy = Math.Min(maxEnergy, Energy + points);
+			EnergyDate = Energy >= maxEnergy ? now : EnergyDate.AddMilliseconds((double)points * recoveryRate);
+			return (int)(now - EnergyDate).TotalMilliseconds;
+		}
+
+		public Dictionary<string, object> ToJson()
+		{
+			List<object> outlaws = new List<object>();
+			foreach (UserOutlawState outlaw in Outlaws)
+			{
+				outlaws.Add(outlaw.ToJson());
+			}
+
+			return new Dictionary<string, object>
+			{
+				{ "_id", Id },
+				{ "privateId", PrivateId },
+				{ "publicId", PublicId },
+				{ "name", Name },
+				{ "xp", Xp },
+				{ "level", Level },
+				{ "energy", Energy },
+				{ "oil", Oil },
+				{ "cobalt", Cobalt },
+				{ "respect", Respect },
+				{ "slots", Slots },
+				{ "guildTokens", GuildTokens },
+				{ "consecutiveLoses", ConsecutiveLoses },
+				{ "nameSelected", NameSelected },
+				{ "starterSelected", StarterSelected },
+				{ "tutorialComplete", TutorialComplete },
+				{ "firstSquadSet", FirstSquadSet },
+				{ "firstOutlawBuilt", FirstOutlawBuilt },
+				{ "_outlaws", outlaws },
+				{ "_squad", Squad },
+				{ "_missions", Missions },
+				{ "_xPItems", XPItems }
+			};
+		}
+	}
+}

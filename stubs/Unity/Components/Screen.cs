@@ -1,0 +1,16 @@
+// Stand-in for Unity's Screen: a fixed 640 x 960 portrait screen.
+namespace UnityEngine
+{
+	public static class Screen
+	{
+		public static int width
+		{
+			get { return 640; }
+		}
+
+		public static int height
+		{
+			get { return 960; }
+		}
+	}
+}

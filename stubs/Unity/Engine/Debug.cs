@@ -1,0 +1,63 @@
+// Stand-in for Unity's Debug: each log call writes one line to standard output.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static void Log(object message)
+		{
+			Write("", message);
+		}
+
+		public static void Log(object message, Object context)
+		{
+			Write("", message);
+		}
+
+		public static void LogWarning(object message)
+		{
+			Write("Warning: ", message);
+		}
+
+		public static void LogWarning(object message, Object context)
+		{
+			Write("Warning: ", message);
+		}
+
+		public static void LogError(object message)
+		{
+			Write("Error: ", message);
+		}
+
+		public static void LogError(object message, Object context)
+		{
+			Write("Error: ", message);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Write("Exception: ", exception);
+		}
+
+		public static void LogFormat(string format, params object[] args)
+		{
+			Write("", string.Format(format, args));
+		}
+
+		public static void LogErrorFormat(string format, params object[] args)
+		{
+			Write("Error: ", string.Format(format, args));
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color)
+		{
+		}
+
+		private static void Write(string prefix, object message)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			Console.Out.WriteLine(prefix + text.Replace("\r", "").Replace("\n", " | "));
+		}
+	}
+}
