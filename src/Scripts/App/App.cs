@@ -26,6 +26,8 @@ public class App : MonoBehaviour
 	private LoadingPanelView sceneLoadingPanelView;
 	private Scene pendingScene;
 	private object pendingSceneData;
+	private object currentSceneData;
+	private object lastSceneData;
 
 	////////////////////
 	// INIT METHODS
@@ -129,15 +131,29 @@ public class App : MonoBehaviour
 		EventManager.DispatchEvent(this, AppEvent.LOAD_SCENE_REQUEST, requestData);
 	}
 
-	/// <summary>
-	/// Closes the loading panel over the current scene, then loads the asked scene with its data.
-	/// </summary>
 	private void OnLoadSceneRequest(object source, Dictionary<string, object> data)
 	{
 		Scene scene = (Scene)Convert.ToInt32(data["scene"]);
+		this.LoadScene(scene, App.GetSceneData(scene, data));
+	}
 
+	/// <summary>
+	/// Goes back to the scene shown before the current one, with the data it was loaded with; AREA's data is a
+	/// battle result, shown once, so AREA gets none.
+	/// </summary>
+	private void OnExitSceneRequest(object source, Dictionary<string, object> data)
+	{
+		Scene scene = SceneManager.lastScene != Scene.UNDEFINED ? SceneManager.lastScene : Scene.AREA;
+		this.LoadScene(scene, scene != Scene.AREA ? this.lastSceneData : null);
+	}
+
+	/// <summary>
+	/// Closes the loading panel over the current scene, then loads the scene with its data.
+	/// </summary>
+	private void LoadScene(Scene scene, object sceneData)
+	{
 		this.pendingScene = scene;
-		this.pendingSceneData = App.GetSceneData(scene, data);
+		this.pendingSceneData = sceneData;
 		this.State = (AppState)(int)scene;
 
 		if (this.sceneLoadingPanelView == null)
@@ -151,6 +167,13 @@ public class App : MonoBehaviour
 	{
 		loadingPanelView.OnClose -= this.OnSceneLoadingPanelClose;
 		this.sceneLoadingPanelView = null;
+
+		if (SceneManager.currenScene != Scene.UNDEFINED)
+		{
+			this.lastSceneData = this.currentSceneData;
+		}
+
+		this.currentSceneData = this.pendingSceneData;
 
 		LogUtils.Log(string.Format("App :: Loading scene {0}", this.pendingScene), LogUtils.Categories.GENERAL);
 		OmniataManager.TrackScene(this.pendingScene);
@@ -186,18 +209,6 @@ public class App : MonoBehaviour
 	private static object GetValue(Dictionary<string, object> data, string key)
 	{
 		return data.ContainsKey(key) ? data[key] : null;
-	}
-
-	/// <summary>
-	/// Goes back to the scene shown before the current one.
-	/// </summary>
-	private void OnExitSceneRequest(object source, Dictionary<string, object> data)
-	{
-		Scene scene = SceneManager.lastScene != Scene.UNDEFINED ? SceneManager.lastScene : Scene.AREA;
-
-		EventManager.DispatchEvent(this, AppEvent.LOAD_SCENE_REQUEST, new Dictionary<string, object> {
-			{ "scene", scene }
-		});
 	}
 
 	////////////////////
@@ -269,16 +280,12 @@ public class App : MonoBehaviour
 	// ERROR AND CLOSE METHODS
 	////////////////////
 
+	/// <summary>
+	/// A service failure the app cannot go on from (the static model refresh failed): the generic problem text.
+	/// </summary>
 	private void OnFatalError(object source, Dictionary<string, object> data)
 	{
-		string message = LocalisationManager.Get("fatal_error");
-
-		if (string.IsNullOrEmpty(message))
-		{
-			message = "Oops - there was a problem. Check your connection and try again";
-		}
-
-		ViewUtils.ShowFatalErrorPopUp(FATAL_ERROR_POP_UP_ID, message);
+		ViewUtils.ShowFatalErrorPopUp(FATAL_ERROR_POP_UP_ID, LocalisationManager.Get("app_init_error"));
 	}
 
 	private void OnAppClose(object source, Dictionary<string, object> data)

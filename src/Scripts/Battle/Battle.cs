@@ -1631,7 +1631,7 @@ public class Battle
             PlatformSocialManager.UpdateAchievement("ComboCount1", highestCombo);
             PlatformSocialManager.UpdateAchievement("ComboCount2", highestCombo);
             PlatformSocialManager.UpdateAchievement("ComboCount3", highestCombo);
-            ServiceManager.CallBattleMissionCompleteService(OnCallBattleMissionCompleteServiceResponse, true, externalLeader != null ? externalLeader.Tokens : 0, grid.A , grid.B, Mission.CurrentEncounterIndex);
+            ServiceManager.CallBattleMissionCompleteService(OnCallBattleMissionCompleteServiceResponse, true, externalLeader != null ? externalLeader.Tokens : 0, grid.RandomItemCount, grid.RandomItemValuesSum, Mission.CurrentEncounterIndex);
         }
         else
         {
@@ -1918,7 +1918,7 @@ public class Battle
     {
         EventManager.RemoveListener("BattleEvent.ON_TIPS_CLOSE", CompleteMission);
         SwitchToMenuMusic();
-        ServiceManager.CallBattleMissionCompleteService(OnCallBattleMissionCompleteServiceResponse, false, 0, grid.A, grid.B, Mission.CurrentEncounterIndex);
+        ServiceManager.CallBattleMissionCompleteService(OnCallBattleMissionCompleteServiceResponse, false, 0, grid.RandomItemCount, grid.RandomItemValuesSum, Mission.CurrentEncounterIndex);
     }
 
     public void AdminCompleteMission()
@@ -1928,7 +1928,7 @@ public class Battle
         PlatformSocialManager.UpdateAchievement("ComboCount1", highestCombo);
         PlatformSocialManager.UpdateAchievement("ComboCount2", highestCombo);
         PlatformSocialManager.UpdateAchievement("ComboCount3", highestCombo);
-        ServiceManager.CallBattleMissionCompleteService(OnCallBattleMissionCompleteServiceResponse, true, externalLeader != null ? externalLeader.Tokens : 0, grid.A , grid.B, Mission.CurrentEncounterIndex);
+        ServiceManager.CallBattleMissionCompleteService(OnCallBattleMissionCompleteServiceResponse, true, externalLeader != null ? externalLeader.Tokens : 0, grid.RandomItemCount, grid.RandomItemValuesSum, Mission.CurrentEncounterIndex);
     }
 
     private void ExitMission()

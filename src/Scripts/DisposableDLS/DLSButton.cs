@@ -40,7 +40,7 @@ public class DLSButton : MonoBehaviour
       ViewUtils.SetButtonInteractable(this.button, false);
     }
 
-    this.dLSCall.Call();
+    this.dLSCall.Call(null);
 
     if (this.autoDestroy)
     {

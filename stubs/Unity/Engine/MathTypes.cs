@@ -32,6 +32,11 @@ namespace UnityEngine
 			}
 		}
 
+		public void Normalize()
+		{
+			this = this.normalized;
+		}
+
 		public float this[int i]
 		{
 			get { return i == 0 ? this.x : this.y; }
@@ -106,6 +111,18 @@ namespace UnityEngine
 		{
 			get { return i == 0 ? this.x : (i == 1 ? this.y : this.z); }
 			set { if (i == 0) this.x = value; else if (i == 1) this.y = value; else this.z = value; }
+		}
+
+		public void Normalize()
+		{
+			this = this.normalized;
+		}
+
+		public void Scale(Vector3 scale)
+		{
+			this.x *= scale.x;
+			this.y *= scale.y;
+			this.z *= scale.z;
 		}
 
 		public void Set(float x, float y, float z)
@@ -422,8 +439,29 @@ namespace UnityEngine
 		public Vector3 center { get { return this.m_Center; } set { this.m_Center = value; } }
 		public Vector3 size { get { return this.m_Extents * 2f; } set { this.m_Extents = value * 0.5f; } }
 		public Vector3 extents { get { return this.m_Extents; } set { this.m_Extents = value; } }
-		public Vector3 min { get { return this.m_Center - this.m_Extents; } }
-		public Vector3 max { get { return this.m_Center + this.m_Extents; } }
+		public Vector3 min
+		{
+			get { return this.m_Center - this.m_Extents; }
+			set { this.SetMinMax(value, this.max); }
+		}
+
+		public Vector3 max
+		{
+			get { return this.m_Center + this.m_Extents; }
+			set { this.SetMinMax(this.min, value); }
+		}
+
+		public void SetMinMax(Vector3 min, Vector3 max)
+		{
+			this.m_Extents = (max - min) * 0.5f;
+			this.m_Center = min + this.m_Extents;
+		}
+
+		public void Encapsulate(Bounds bounds)
+		{
+			this.Encapsulate(bounds.min);
+			this.Encapsulate(bounds.max);
+		}
 
 		public void Encapsulate(Vector3 point)
 		{

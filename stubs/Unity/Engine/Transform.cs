@@ -95,6 +95,29 @@ namespace UnityEngine
 			this.position += this.rotation * translation;
 		}
 
+		public void Translate(float x, float y, float z)
+		{
+			this.Translate(new Vector3(x, y, z));
+		}
+
+		public void Rotate(Vector3 axis, float angle)
+		{
+			this.Rotate(axis, angle, Space.Self);
+		}
+
+		public void Rotate(Vector3 axis, float angle, Space relativeTo)
+		{
+			Quaternion turn = Quaternion.AngleAxis(angle, axis);
+			if (relativeTo == Space.Self)
+			{
+				this.localRotationValue = this.localRotationValue * turn;
+			}
+			else
+			{
+				this.rotation = turn * this.rotation;
+			}
+		}
+
 		public void Rotate(Vector3 eulerAngles)
 		{
 			this.localRotationValue = this.localRotationValue * Quaternion.Euler(eulerAngles);
@@ -281,6 +304,12 @@ namespace UnityEngine
 		{
 			return this.children.ToArray().GetEnumerator();
 		}
+	}
+
+	public enum Space
+	{
+		World,
+		Self
 	}
 
 	public sealed class RectTransform : Transform

@@ -99,13 +99,13 @@ public class ShopPanel : MonoBehaviour
 
 	private void OnIAPPurchaseCancelled(System.Object source, Dictionary<string, object> data)
 	{
-		ViewUtils.ShowPromptPopUp("IAPPurchaseCancelledPromptPopUp", true, LocalisationManager.Get("shop_purchase_cancelled"), LocalisationManager.Get("ok"));
+		ViewUtils.ShowPromptPopUp("IAPPurchaseCancelledPromptPopUp", true, LocalisationManager.Get("shop_purchase_cancelled"), LocalisationManager.Get("ok"), true);
 		Enable();
 	}
 	
 	private void OnIAPPurchaseComplete(System.Object source, Dictionary<string, object> data)
 	{
-		ViewUtils.ShowPromptPopUp("IAPPurchaseCompletePromptPopUp", true, LocalisationManager.Get("shop_purchase_complete"), LocalisationManager.Get("ok"));
+		ViewUtils.ShowPromptPopUp("IAPPurchaseCompletePromptPopUp", true, LocalisationManager.Get("shop_purchase_complete"), LocalisationManager.Get("ok"), true);
 
 		if (!panelMode) {
 			UserBarView.Instance.Refresh();
@@ -116,19 +116,19 @@ public class ShopPanel : MonoBehaviour
 	
 	private void OnIAPPurchaseDeferred(System.Object source, Dictionary<string, object> data)
 	{
-		ViewUtils.ShowPromptPopUp("IAPPurchaseDeferredPromptPopUp", true, LocalisationManager.Get("shop_purchase_deferred"), LocalisationManager.Get("ok"));
+		ViewUtils.ShowPromptPopUp("IAPPurchaseDeferredPromptPopUp", true, LocalisationManager.Get("shop_purchase_deferred"), LocalisationManager.Get("ok"), true);
 		Enable();
 	}
 
 	private void OnIAPPurchaseFailed(System.Object source, Dictionary<string, object> data)
 	{
-		ViewUtils.ShowPromptPopUp("IAPPurchaseFailedPromptPopUp", true, LocalisationManager.Get("shop_purchase_failed"), LocalisationManager.Get("ok"));
+		ViewUtils.ShowPromptPopUp("IAPPurchaseFailedPromptPopUp", true, LocalisationManager.Get("shop_purchase_failed"), LocalisationManager.Get("ok"), true);
 		Enable();
 	}
 	
 	private void OnIAPPurchaseValidationFailed(System.Object source, Dictionary<string, object> data)
 	{
-		ViewUtils.ShowPromptPopUp("IAPPurchaseValidationFailedPromptPopUp", true, LocalisationManager.Get("shop_purchase_validation_failed"), LocalisationManager.Get("ok"));
+		ViewUtils.ShowPromptPopUp("IAPPurchaseValidationFailedPromptPopUp", true, LocalisationManager.Get("shop_purchase_validation_failed"), LocalisationManager.Get("ok"), true);
 		Enable();
 	}
 	

@@ -294,7 +294,7 @@ public class ServiceManager
 	
 	// 8.16.	/battle/mission/leave 
 
-	public static void CallBattleMissionLeaveService(System.Action<IServiceRequest, IServiceResponse, object, object> callback)
+	public static void CallBattleMissionLeaveService(System.Action<IServiceRequest, IServiceResponse, object, object> callback = null)
 	{
 		ServiceCall(SERVICE_NAME_BATTLE_MISSION_LEAVE, callback);
 	}
@@ -732,7 +732,7 @@ public class ServiceManager
 				break;
 				
 			case STATUS_CODE_FORBIDDEN:
-				ViewUtils.ShowLoadingPanel(false);
+				ViewUtils.ShowLoadingPanel(false, false);
 				UpdateManager.Pause();
 
 				object deserializedData = Json.Deserialize(data);

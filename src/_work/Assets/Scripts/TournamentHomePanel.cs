@@ -70,14 +70,14 @@ public class TournamentHomePanel : GuildPanel {
 			float linkFill = 0;
 
 			if (i == 0) {
-				tier = TournamentRewardView.TIER_POSITION.FIRST;
+				tier = TournamentRewardView.TIER_POSITION.TOP;
 				currentFill = Mathf.Clamp01(tierFills[i]);
 
 				if (currentFill == 1) {
 					linkFill = 1;
 				}
 			} else if (i == count - 1) {
-				tier = TournamentRewardView.TIER_POSITION.LAST;
+				tier = TournamentRewardView.TIER_POSITION.BOTTOM;
 				currentFill = tierFills[i];
 				linkFill = Mathf.Clamp01(tierFills[i - 1] * 2);
 			} else {

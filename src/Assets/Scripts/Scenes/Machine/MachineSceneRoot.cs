@@ -451,7 +451,7 @@ public class MachineSceneRoot : MonoBehaviour
         else
         {
             AudioManager.Instance.PlayEffect("sfx_machine_start_btn_error");
-            ViewUtils.ShowPromptPopUp(PREMIUM_MACHINE_GO_TO_SHOP_PROMPT_POP_UP_ID, true, LocalisationManager.Get("lottery_go_to_shop_prompt"), LocalisationManager.Get("ok"), LocalisationManager.Get("no"));
+            ViewUtils.ShowPromptPopUp(PREMIUM_MACHINE_GO_TO_SHOP_PROMPT_POP_UP_ID, true, LocalisationManager.Get("lottery_go_to_shop_prompt"), LocalisationManager.Get("ok"), LocalisationManager.Get("no"), true);
         }
     }
 

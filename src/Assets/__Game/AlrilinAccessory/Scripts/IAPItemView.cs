@@ -20,7 +20,7 @@ public class IAPItemView : MonoBehaviour
     public void Init(string iAPItemId, string name, string price, int currencyQuantity, string assetId)
     {
         this.iAPItemId = iAPItemId;
-        image.sprite = TokenAssetManager.LoadAsset<Sprite>(assetId, keepReference: false);
+        image.sprite = TokenAssetManager.LoadAsset<Sprite>(assetId, cache: false);
         image.GetComponent<RectTransform>().sizeDelta = new Vector2(image.sprite.rect.width, image.sprite.rect.height);
         textBuyButton.text = LocalisationManager.Get("buy_button_label");
         textName.text = name;

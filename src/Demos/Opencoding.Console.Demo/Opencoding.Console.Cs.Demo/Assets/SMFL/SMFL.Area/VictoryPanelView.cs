@@ -271,7 +271,7 @@ public class VictoryPanelView : EpicPanelView {
 		SMOutlaw dropOutlaw = dropPoolOutlaw._dropOutlaw;
 		int xp = StaticModelUtils.GetRequiredXPForOutlawLevel(dropOutlaw.levelBase, dropOutlaw.maxXPTier);
 
-		UserOutlaw userOutlaw = new UserOutlaw(String.Empty, dropOutlaw, xp, dropPoolOutlaw.dropOutlawLevel);
+		UserOutlaw userOutlaw = new UserOutlaw(String.Empty, dropOutlaw, xp, dropPoolOutlaw.dropOutlawLevel, 0);
 		OutlawCardView outlawCardView = ViewUtils.InstantiateSharedOutlawCard(userOutlaw, coffinContainer);
 		outlawCardView.SetCustomData(userOutlaw);
 		outlawCardView.SetTextLevel(userOutlaw.Level);
@@ -391,7 +391,7 @@ public class VictoryPanelView : EpicPanelView {
 		if (victoryCoffinView.ShowInfoPanel && !victoryCoffinView.SkipShowOutlawInfoPanel) {
 			SMOutlaw dropOutlaw = victoryCoffinView.DropPoolOutlaw._dropOutlaw;
 			int xp = StaticModelUtils.GetRequiredXPForOutlawLevel(dropOutlaw.levelBase, dropOutlaw.maxXPTier);
-			UserOutlaw userOutlaw = new UserOutlaw(String.Empty, dropOutlaw, xp, dropOutlaw.levelBase);
+			UserOutlaw userOutlaw = new UserOutlaw(String.Empty, dropOutlaw, xp, dropOutlaw.levelBase, 0);
 			ViewUtils.ShowFlashPanel();
 			Destroy(victoryCoffinView.gameObject);
 			yield return new WaitForSeconds(1f);
