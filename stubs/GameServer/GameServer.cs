@@ -89,6 +89,12 @@ namespace GameServerStub
 			int status = 200;
 			object reply;
 
+			if (name.StartsWith("static/"))
+			{
+				AnswerStatic(name, response);
+				return;
+			}
+
 			try
 			{
 				lock (State)
@@ -127,6 +133,28 @@ namespace GameServerStub
 			byte[] body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(reply));
 			response.StatusCode = status;
 			response.ContentType = "application/json";
+			response.ContentLength64 = body.Length;
+			response.OutputStream.Write(body, 0, body.Length);
+			response.Close();
+		}
+
+		// Static files: asset bundles are absent art (a blank bundle each); messages come from the state.
+		private void AnswerStatic(string name, HttpListenerResponse response)
+		{
+			byte[] body = new byte[0];
+			if (name.StartsWith("static/messages/"))
+			{
+				lock (State)
+				{
+					body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(new Dictionary<string, object> { { "Message", State.Messages } }));
+				}
+				response.ContentType = "application/json";
+			}
+			else if (!name.StartsWith("static/bundles/"))
+			{
+				response.StatusCode = 404;
+			}
+			Console.WriteLine("GET /" + name + " " + response.StatusCode);
 			response.ContentLength64 = body.Length;
 			response.OutputStream.Write(body, 0, body.Length);
 			response.Close();

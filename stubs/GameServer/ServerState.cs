@@ -25,6 +25,8 @@ namespace GameServerStub
 		public readonly Dictionary<string, UserState> Users = new Dictionary<string, UserState>();
 		public readonly Dictionary<string, UserState> Sessions = new Dictionary<string, UserState>();
 		public readonly List<CrashReport> CrashReports = new List<CrashReport>();
+		// The messages the game reads from static/messages/Message.json.
+		public readonly List<Dictionary<string, object>> Messages = new List<Dictionary<string, object>>();
 
 		private int publicIdCounter = 100000;
 

@@ -12,6 +12,7 @@ public class App : MonoBehaviour
 	private const string ROOT_CANVAS_PREFAB_PATH = "App/UI/AppRootCanvas";
 	private const string USER_BAR_PREFAB_PATH = "App/UI/AppUserBar";
 	private const string GUILD_BUTTON_PREFAB_PATH = "App/UI/AppGuildButton";
+	private const string CORE_AUDIO_PREFAB_PATH = "App/Audio/AppCoreAudio";
 	private const string OUTLAW_INFO_PANEL_PREFAB_PATH = "App/UI/AppOutlawInfoPanel";
 
 	private const string SCENE_DISABLED_PROMPT_POP_UP_ID = "SceneDisabledPromptPopUp";
@@ -75,6 +76,7 @@ public class App : MonoBehaviour
 
 		UserBarView userBarView = GameObjectUtils.InstantiatePrefab(USER_BAR_PREFAB_PATH, "AppUserBar", this.rootCanvasView.middleground).GetComponent<UserBarView>();
 		GameObjectUtils.InstantiatePrefab(GUILD_BUTTON_PREFAB_PATH, "AppGuildButton", userBarView.transform).GetComponent<GuildButton>();
+		this.CreateCoreAudio();
 
 		EventManager.AddListener(AppEvent.MAIN_SCENE_READY, this.OnMainSceneReady);
 		EventManager.AddListener(AppEvent.LOAD_SCENE_REQUEST, this.OnLoadSceneRequest);
@@ -82,6 +84,27 @@ public class App : MonoBehaviour
 		EventManager.AddListener(AppEvent.OUTLAW_CARD_HOLD, this.OnOutlawCardHold);
 		EventManager.AddListener(AppEvent.FATAL_ERROR, this.OnFatalError);
 		EventManager.AddListener(AppEvent.APP_CLOSE, this.OnAppClose);
+	}
+
+	/// <summary>
+	/// The audio manager with one channel per AudioChannel, each playing through its own source.
+	/// </summary>
+	private void CreateCoreAudio()
+	{
+		GameObject coreAudio = GameObjectUtils.InstantiatePrefab(CORE_AUDIO_PREFAB_PATH, "AppCoreAudio");
+		coreAudio.SetActive(false);
+		AudioManager audioManager = coreAudio.GetComponent<AudioManager>();
+		audioManager.channelInfos = new List<AudioChannelInfo>();
+		foreach (AudioChannel channel in Enum.GetValues(typeof(AudioChannel)))
+		{
+			AudioChannelInfo channelInfo = new AudioChannelInfo();
+			channelInfo.channel = channel;
+			channelInfo.id = channel.ToString();
+			channelInfo.source = coreAudio.AddComponent<AudioSource>();
+			audioManager.channelInfos.Add(channelInfo);
+		}
+		coreAudio.SetActive(true);
+		DontDestroyOnLoad(coreAudio);
 	}
 
 	private void OnDestroy()

@@ -741,6 +741,7 @@ namespace UnityEngine
 			pendingDestroys.RemoveAll(p => !p.Key);
 			loadedScene = index;
 			KeyValuePair<string, Type> scene = scenes[index];
+			Debug.Log("Loading scene " + index + " (" + scene.Key + ")");
 			GameObject sceneRoot = new GameObject(scene.Value.Name);
 			sceneRoot.isPlaceholder = true;
 			sceneRoot.AddComponent(scene.Value);

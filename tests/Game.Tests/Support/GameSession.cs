@@ -1,0 +1,80 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using GameServerStub;
+using UnityEngine;
+
+/// <summary>
+/// The game started as the host starts it, with the server stand-in in-process on a free loopback port,
+/// stepped in fixed frames; what the game logs is kept.
+/// </summary>
+public sealed class GameSession : IDisposable
+{
+	public const float Frame = 0.05f;
+
+	public readonly GameServer Server;
+	public readonly string DataFolder;
+	private readonly StringWriter log = new StringWriter();
+	private readonly TextWriter console = Console.Out;
+
+	public GameSession(bool withServer = true, string dataFolder = null)
+	{
+		this.DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
+		Directory.CreateDirectory(this.DataFolder);
+		Console.SetOut(this.log);
+		int port = 1;
+		if (withServer)
+		{
+			this.Server = new GameServer(Path.Combine(AppContext.BaseDirectory, "Resources", "StaticModel.json"));
+			port = this.Server.Start(0);
+		}
+		GameHost.Prepare(this.DataFolder);
+		AppModel.Instance.AdminModel.serviceBaseURL = "127.0.0.1:" + port + "/";
+	}
+
+	public string Log
+	{
+		get { return this.log.ToString(); }
+	}
+
+	/// Loads scene 0, as the host does.
+	public void Start()
+	{
+		Engine.LoadFirstScene(0);
+	}
+
+	/// Steps frames until the condition holds; fails after the given seconds of real time.
+	public void RunUntil(Func<bool> condition, float seconds = 15f)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (clock.Elapsed.TotalSeconds > seconds)
+			{
+				throw new TimeoutException("The game did not get there in time. Log:\n" + this.Log);
+			}
+			Engine.Step(Frame);
+			Thread.Sleep(2);
+		}
+	}
+
+	/// Steps frames for the given seconds of game time.
+	public void Run(float seconds)
+	{
+		for (float t = 0f; t < seconds; t += Frame)
+		{
+			Engine.Step(Frame);
+			Thread.Sleep(2);
+		}
+	}
+
+	public void Dispose()
+	{
+		Console.SetOut(this.console);
+		if (this.Server != null)
+		{
+			this.Server.Stop();
+		}
+	}
+}
