@@ -27,6 +27,13 @@ namespace GameServerStub
 			State = new ServerState(new StaticModel(staticModelPath));
 			StartServices.Register(this);
 			AdminServices.Register(this);
+			AreaServices.Register(this);
+			BattleServices.Register(this);
+			OutlawServices.Register(this);
+			LotteryServices.Register(this);
+			GuildServices.Register(this);
+			WarServices.Register(this);
+			MiscServices.Register(this);
 		}
 
 		// Adds a service; unless needsSession is false, a call without a known session cookie is answered 401.
