@@ -16,6 +16,8 @@ namespace GameServerStub
 	{
 		// Settings: init answers code 1 to a client whose version number is below MinVersionNumber.
 		public int MinVersionNumber = 0;
+		// The cobalt a continue after a defeat costs (the admin settings' battleContinueCobaltCost).
+		public int BattleContinueCobaltCost = 10;
 		public string DefaultUserName = "Player";
 		public int StartingOil = 500;
 		public int StartingCobalt = 20;

@@ -1,10 +1,12 @@
-// Stand-in for Unity's Animator: with no controller asset present there are no states, so playing one changes nothing.
+// Stand-in for Unity's Animator: the controller and its clips are absent art, so a played state's clip lasts no time and
+// ends at once with the end event this game's clips carry: On<state>AnimationComplete, sent to the object.
 namespace UnityEngine
 {
 	public class Animator : Behaviour
 	{
 		public void Play(string stateName)
 		{
+			this.gameObject.SendMessage("On" + stateName + "AnimationComplete", SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }

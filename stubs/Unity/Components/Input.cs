@@ -1,14 +1,12 @@
-// Stand-in for Unity's Input: no keyboard, mouse, touch or gyroscope input ever arrives.
+// Stand-in for Unity's Input: no keyboard, touch or gyroscope input ever arrives; the pointer stays where it was last put.
 namespace UnityEngine
 {
 	public static class Input
 	{
 		private static readonly Gyroscope gyroscope = new Gyroscope();
 
-		public static Vector3 mousePosition
-		{
-			get { return Vector3.zero; }
-		}
+		/// The pointer's position on the screen in pixels; (0, 0) until something moves it.
+		public static Vector3 mousePosition { get; set; }
 
 		public static Gyroscope gyro
 		{

@@ -788,7 +788,8 @@ namespace UnityEngine
 		}
 
 		/// Fills each null serialized field as a prefab would have it: engine objects with placeholders named after the field,
-		/// serializable classes with new instances, arrays and lists empty.
+		/// serializable classes with new instances, strings blank, a string array with one blank string (a list of names the
+		/// game picks from is never empty), other arrays and lists empty.
 		internal static void FillSerializedFields(object target, int depth, GameObject owner)
 		{
 			if (depth >= MaxPlaceholderDepth)
@@ -814,6 +815,10 @@ namespace UnityEngine
 			if (type == typeof(string))
 			{
 				return "";
+			}
+			if (type == typeof(string[]))
+			{
+				return new string[] { "" };
 			}
 			if (type.IsArray)
 			{

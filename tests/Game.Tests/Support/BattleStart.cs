@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using GameServerStub;
+using UnityEngine;
+
+/// <summary>
+/// A user with the tutorial done and a squad of the given outlaws, started to the AREA scene; then a mission started
+/// and loaded into the BATTLE scene with the scene data App gives it: a battle/mission/start reply composed from the
+/// static model (every enemy of each encounter's drop pool, the given outlaw drops, oil and cobalt from the first
+/// enemy), kept as the server user's started mission, and the Mission built from it. Grid drags as a pointer makes them.
+/// </summary>
+public static class BattleStart
+{
+	public static UserState NewUser(GameSession session, params string[] squad)
+	{
+		UserState user = session.Server.State.CreateUser();
+		user.NameSelected = true;
+		user.StarterSelected = true;
+		user.TutorialComplete = true;
+		foreach (string outlawId in squad)
+		{
+			user.Squad.Add(session.Server.State.AwardOutlaw(user, outlawId).Id);
+		}
+		return user;
+	}
+
+	public static void StartToArea(GameSession session, UserState user)
+	{
+		PlayerPrefs.SetString("privateId", user.PrivateId);
+		session.Start();
+		session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
+	}
+
+	public static Battle LoadMission(GameSession session, UserState user, string missionId, params int[] outlawDrops)
+	{
+		AppModel appModel = AppModel.Instance;
+		List<object> encounters = new List<object>();
+		foreach (SMEncounter encounter in appModel.GetStaticModelObject<SMMission>(missionId)._encounters)
+		{
+			List<object> outlaws = new List<object>();
+			foreach (SMDropPoolOutlaw dropPoolOutlaw in appModel.GetStaticModel<SMDropPoolOutlaw>().Values)
+			{
+				if (dropPoolOutlaw._dropPool == encounter._dropPool)
+				{
+					outlaws.Add(dropPoolOutlaw.Id);
+				}
+			}
+			encounters.Add(new Dictionary<string, object>
+			{
+				{ "encounter", encounter.Id },
+				{ "outlaws", outlaws },
+				{ "outlawDrops", new List<object>(System.Array.ConvertAll(outlawDrops, index => (object)index)) },
+				{ "oilDrop", 0 },
+				{ "cobaltDrop", 0 }
+			});
+		}
+		Dictionary<string, object> reply = new Dictionary<string, object> { { "mission", missionId }, { "seed", 7 }, { "encounters", encounters } };
+		lock (session.Server.State)
+		{
+			user.StartedMission = reply;
+		}
+		Mission mission = new Mission(reply);
+		bool ready = false;
+		EventManager.AddListener("AppEvent.BATTLE_SCENE_READY", (source, data) => ready = true);
+		SceneManager.LoadScene(Scene.BATTLE, new Dictionary<string, object> { { "mission", mission }, { "externalLeader", null } });
+		session.RunUntil(() => ready);
+		return Battle.Instance;
+	}
+
+	/// A drag path (column, row pairs, one cell a step, at most three steps) after which the grid holds at least matchCount matches.
+	public static List<int> FindDrag(Grid grid, int matchCount)
+	{
+		for (int column = 0; column < Grid.COLUMNS; column++)
+		{
+			for (int row = 0; row < Grid.ROWS; row++)
+			{
+				List<int> path = new List<int> { column, row };
+				if (grid.GetItem(column, row)._Type != GridItemType.BOMB && Extend(grid, path, matchCount))
+				{
+					return path;
+				}
+			}
+		}
+		return null;
+	}
+
+	private static readonly int[][] Steps = { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 } };
+
+	private static bool Extend(Grid grid, List<int> path, int matchCount)
+	{
+		int column = path[path.Count - 2];
+		int row = path[path.Count - 1];
+		foreach (int[] step in Steps)
+		{
+			int nextColumn = column + step[0];
+			int nextRow = row + step[1];
+			if (!grid.CheckCoordsInside(nextColumn, nextRow))
+			{
+				continue;
+			}
+			grid.SwitchItems(column, row, nextColumn, nextRow);
+			path.Add(nextColumn);
+			path.Add(nextRow);
+			bool found = grid.GetMatches().Count >= matchCount || (path.Count < 8 && Extend(grid, path, matchCount));
+			grid.SwitchItems(column, row, nextColumn, nextRow);
+			if (found)
+			{
+				return true;
+			}
+			path.RemoveRange(path.Count - 2, 2);
+		}
+		return false;
+	}
+
+	/// Drags the grid item at the path's first cell along the path as a pointer does: down on the item, one cell a few frames, up.
+	public static void Drag(GameSession session, GridView gridView, List<int> path)
+	{
+		GridItemView itemView = gridView.GetItem(path[0], path[1]);
+		PointAt(gridView, path[0], path[1]);
+		itemView.SendMessage("OnMouseDown");
+		for (int i = 2; i < path.Count; i += 2)
+		{
+			PointAt(gridView, path[i], path[i + 1]);
+			session.Run(GameSession.Frame * 2);
+		}
+		itemView.SendMessage("OnMouseUp");
+	}
+
+	private static void PointAt(GridView gridView, int column, int row)
+	{
+		Vector3 position = gridView.gridItemContainer.TransformPoint(gridView.GetItemPositionFromGridCoords(column, row));
+		Input.mousePosition = gridView.backgroundCamera.WorldToScreenPoint(position);
+	}
+}
