@@ -13,6 +13,8 @@ public class BattleTests
 	[Fact] public void WithTooLittleCobaltTheDefeatOffersTheShop() { Isolated.Run(typeof(BattleTests), nameof(DefeatWithoutCobalt)); }
 	[Fact] public void KillingEveryEnemyCompletesTheMissionWithItsRewards() { Isolated.Run(typeof(BattleTests), nameof(Victory)); }
 	[Fact] public void LeavingThroughTheExitPopUpReturnsToTheAreaWithoutTheDrops() { Isolated.Run(typeof(BattleTests), nameof(Leave)); }
+	[Fact] public void GivingUpAWaveLostOnTimeKeepsTheFinishedWavesDrops() { Isolated.Run(typeof(BattleTests), nameof(GiveUp)); }
+	[Fact] public void AContinueTheServerRefusesEndsTheMissionWithAnError() { Isolated.Run(typeof(BattleTests), nameof(ContinueRefused)); }
 
 	private static Battle StartBattle(GameSession session, GameServerStub.UserState user, string missionId, params int[] outlawDrops)
 	{
@@ -34,11 +36,17 @@ public class BattleTests
 		session.RunUntil(() => battle.State == BattleState.WAITING_FOR_ACTION || battle.State == BattleState.DEFEAT || battle.State == BattleState.VICTORY);
 	}
 
-	/// The view on the child of that name (a prefab instance or a placeholder), or null when there is none.
+	/// The view on the child of that name, or null when there is none.
 	private static T Child<T>(Component parent, string name) where T : Component
 	{
-		Transform child = parent.transform.Find(name);
-		return child != null ? child.GetComponent<T>() : null;
+		foreach (Transform child in parent.transform)
+		{
+			if (child.name == name)
+			{
+				return child.GetComponent<T>();
+			}
+		}
+		return null;
 	}
 
 	public static void Match()
@@ -256,6 +264,60 @@ public class BattleTests
 			Assert.Null(AppModel.Instance.SceneData);
 			Assert.Equal(3, user.Outlaws.Count);
 			Assert.Equal(oil, user.Oil);
+		}
+	}
+
+	// m_1_1's first wave is beaten (its first enemy drops outlaw_thorn and 20 oil); the boss wave's 90 s run out.
+	public static void GiveUp()
+	{
+		using (GameSession session = new GameSession())
+		{
+			GameServerStub.UserState user = BattleStart.NewUser(session, "outlaw_blaze", "outlaw_tide", "outlaw_thorn");
+			user.Outlaws.ForEach(outlaw => outlaw.Level = 20);
+			int oil = user.Oil;
+			Battle battle = StartBattle(session, user, "m_1_1", 0);
+			while (battle.Mission.CurrentEncounterIndex == 0)
+			{
+				Act(session, battle, BattleStart.FindDrag(battle.grid, 1));
+			}
+			WaitForTurn(session, battle);
+			session.Run(battle.Mission.CurrentEncounter.time);
+			Act(session, battle, BattleStart.FindDrag(battle.grid, 0));
+			Assert.Equal(BattleState.DEFEAT, battle.State);
+
+			session.Run(GameSession.Frame);
+			Child<BattleDefeatPanelView>(battle.battleView, "BattleDefeatPanel").OnCancelButtonClick();
+			session.Run(GameSession.Frame);
+			Child<BattleGameOverView>(battle.battleView, "BattleGameOver").OnOkClick();
+			session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
+
+			Assert.IsType<BattleLoss>(AppModel.Instance.SceneData);
+			Assert.Equal(new[] { "outlaw_thorn" }, user.Outlaws.Skip(3).Select(outlaw => outlaw.OutlawId));
+			Assert.Equal(oil + 20, user.Oil);
+			Assert.Equal(1, user.ConsecutiveLoses);
+			Assert.Empty(user.Missions.Where(mission => mission == "m_1_1"));
+		}
+	}
+
+	// The server's user spent its cobalt elsewhere; the game still shows the cobalt it had.
+	public static void ContinueRefused()
+	{
+		using (GameSession session = new GameSession())
+		{
+			GameServerStub.UserState user = BattleStart.NewUser(session, "outlaw_spark");
+			Battle battle = StartBattle(session, user, "m_2_3");
+			lock (session.Server.State)
+			{
+				user.Cobalt = 0;
+			}
+			Defeat(session, battle);
+			Child<BattleDefeatPanelView>(battle.battleView, "BattleDefeatPanel").OnAcceptButtonClick();
+			session.Run(GameSession.Frame);
+			Prompt("ContinueForCobaltConfirmationPromptPopUpId").OnAcceptButtonClick();
+			session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
+
+			Assert.Equal(LocalisationManager.Get("non_fatal_error"), Prompt("ErrorPopUp").textContent.text);
+			Assert.Equal(0, user.Cobalt);
 		}
 	}
 }
