@@ -121,6 +121,7 @@ public class App : MonoBehaviour
 	{
 		this.initialized = true;
 		this.State = AppState.MAIN_SCENE;
+		LogUtils.Log("App :: " + AppEvent.MAIN_SCENE_READY, LogUtils.Categories.GENERAL);
 	}
 
 	////////////////////

@@ -27,6 +27,7 @@ namespace UnityEngine
 					if (this.m_Mesh != null)
 					{
 						copy.name = this.m_Mesh.name + " Instance";
+						copy.vertices = this.m_Mesh.vertices == null ? null : (Vector3[])this.m_Mesh.vertices.Clone();
 					}
 					this.m_Mesh = copy;
 					this.meshInstanced = true;

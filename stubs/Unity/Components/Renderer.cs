@@ -91,5 +91,22 @@ namespace UnityEngine
 
 	public sealed class MeshRenderer : Renderer
 	{
+		/// The box around the vertices of the mesh in the MeshFilter beside it.
+		internal override Bounds LocalBounds()
+		{
+			MeshFilter filter = this.GetComponent<MeshFilter>();
+			Mesh mesh = filter != null ? filter.sharedMesh : null;
+			if (mesh == null || mesh.vertices == null || mesh.vertices.Length == 0)
+			{
+				return base.LocalBounds();
+			}
+			Vector3[] vertices = mesh.vertices;
+			Bounds box = new Bounds(vertices[0], Vector3.zero);
+			foreach (Vector3 v in vertices)
+			{
+				box.Encapsulate(v);
+			}
+			return box;
+		}
 	}
 }
