@@ -3,8 +3,9 @@ using UnityEngine;
 // A spline of cubic Bezier curves joined end to start: points 0-3 make the first curve, 3-6 the next, and so on, in local space.
 public class BezierSpline : MonoBehaviour
 {
+	// By default one straight curve running 30 units along z, the direction the map's roads run.
 	[SerializeField]
-	private Vector3[] points = { new Vector3(1f, 0f, 0f), new Vector3(2f, 0f, 0f), new Vector3(3f, 0f, 0f), new Vector3(4f, 0f, 0f) };
+	private Vector3[] points = { new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 10f), new Vector3(0f, 0f, 20f), new Vector3(0f, 0f, 30f) };
 
 	public int ControlPointCount
 	{

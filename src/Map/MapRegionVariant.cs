@@ -188,6 +188,10 @@ public class MapRegionVariant : MonoBehaviour
 
     public MissionFlagTarget AddMissionFlagData( MissionData missionData )
     {
+        if (nextFlagIndex >= flagTargets.Count)
+        {
+            flagTargets.Add(GameObjectUtils.InstantiatePrefab<MissionFlagTarget>("Area/MissionFlagTarget", "MissionFlagTarget", transform));
+        }
         MissionFlagTarget flagTarget = flagTargets[nextFlagIndex++];
         flagTarget.MissionData = missionData;
 

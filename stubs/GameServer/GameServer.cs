@@ -145,7 +145,7 @@ namespace GameServerStub
 			response.Close();
 		}
 
-		// Static files: asset bundles are absent art (a blank bundle each); messages come from the state.
+		// Static files: asset bundles list their assets' names (the art is absent); messages come from the state.
 		private void AnswerStatic(string name, HttpListenerResponse response)
 		{
 			byte[] body = new byte[0];
@@ -157,7 +157,11 @@ namespace GameServerStub
 				}
 				response.ContentType = "application/json";
 			}
-			else if (!name.StartsWith("static/bundles/"))
+			else if (name.StartsWith("static/bundles/"))
+			{
+				body = Encoding.UTF8.GetBytes(BundleAssetNames(name.Substring(name.LastIndexOf('/') + 1)));
+			}
+			else
 			{
 				response.StatusCode = 404;
 			}
@@ -165,6 +169,21 @@ namespace GameServerStub
 			response.ContentLength64 = body.Length;
 			response.OutputStream.Write(body, 0, body.Length);
 			response.Close();
+		}
+
+		// A bundle's content: the ids of the static model's assets in it (SMAsset _bundle), one a line; the art itself is absent.
+		private string BundleAssetNames(string bundleId)
+		{
+			StringBuilder names = new StringBuilder();
+			foreach (JsonElement asset in State.StaticModel.All("SMAsset"))
+			{
+				JsonElement bundle;
+				if (asset.TryGetProperty("_bundle", out bundle) && bundle.GetString() == bundleId)
+				{
+					names.Append(asset.GetProperty("_id").GetString()).Append('\n');
+				}
+			}
+			return names.ToString();
 		}
 
 		private UserState SessionUser(HttpListenerRequest request)

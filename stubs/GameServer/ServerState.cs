@@ -20,6 +20,9 @@ namespace GameServerStub
 		public int StartingOil = 500;
 		public int StartingCobalt = 20;
 		public int StartingSlots = 20;
+		// The cobalt an energy refill costs (the admin settings' refillEnergyCobaltCost) and the guild tokens a borrowed leader brings.
+		public int RefillEnergyCobaltCost = 10;
+		public int LeaderTokens = 5;
 
 		public readonly StaticModel StaticModel;
 		public readonly Dictionary<string, UserState> Users = new Dictionary<string, UserState>();

@@ -51,6 +51,10 @@ namespace GameServerStub
 		public List<string> Missions = new List<string>();
 		public List<string> XPItems = new List<string>();
 		public string MigrationToken;
+		// The mission being played, as battle/mission/start answered it: mission, seed, encounters with their drops.
+		public Dictionary<string, object> StartedMission;
+		public string SNSToken;
+		public string SNSEndpointARN;
 
 		// Adds the energy recovered since EnergyDate, one point per recoveryRate ms up to maxEnergy; returns the ms since the last point.
 		public int RecoverEnergy(DateTime now, int recoveryRate, int maxEnergy)

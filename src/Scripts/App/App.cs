@@ -77,6 +77,7 @@ public class App : MonoBehaviour
 		UserBarView userBarView = GameObjectUtils.InstantiatePrefab(USER_BAR_PREFAB_PATH, "AppUserBar", this.rootCanvasView.middleground).GetComponent<UserBarView>();
 		GameObjectUtils.InstantiatePrefab(GUILD_BUTTON_PREFAB_PATH, "AppGuildButton", userBarView.transform).GetComponent<GuildButton>();
 		this.CreateCoreAudio();
+		DontDestroyOnLoad(new GameObject("ParticleSystemPool").AddComponent<ParticleSystemPool>().gameObject);
 
 		EventManager.AddListener(AppEvent.MAIN_SCENE_READY, this.OnMainSceneReady);
 		EventManager.AddListener(AppEvent.LOAD_SCENE_REQUEST, this.OnLoadSceneRequest);
@@ -154,9 +155,19 @@ public class App : MonoBehaviour
 		EventManager.DispatchEvent(this, AppEvent.LOAD_SCENE_REQUEST, requestData);
 	}
 
+	/// <summary>
+	/// BATTLE asked with a "missionId" first starts the mission on the server and gets the Mission built from the reply.
+	/// </summary>
 	private void OnLoadSceneRequest(object source, Dictionary<string, object> data)
 	{
 		Scene scene = (Scene)Convert.ToInt32(data["scene"]);
+
+		if (scene == Scene.BATTLE && data.ContainsKey("missionId"))
+		{
+			ServiceManager.CallBattleMissionStartService((request, response, reply, customData) => this.LoadScene(scene, new Dictionary<string, object> { { "mission", new Mission(reply as Dictionary<string, object>) }, { "externalLeader", App.GetValue(data, "externalLeader") } }), data["missionId"] as string);
+			return;
+		}
+
 		this.LoadScene(scene, App.GetSceneData(scene, data));
 	}
 

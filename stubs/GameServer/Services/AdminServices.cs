@@ -58,7 +58,7 @@ namespace GameServerStub
 			}
 			user.NameSelected = true;
 			user.StarterSelected = true;
-			user.TutorialComplete = true;
+			AreaServices.CompleteTutorial(call.State, user);
 			return UserReply(user);
 		}
 	}

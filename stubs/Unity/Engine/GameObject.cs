@@ -352,6 +352,14 @@ namespace UnityEngine
 					return go;
 				}
 			}
+			// A placeholder is named after its field ("canvas" for the scene's "Canvas").
+			foreach (GameObject go in Engine.AllSceneObjects())
+			{
+				if (go.isPlaceholder && string.Equals(go.name, name, StringComparison.OrdinalIgnoreCase) && go.activeInHierarchy)
+				{
+					return go;
+				}
+			}
 			return null;
 		}
 

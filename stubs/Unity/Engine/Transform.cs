@@ -286,6 +286,11 @@ namespace UnityEngine
 						break;
 					}
 				}
+				if (next == null && current.gameObject.isPlaceholder)
+				{
+					// A placeholder's named child is a placeholder too, as the absent prefab would have carried it.
+					next = Engine.CreatePlaceholder(part, current.gameObject.isAsset, current, current.gameObject.placeholderDepth + 1).transform;
+				}
 				if (next == null)
 				{
 					return null;

@@ -1,4 +1,5 @@
-// Stand-in for Unity's WWW download: fetches a URL over HttpClient in the background; asset bundles are absent art (blank bundles).
+// Stand-in for Unity's WWW download: fetches a URL over HttpClient in the background; an asset bundle's data lists its
+// assets' names, one a line, and each loads as a blank placeholder (the art is absent).
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -101,6 +102,7 @@ namespace UnityEngine
 				}
 				AssetBundle b = new AssetBundle();
 				b.name = this.url;
+				b.assetNames = this.text.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 				return b;
 			}
 		}
@@ -112,9 +114,12 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
+		// The names of the assets in the bundle, one a line in the downloaded data; each loads as a blank placeholder.
+		internal string[] assetNames = new string[0];
+
 		public string[] GetAllAssetNames()
 		{
-			return new string[0];
+			return (string[])this.assetNames.Clone();
 		}
 
 		public Object LoadAsset(string name)
