@@ -145,11 +145,25 @@ namespace GameServerStub
 			response.Close();
 		}
 
-		// Static files: asset bundles are absent art (a blank bundle each); messages come from the state.
+		// Static files: an asset bundle's body lists its asset names (the SMAsset ids of that _bundle), one a line, the art
+		// being absent; messages come from the state.
 		private void AnswerStatic(string name, HttpListenerResponse response)
 		{
 			byte[] body = new byte[0];
-			if (name.StartsWith("static/messages/"))
+			if (name.StartsWith("static/bundles/"))
+			{
+				List<string> assets = new List<string>();
+				foreach (JsonElement asset in State.StaticModel.All("SMAsset"))
+				{
+					JsonElement bundle;
+					if (asset.TryGetProperty("_bundle", out bundle) && bundle.GetString() == Path.GetFileName(name))
+					{
+						assets.Add(asset.GetProperty("_id").GetString());
+					}
+				}
+				body = Encoding.UTF8.GetBytes(string.Join("\n", assets));
+			}
+			else if (name.StartsWith("static/messages/"))
 			{
 				lock (State)
 				{

@@ -77,6 +77,7 @@ public class App : MonoBehaviour
 		UserBarView userBarView = GameObjectUtils.InstantiatePrefab(USER_BAR_PREFAB_PATH, "AppUserBar", this.rootCanvasView.middleground).GetComponent<UserBarView>();
 		GameObjectUtils.InstantiatePrefab(GUILD_BUTTON_PREFAB_PATH, "AppGuildButton", userBarView.transform).GetComponent<GuildButton>();
 		this.CreateCoreAudio();
+		this.gameObject.AddComponent<ForceTouchManager>();
 
 		EventManager.AddListener(AppEvent.MAIN_SCENE_READY, this.OnMainSceneReady);
 		EventManager.AddListener(AppEvent.LOAD_SCENE_REQUEST, this.OnLoadSceneRequest);
@@ -251,7 +252,7 @@ public class App : MonoBehaviour
 	private OutlawInfoPanelBase InstantiateOutlawInfoPanel()
 	{
 		GameObject panelGO = GameObjectUtils.InstantiatePrefab(OUTLAW_INFO_PANEL_PREFAB_PATH, "AppOutlawInfoPanel", UserBarView.Instance.outlawInfoPanelContainerTransform);
-		return panelGO.GetComponent<OutlawInfoPanelBase>();
+		return panelGO.GetComponent<OutlawInfoPanel>();
 	}
 
 	/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW download: fetches a URL over HttpClient in the background; asset bundles are absent art (blank bundles).
+// Stand-in for Unity's WWW download: fetches a URL over HttpClient in the background; an asset bundle holds the asset names its body lists, each asset absent art.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -101,6 +101,7 @@ namespace UnityEngine
 				}
 				AssetBundle b = new AssetBundle();
 				b.name = this.url;
+				b.assetNames = this.text.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 				return b;
 			}
 		}
@@ -110,11 +111,14 @@ namespace UnityEngine
 		}
 	}
 
+	/// A downloaded bundle: the names its body lists, one a line; each asset loads as a blank placeholder.
 	public class AssetBundle : Object
 	{
+		internal string[] assetNames = new string[0];
+
 		public string[] GetAllAssetNames()
 		{
-			return new string[0];
+			return this.assetNames;
 		}
 
 		public Object LoadAsset(string name)
