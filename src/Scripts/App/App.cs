@@ -78,6 +78,7 @@ public class App : MonoBehaviour
 		GameObjectUtils.InstantiatePrefab(GUILD_BUTTON_PREFAB_PATH, "AppGuildButton", userBarView.transform).GetComponent<GuildButton>();
 		this.CreateCoreAudio();
 		DontDestroyOnLoad(new GameObject("ParticleSystemPool").AddComponent<ParticleSystemPool>().gameObject);
+		this.gameObject.AddComponent<ForceTouchManager>();
 
 		EventManager.AddListener(AppEvent.MAIN_SCENE_READY, this.OnMainSceneReady);
 		EventManager.AddListener(AppEvent.LOAD_SCENE_REQUEST, this.OnLoadSceneRequest);
@@ -263,7 +264,7 @@ public class App : MonoBehaviour
 	private OutlawInfoPanelBase InstantiateOutlawInfoPanel()
 	{
 		GameObject panelGO = GameObjectUtils.InstantiatePrefab(OUTLAW_INFO_PANEL_PREFAB_PATH, "AppOutlawInfoPanel", UserBarView.Instance.outlawInfoPanelContainerTransform);
-		return panelGO.GetComponent<OutlawInfoPanelBase>();
+		return panelGO.GetComponent<OutlawInfoPanel>();
 	}
 
 	/// <summary>
