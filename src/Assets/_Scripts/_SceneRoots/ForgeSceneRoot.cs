@@ -74,10 +74,10 @@ public class ForgeSceneRoot : MonoBehaviour
         {
             int oneOutlawCost = GetOilCostForOutlawGroup(1);
 
-            ViewUtils.ShowPromptPopUp(showCancelButton: false,
-                                      message: LocalisationManager.Format("forge_screen_need_more_oil", oneOutlawCost - user.Oil),
-                                      okButtonText: LocalisationManager.Get("ok"),
-                                      isError: true);
+            ViewUtils.ShowPromptPopUp(false,
+                                      LocalisationManager.Format("forge_screen_need_more_oil", oneOutlawCost - user.Oil),
+                                      LocalisationManager.Get("ok"),
+                                      true);
         }
     }
 
