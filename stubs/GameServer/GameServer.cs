@@ -116,6 +116,7 @@ namespace GameServerStub
 					{
 						throw new ServiceException(401, "no session");
 					}
+					MiscServices.CheckStaticModelVersion(call, request.Headers["staticModelVersion"]);
 					reply = handler(call);
 					if (call.LoggedIn != null)
 					{
@@ -128,7 +129,7 @@ namespace GameServerStub
 			catch (ServiceException e)
 			{
 				status = e.StatusCode;
-				reply = new Dictionary<string, object> { { "error", e.Message } };
+				reply = e.Reply ?? new Dictionary<string, object> { { "error", e.Message } };
 			}
 			catch (Exception e)
 			{
@@ -145,7 +146,7 @@ namespace GameServerStub
 			response.Close();
 		}
 
-		// Static files: asset bundles are absent art (a blank bundle each); messages come from the state.
+		// Static files: an asset bundle is absent art (the names of its static model assets, one a line); messages come from the state; static models by version.
 		private void AnswerStatic(string name, HttpListenerResponse response)
 		{
 			byte[] body = new byte[0];
@@ -157,7 +158,21 @@ namespace GameServerStub
 				}
 				response.ContentType = "application/json";
 			}
-			else if (!name.StartsWith("static/bundles/"))
+			else if (name.StartsWith("static/staticmodel/"))
+			{
+				lock (State)
+				{
+					body = MiscServices.StaticModelFile(State, name.Substring("static/staticmodel/".Length));
+				}
+				response.StatusCode = body != null ? 200 : 404;
+				body = body ?? new byte[0];
+				response.ContentType = "application/json";
+			}
+			else if (name.StartsWith("static/bundles/"))
+			{
+				body = Encoding.UTF8.GetBytes(BundleAssetNames(name.Substring(name.LastIndexOf('/') + 1)));
+			}
+			else
 			{
 				response.StatusCode = 404;
 			}
@@ -165,6 +180,20 @@ namespace GameServerStub
 			response.ContentLength64 = body.Length;
 			response.OutputStream.Write(body, 0, body.Length);
 			response.Close();
+		}
+
+		private string BundleAssetNames(string bundleId)
+		{
+			List<string> names = new List<string>();
+			foreach (JsonElement asset in State.StaticModel.All("SMAsset"))
+			{
+				JsonElement bundle;
+				if (asset.TryGetProperty("_bundle", out bundle) && bundle.GetString() == bundleId)
+				{
+					names.Add(asset.GetProperty("_id").GetString());
+				}
+			}
+			return string.Join("\n", names);
 		}
 
 		private UserState SessionUser(HttpListenerRequest request)

@@ -30,9 +30,13 @@ namespace GameServerStub
 
 		private int publicIdCounter = 100000;
 
+		// The static model version the server works with (at first the shipped file's); a client with an older one is answered 420.
+		public int StaticModelVersion;
+
 		public ServerState(StaticModel staticModel)
 		{
 			StaticModel = staticModel;
+			StaticModelVersion = staticModel.ConfigInt("staticModelVersion");
 		}
 
 		public static string NewId()
@@ -84,6 +88,8 @@ namespace GameServerStub
 	public class ServiceException : Exception
 	{
 		public readonly int StatusCode;
+		// What the reply carries instead of {"error": message}, when set.
+		public object Reply;
 
 		public ServiceException(int statusCode, string message) : base(message)
 		{

@@ -51,11 +51,15 @@ namespace GameServerStub
 			return Field(name).GetInt64();
 		}
 
-		// Makes this call's user the session's user; the server answers with the session cookie.
+		// Makes this call's user the session's user, with the static model version the client sent; the server answers with the session cookie.
 		public void Login(UserState user)
 		{
 			User = user;
 			LoggedIn = user;
+			if (Has("staticModelVersion"))
+			{
+				user.StaticModelVersion = Int("staticModelVersion");
+			}
 		}
 	}
 }

@@ -9,9 +9,13 @@ namespace GameServerStub
 	{
 		private readonly Dictionary<string, Dictionary<string, JsonElement>> classes = new Dictionary<string, Dictionary<string, JsonElement>>();
 
+		// The file as read: the static model file the server hands out (GET static/staticmodel/<version>.json).
+		public readonly string Text;
+
 		public StaticModel(string path)
 		{
-			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(path)))
+			Text = File.ReadAllText(path);
+			using (JsonDocument document = JsonDocument.Parse(Text))
 			{
 				foreach (JsonProperty smClass in document.RootElement.EnumerateObject())
 				{

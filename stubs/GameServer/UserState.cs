@@ -51,6 +51,13 @@ namespace GameServerStub
 		public List<string> Missions = new List<string>();
 		public List<string> XPItems = new List<string>();
 		public string MigrationToken;
+		public string FacebookId;
+		public string FacebookGroupId;
+		public List<string> CompletedQuests = new List<string>();
+		// The static model version the client works with: init's field, then the header a retried call carries.
+		public int StaticModelVersion;
+		// What the next update reply carries once, by the key the game's update handler reads (warning, guildChatTopicChanged, warfare, adViewsLeft, ...).
+		public Dictionary<string, object> UpdateNews = new Dictionary<string, object>();
 
 		// Adds the energy recovered since EnergyDate, one point per recoveryRate ms up to maxEnergy; returns the ms since the last point.
 		public int RecoverEnergy(DateTime now, int recoveryRate, int maxEnergy)

@@ -99,14 +99,32 @@ public class AppModel
 
 	/// <summary>
 	/// Loads the static model, then dispatches AppEvent.STATIC_MODEL_INIT_COMPLETE, or
-	/// AppEvent.STATIC_MODEL_LOAD_ERROR when the data cannot be read; both before returning.
-	/// -1 asks for the static model shipped with the game. The server has no service that hands out
-	/// another version, so every version is read from the shipped file (Resources "StaticModel").
+	/// AppEvent.STATIC_MODEL_LOAD_ERROR when the data cannot be read. -1 asks for the static model
+	/// shipped with the game (Resources "StaticModel"), read before returning; another version is
+	/// downloaded from the server's static files ("staticmodel/<version>.json").
 	/// </summary>
 	public void LoadStaticModel(int version)
 	{
+		if (version != -1)
+		{
+			CoroutineManager.Instance.ExternalStartCoroutine(this.DownloadStaticModel(version));
+			return;
+		}
+
 		TextAsset asset = Resources.Load<TextAsset>(STATIC_MODEL_RESOURCE);
-		Dictionary<string, object> data = asset != null ? Json.Deserialize(asset.text) as Dictionary<string, object> : null;
+		this.SetStaticModel(asset != null ? asset.text : null, version);
+	}
+
+	private IEnumerator DownloadStaticModel(int version)
+	{
+		WWW loader = new WWW(string.Format("{0}staticmodel/{1}.json", this.AdminModel.GetStaticBaseURL(), version));
+		yield return loader;
+		this.SetStaticModel(string.IsNullOrEmpty(loader.error) ? loader.text : null, version);
+	}
+
+	private void SetStaticModel(string text, int version)
+	{
+		Dictionary<string, object> data = text != null ? Json.Deserialize(text) as Dictionary<string, object> : null;
 
 		if (data == null)
 		{
@@ -130,7 +148,7 @@ public class AppModel
 
 		if (version != -1 && version != this.AdminModel.staticModelVersion)
 		{
-			LogUtils.LogWarning(string.Format("AppModel.LoadStaticModel :: Version {0} asked, shipped version {1} loaded", version, this.AdminModel.staticModelVersion), LogUtils.Categories.GENERAL);
+			LogUtils.LogWarning(string.Format("AppModel.LoadStaticModel :: Version {0} asked, version {1} loaded", version, this.AdminModel.staticModelVersion), LogUtils.Categories.GENERAL);
 		}
 
 		// The groups met so far belong to the previous objects

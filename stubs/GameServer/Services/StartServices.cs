@@ -60,16 +60,18 @@ namespace GameServerStub
 			};
 		}
 
-		// Energy recovered since the last point, at the static model's energyRecoveryRate up to the level's energyTotal.
+		// Energy recovered since the last point, at the static model's energyRecoveryRate up to the level's energyTotal; and the user's news.
 		private static object Update(ServiceCall call)
 		{
 			UserState user = call.User;
 			int energyTime = user.RecoverEnergy(DateTime.UtcNow, call.State.StaticModel.ConfigInt("energyRecoveryRate"), call.State.MaxEnergy(user));
-			return new Dictionary<string, object>
+			Dictionary<string, object> reply = new Dictionary<string, object>
 			{
 				{ "energy", user.Energy },
 				{ "energyTime", energyTime }
 			};
+			MiscServices.AddUpdateNews(user, reply);
+			return reply;
 		}
 
 		// A new migration token for the calling user; init with the user's private id and this token logs in as that user once.

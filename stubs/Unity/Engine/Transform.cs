@@ -286,6 +286,11 @@ namespace UnityEngine
 						break;
 					}
 				}
+				if (next == null && current.gameObject.isPlaceholder)
+				{
+					// A blank placeholder lacks the prefab's children: the asked one is made, blank too.
+					next = Engine.CreatePlaceholder(part, current.gameObject.isAsset, current, current.gameObject.placeholderDepth + 1).transform;
+				}
 				if (next == null)
 				{
 					return null;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW download: fetches a URL over HttpClient in the background; asset bundles are absent art (blank bundles).
+// Stand-in for Unity's WWW download: fetches a URL over HttpClient in the background; an asset bundle lists the names its body gives, its assets blank.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -101,6 +101,7 @@ namespace UnityEngine
 				}
 				AssetBundle b = new AssetBundle();
 				b.name = this.url;
+				b.assetNames = System.Text.Encoding.UTF8.GetString(this.data).Split('\n', StringSplitOptions.RemoveEmptyEntries);
 				return b;
 			}
 		}
@@ -112,9 +113,12 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
+		internal string[] assetNames = new string[0];
+
+		// The names the downloaded bundle lists, one a line; each loads as a blank asset.
 		public string[] GetAllAssetNames()
 		{
-			return new string[0];
+			return this.assetNames;
 		}
 
 		public Object LoadAsset(string name)

@@ -124,6 +124,6 @@ public class MessageButtonView : MonoBehaviour {
     }
 
     public void OnClick() {
-        GameObjectUtils.InstantiatePrefab("Shared/SharedMessageCenter", "SharedMessageCenter", App.rootCanvas.middleground);
+        GameObjectUtils.InstantiatePrefab("Shared/SharedMessageCenter", "SharedMessageCenter", App.rootCanvas.middleground).GetComponent<MessageCenterView>();
     }
 }

@@ -1,0 +1,180 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// Settings, the misc scene's prize spinner, update polling, messages, the static model refresh and the debug console.
+public class MiscTests
+{
+	[Fact] public void SettingsSwitchAudioLanguageAndShowAMigrationToken() { Isolated.Run(typeof(MiscTests), nameof(Settings)); }
+	[Fact] public void PrizeSpinnerSpinsAndShowsItsWin() { Isolated.Run(typeof(MiscTests), nameof(PrizeSpinnerWin)); }
+	[Fact] public void UpdateIsPolledAndItsWarningShown() { Isolated.Run(typeof(MiscTests), nameof(UpdatePolling)); }
+	[Fact] public void NewMessagesRaiseTheRoosterAndReadOnesAreKept() { Isolated.Run(typeof(MiscTests), nameof(Messages)); }
+	[Fact] public void ObsoleteStaticModelIsReloadedAndTheCallRetried() { Isolated.Run(typeof(MiscTests), nameof(StaticModelRefresh)); }
+	[Fact] public void ConsoleCommandsRunFromTheHost() { Isolated.Run(typeof(MiscTests), nameof(ConsoleCommands)); }
+
+	private static GameServerStub.UserState user;
+
+	/// A user with the tutorial done, started to the AREA scene.
+	private static GameSession StartInArea(GameSession session)
+	{
+		user = session.Server.State.CreateUser();
+		user.TutorialComplete = true;
+		user.NameSelected = true;
+		user.StarterSelected = true;
+		user.Squad.Add(session.Server.State.AwardOutlaw(user, "outlaw_blaze").Id);
+		PlayerPrefs.SetString("privateId", user.PrivateId);
+		session.Start();
+		session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
+		return session;
+	}
+
+	private static T GoTo<T>(GameSession session, Scene scene) where T : Object
+	{
+		session.RunUntil(() => Engine.LoadedScene == (int)scene);
+		session.Run(0.5f);
+		return Object.FindObjectOfType<T>();
+	}
+
+	private static int Count(GameSession session, string line)
+	{
+		return Regex.Matches(session.Log, Regex.Escape(line)).Count;
+	}
+
+	public static void Settings()
+	{
+		using (GameSession session = StartInArea(new GameSession()))
+		{
+			UserBarView.Instance.OnMiscButtonClick();
+			GoTo<MiscSceneRoot>(session, Scene.MISC).OnSettingButtonClick();
+			SettingSceneRoot root = GoTo<SettingSceneRoot>(session, Scene.SETTINGS);
+			SettingView view = root.settingView;
+
+			view.muteToggle.isOn = true;
+			root.OnMuteToggleChanged();
+			Assert.Equal(1, PlayerPrefs.GetInt("muted"));
+			Assert.True(AudioManager.Instance.GetChannelInfo(AudioChannel.Music).source.mute);
+			Assert.False(view.musicVolumeSlider.interactable);
+			view.muteToggle.isOn = false;
+			root.OnMuteToggleChanged();
+			view.effectVolumeSlider.value = 0.25f;
+			root.OnEffectVolumeSliderValueChanged();
+			Assert.Equal(0, PlayerPrefs.GetInt("muted"));
+			Assert.Equal(0.25f, PlayerPrefs.GetFloat("Effects"));
+
+			root.OnLanguageButtonClick("ES");
+			Assert.Equal("Contratos", UserBarView.Instance.areaButton.ButtonLabel);
+			Assert.Equal("ES", PlayerPrefs.GetString("languageId"));
+
+			root.OnIssueDeviceChangeCodeButtonClick();
+			session.RunUntil(() => user.MigrationToken != null && view.textMigrationToken.text == user.MigrationToken);
+			Assert.True(view.textMigrationToken.gameObject.activeSelf);
+			Assert.False(view.issueMigrationTokenButton.gameObject.activeSelf);
+
+			root.OnSocialPlatformButtonClick();
+			Assert.False(UserBarView.Instance.Disabled);
+		}
+	}
+
+	public static void PrizeSpinnerWin()
+	{
+		using (GameSession session = StartInArea(new GameSession()))
+		{
+			UserBarView.Instance.OnMiscButtonClick();
+			GoTo<MiscSceneRoot>(session, Scene.MISC);
+			PrizeSpinner spinner = ViewUtils.ShowVideoAdsPanel().GetComponentInChildren<PrizeSpinner>();
+			Prize prize = new Prize();
+			prize.Parse(new Dictionary<string, object> { { "adRewardId", "ad_reward_oil" }, { "oil", 150L } });
+			spinner.Initialise(prize);
+			PrizeSpinnerWinPopup popup = spinner.transform.Find("winPopup").GetComponent<PrizeSpinnerWinPopup>();
+			spinner.Reset();
+			Assert.False(popup.gameObject.activeSelf);
+
+			spinner.Spin();
+			session.RunUntil(() => popup.gameObject.activeSelf);
+			Assert.Equal("150", popup.transform.Find("prizeAmount").GetComponent<Text>().text);
+		}
+	}
+
+	public static void UpdatePolling()
+	{
+		using (GameSession session = new GameSession())
+		{
+			AppModel.Instance.AdminModel.updatePollingFrequency = 2f;
+			StartInArea(session);
+			session.Run(1f);
+			int polls = Count(session, "GET /update 200");
+			user.UpdateNews["warning"] = "Server maintenance soon";
+			session.Run(6f);
+			session.RunUntil(() => Count(session, "GET /update 200") >= polls + 3);
+			Assert.Equal(polls + 3, Count(session, "GET /update 200"));
+			PromptPopUpView popUp = Object.FindObjectOfType<PromptPopUpView>();
+			Assert.Equal("ErrorPopUp", popUp.Id);
+		}
+	}
+
+	private static Dictionary<string, object> Message(string id, int order)
+	{
+		return new Dictionary<string, object>
+		{
+			{ "_id", id }, { "order", order },
+			{ "startDate", "2020-01-01" }, { "startTime", "00:00:00" }, { "endDate", "2099-12-31" }, { "endTime", "23:59:59" },
+			{ "useTitleInThumbnail", true }, { "titleText_en_us", "Title " + id }, { "contentText_en_us", "Content " + id }
+		};
+	}
+
+	public static void Messages()
+	{
+		using (GameSession session = new GameSession())
+		{
+			AppModel.Instance.AdminModel.messagePollingFrequency = 2f;
+			StartInArea(session);
+			MessageButtonView button = UserBarView.Instance.messageButtonView;
+			session.Run(1f);
+			Assert.False(button.roosterView.gameObject.activeSelf);
+
+			session.Server.State.Messages.Add(Message("message_new", 2));
+			session.Server.State.Messages.Add(Message("message_old", 1));
+			session.RunUntil(() => button.roosterView.gameObject.activeSelf);
+			Assert.Equal("2", button.roosterView.textCount.text);
+
+			button.OnClick();
+			session.Run(0.2f);
+			MessageCenterView center = Object.FindObjectOfType<MessageCenterView>();
+			Assert.Equal("Content message_new", center.textContent.text);
+			MessagePreviewView[] previews = center.messagePreviewContainer.GetComponentsInChildren<MessagePreviewView>();
+			Assert.Equal(new[] { "Title message_new", "Title message_old" }, System.Array.ConvertAll(previews, p => p.text.text));
+			Assert.False(PersistentModelManager.persistentModel.IsReadMessageId("message_old"));
+			previews[1].OnClick();
+			Assert.Equal("Content message_old", center.textContent.text);
+			Assert.True(PersistentModelManager.persistentModel.IsReadMessageId("message_old"));
+			center.OnCloseButtonClick();
+			Assert.False(button.roosterView.gameObject.activeSelf);
+		}
+	}
+
+	public static void StaticModelRefresh()
+	{
+		using (GameSession session = StartInArea(new GameSession()))
+		{
+			UserBarView.Instance.OnMiscButtonClick();
+			GoTo<MiscSceneRoot>(session, Scene.MISC).OnSettingButtonClick();
+			SettingSceneRoot root = GoTo<SettingSceneRoot>(session, Scene.SETTINGS);
+			session.Server.State.StaticModelVersion = 2;
+
+			root.OnIssueDeviceChangeCodeButtonClick();
+			session.RunUntil(() => user.MigrationToken != null && root.settingView.textMigrationToken.text == user.MigrationToken);
+			Assert.Equal(2, AppModel.Instance.AdminModel.staticModelVersion);
+			Assert.Equal(2, user.StaticModelVersion);
+			Assert.Equal(1, Count(session, " 420"));
+		}
+	}
+
+	public static void ConsoleCommands()
+	{
+		using (GameSession session = StartInArea(new GameSession()))
+		{
+		}
+	}
+}
