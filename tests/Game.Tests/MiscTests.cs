@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using Opencoding.Console;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -171,10 +172,55 @@ public class MiscTests
 		}
 	}
 
+	private static void Run(GameSession session, string command)
+	{
+		Assert.True(DebugConsole.RunCommand(command), command);
+		session.Run(0.2f);
+	}
+
+	/// A representative set: objects, audio, server, admin settings, Facebook, and forgetting the user.
 	public static void ConsoleCommands()
 	{
 		using (GameSession session = StartInArea(new GameSession()))
 		{
+			session.Run(0.5f);
+			AudioSource music = AudioManager.Instance.GetChannelInfo(AudioChannel.Music).source;
+			Run(session, "StopAudio");
+			Assert.False(music.isPlaying);
+			Run(session, "StartChannel");
+			Assert.True(music.isPlaying);
+			Run(session, "SetAudioSwitch 1");
+			Assert.Equal(AudioManager.EnabledAudioLevel.MUSIC, AudioManager.Instance.AudioLevel);
+
+			Run(session, "AddUserGuildTokens 5");
+			session.RunUntil(() => user.GuildTokens == 5);
+			Assert.Equal(5, AppModel.Instance._User.GuildTokens);
+
+			Run(session, "SetConfigBool guildEnabled false");
+			Run(session, "SetConfigString fuseVideoZone zone_1");
+			Run(session, "ShowAllMissions");
+			Run(session, "SetOutlawCardSortingOption 1");
+			Run(session, "PrintConfigValue energyRecoveryRate");
+			Run(session, "PrintGameObjectStructure AppGuildButton");
+			GameObject guildButton = GameObject.Find("AppGuildButton");
+			Run(session, "DisableGameObjectByName AppGuildButton");
+			Run(session, "FacebookLogin");
+			Assert.False(AppModel.Instance.AdminModel.guildEnabled);
+			Assert.Equal("zone_1", AppModel.Instance.AdminModel.fuseVideoZone);
+			Assert.True(AppModel.Instance.AdminModel.showAllMissions);
+			Assert.Equal((OutlawSortingOption)1, OutlawOptionsManager.CurrentSortingOption);
+			Assert.Contains("Property value of energyRecoveryRate is 300000", session.Log);
+			Assert.Contains("guildRooster", session.Log);
+			Assert.False(guildButton.activeSelf);
+			Assert.Contains("Got facebook login result:: False", session.Log);
+
+			Run(session, "SendMessageToObject AppUserBar OnMiscButtonClick _");
+			session.RunUntil(() => Engine.LoadedScene == (int)Scene.MISC);
+
+			Run(session, "ForgetUser");
+			Assert.False(PlayerPrefs.HasKey("privateId"));
+			Object.FindObjectOfType<PromptPopUpView>().OnAcceptButtonClick();
+			Assert.True(Engine.QuitRequested);
 		}
 	}
 }

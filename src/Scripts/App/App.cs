@@ -87,7 +87,7 @@ public class App : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The audio manager with one channel per AudioChannel, each playing through its own source.
+	/// The audio manager with one channel per AudioChannel, each playing through its own source; music loops.
 	/// </summary>
 	private void CreateCoreAudio()
 	{
@@ -101,6 +101,7 @@ public class App : MonoBehaviour
 			channelInfo.channel = channel;
 			channelInfo.id = channel.ToString();
 			channelInfo.source = coreAudio.AddComponent<AudioSource>();
+			channelInfo.source.loop = channel == AudioChannel.Music;
 			audioManager.channelInfos.Add(channelInfo);
 		}
 		coreAudio.SetActive(true);
