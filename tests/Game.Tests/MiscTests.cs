@@ -9,6 +9,7 @@ using Xunit;
 public class MiscTests
 {
 	[Fact] public void SettingsSwitchAudioLanguageAndShowAMigrationToken() { Isolated.Run(typeof(MiscTests), nameof(Settings)); }
+	[Fact] public void AudioSettingsAreReadBackAtTheNextStart() { Isolated.Run(typeof(MiscTests), nameof(AudioSettingsKept)); }
 	[Fact] public void PrizeSpinnerSpinsAndShowsItsWin() { Isolated.Run(typeof(MiscTests), nameof(PrizeSpinnerWin)); }
 	[Fact] public void UpdateIsPolledAndItsWarningShown() { Isolated.Run(typeof(MiscTests), nameof(UpdatePolling)); }
 	[Fact] public void NewMessagesRaiseTheRoosterAndReadOnesAreKept() { Isolated.Run(typeof(MiscTests), nameof(Messages)); }
@@ -74,7 +75,23 @@ public class MiscTests
 			Assert.False(view.issueMigrationTokenButton.gameObject.activeSelf);
 
 			root.OnSocialPlatformButtonClick();
+			Assert.Equal(2, Count(session, "No platform user signed in"));
 			Assert.False(UserBarView.Instance.Disabled);
+		}
+	}
+
+	public static void AudioSettingsKept()
+	{
+		using (GameSession session = new GameSession())
+		{
+			PlayerPrefs.SetInt("muted", 1);
+			PlayerPrefs.SetFloat("Music", 0.5f);
+			StartInArea(session);
+			AudioManager audio = AudioManager.Instance;
+			Assert.True(audio.IsMuted);
+			Assert.True(audio.GetChannelInfo(AudioChannel.Effects).source.mute);
+			Assert.Equal(0.5f, audio.GetVolumePreference(AudioChannel.Music));
+			Assert.Equal(1f, audio.GetVolumePreference(AudioChannel.Effects));
 		}
 	}
 
@@ -115,12 +132,12 @@ public class MiscTests
 		}
 	}
 
-	private static Dictionary<string, object> Message(string id, int order)
+	private static Dictionary<string, object> Message(string id, int order, string endDate)
 	{
 		return new Dictionary<string, object>
 		{
 			{ "_id", id }, { "order", order },
-			{ "startDate", "2020-01-01" }, { "startTime", "00:00:00" }, { "endDate", "2099-12-31" }, { "endTime", "23:59:59" },
+			{ "startDate", "2020-01-01" }, { "startTime", "00:00:00" }, { "endDate", endDate }, { "endTime", "23:59:59" },
 			{ "useTitleInThumbnail", true }, { "titleText_en_us", "Title " + id }, { "contentText_en_us", "Content " + id }
 		};
 	}
@@ -132,26 +149,26 @@ public class MiscTests
 			AppModel.Instance.AdminModel.messagePollingFrequency = 2f;
 			StartInArea(session);
 			MessageButtonView button = UserBarView.Instance.messageButtonView;
-			session.Run(1f);
-			Assert.False(button.roosterView.gameObject.activeSelf);
+			session.RunUntil(() => button.roosterView.textCount.text == "1");
 
-			session.Server.State.Messages.Add(Message("message_new", 2));
-			session.Server.State.Messages.Add(Message("message_old", 1));
-			session.RunUntil(() => button.roosterView.gameObject.activeSelf);
-			Assert.Equal("2", button.roosterView.textCount.text);
+			session.Server.State.Messages.Add(Message("message_new", 2, "2099-12-31"));
+			session.Server.State.Messages.Add(Message("message_expired", 3, "2021-01-01"));
+			session.RunUntil(() => button.roosterView.textCount.text == "2");
 
 			button.OnClick();
 			session.Run(0.2f);
 			MessageCenterView center = Object.FindObjectOfType<MessageCenterView>();
 			Assert.Equal("Content message_new", center.textContent.text);
 			MessagePreviewView[] previews = center.messagePreviewContainer.GetComponentsInChildren<MessagePreviewView>();
-			Assert.Equal(new[] { "Title message_new", "Title message_old" }, System.Array.ConvertAll(previews, p => p.text.text));
-			Assert.False(PersistentModelManager.persistentModel.IsReadMessageId("message_old"));
+			Assert.Equal(new[] { "Title message_new", "Welcome, outlaw!" }, System.Array.ConvertAll(previews, p => p.text.text));
+			Assert.False(PersistentModelManager.persistentModel.IsReadMessageId("welcome"));
 			previews[1].OnClick();
-			Assert.Equal("Content message_old", center.textContent.text);
-			Assert.True(PersistentModelManager.persistentModel.IsReadMessageId("message_old"));
-			center.OnCloseButtonClick();
+			Assert.Equal("Choose your language and sound in the settings.", center.textContent.text);
+			Assert.True(PersistentModelManager.persistentModel.IsReadMessageId("welcome"));
+
+			center.OnRunButtonClick();
 			Assert.False(button.roosterView.gameObject.activeSelf);
+			session.RunUntil(() => Engine.LoadedScene == (int)Scene.SETTINGS);
 		}
 	}
 

@@ -14,6 +14,25 @@ namespace GameServerStub
 			server.AddService("social/fb/id/set", FacebookIdSet);
 			server.AddService("social/fb/group/set", FacebookGroupSet);
 			server.AddService("social/quest/complete", QuestComplete);
+			server.State.Messages.Add(Welcome());
+		}
+
+		// The message every player finds in the message center, in the shape TokenMessage reads: it leads to the settings.
+		private static Dictionary<string, object> Welcome()
+		{
+			return new Dictionary<string, object>
+			{
+				{ "_id", "welcome" },
+				{ "order", 1 },
+				{ "startDate", "2020-01-01" }, { "startTime", "00:00:00" },
+				{ "endDate", "2099-12-31" }, { "endTime", "23:59:59" },
+				{ "useTitleInThumbnail", true },
+				{ "titleText_en_us", "Welcome, outlaw!" },
+				{ "titleText_es", "¡Bienvenido, forajido!" },
+				{ "contentText_en_us", "Choose your language and sound in the settings." },
+				{ "contentText_es", "Elige tu idioma y el sonido en los ajustes." },
+				{ "targetScene", 12 }
+			};
 		}
 
 		// The user's Facebook id; the reply's user carries it as fbId.
