@@ -1,4 +1,5 @@
-// Runs the game's server stand-in: --port N (default 8080), --static-model PATH (default the game's src/Resources/StaticModel.json); stops on Ctrl+C or SIGTERM.
+// Runs the game's server stand-in: --port N (default 8080), --static-model PATH (default the game's src/Resources/StaticModel.json),
+// --static-model-version N (default the file's; a client with an older one reloads it); stops on Ctrl+C or SIGTERM.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -14,6 +15,7 @@ namespace GameServerStub
 		{
 			int port = 8080;
 			string staticModelPath = null;
+			int staticModelVersion = 0;
 			for (int i = 0; i < args.Length; i += 2)
 			{
 				if (i + 1 < args.Length && args[i] == "--port")
@@ -24,9 +26,13 @@ namespace GameServerStub
 				{
 					staticModelPath = args[i + 1];
 				}
+				else if (i + 1 < args.Length && args[i] == "--static-model-version")
+				{
+					staticModelVersion = int.Parse(args[i + 1]);
+				}
 				else
 				{
-					Console.Error.WriteLine("Usage: GameServer [--port N] [--static-model PATH]");
+					Console.Error.WriteLine("Usage: GameServer [--port N] [--static-model PATH] [--static-model-version N]");
 					return 2;
 				}
 			}
@@ -37,6 +43,10 @@ namespace GameServerStub
 			}
 
 			GameServer server = new GameServer(staticModelPath);
+			if (staticModelVersion > 0)
+			{
+				server.State.StaticModelVersion = staticModelVersion;
+			}
 			port = server.Start(port);
 			Console.WriteLine("GameServer listening on http://127.0.0.1:" + port + "/ (static model " + Path.GetFullPath(staticModelPath) + ")");
 

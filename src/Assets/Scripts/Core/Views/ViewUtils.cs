@@ -769,7 +769,7 @@ public static class ViewUtils
 	//----------------------------------------------------------------------------
 	public static void ShowFlashPanel()
 	{
-		GameObjectUtils.InstantiatePrefab("Shared/SharedFlashPanel", "SharedFlashPanel", App.RootCanvas.foreground);
+		GameObjectUtils.InstantiatePrefab("Shared/SharedFlashPanel", "SharedFlashPanel", App.RootCanvas.foreground).GetComponent<FlashPanelView>();
 	}
 
 	//----------------------------------------------------------------------------
