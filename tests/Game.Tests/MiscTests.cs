@@ -68,6 +68,8 @@ public class MiscTests
 			root.OnLanguageButtonClick("ES");
 			Assert.Equal("Contratos", UserBarView.Instance.areaButton.ButtonLabel);
 			Assert.Equal("ES", PlayerPrefs.GetString("languageId"));
+			root.OnLanguageButtonClick("EN_US");
+			Assert.Equal("Contracts", UserBarView.Instance.areaButton.ButtonLabel);
 
 			root.OnIssueDeviceChangeCodeButtonClick();
 			session.RunUntil(() => user.MigrationToken != null && view.textMigrationToken.text == user.MigrationToken);
@@ -121,14 +123,12 @@ public class MiscTests
 		{
 			AppModel.Instance.AdminModel.updatePollingFrequency = 2f;
 			StartInArea(session);
-			session.Run(1f);
 			int polls = Count(session, "GET /update 200");
+			session.RunUntil(() => Count(session, "GET /update 200") == polls + 1);
 			user.UpdateNews["warning"] = "Server maintenance soon";
-			session.Run(6f);
-			session.RunUntil(() => Count(session, "GET /update 200") >= polls + 3);
+			session.Run(5f);
 			Assert.Equal(polls + 3, Count(session, "GET /update 200"));
-			PromptPopUpView popUp = Object.FindObjectOfType<PromptPopUpView>();
-			Assert.Equal("ErrorPopUp", popUp.Id);
+			Assert.Equal("Server maintenance soon", Object.FindObjectOfType<PromptPopUpView>().textContent.text);
 		}
 	}
 
