@@ -11,11 +11,14 @@ namespace GameServerStub
 
 		// The folder of the static model file, which also holds the game's other data files.
 		public readonly string Folder;
+		// The file as read: the static model file the server hands out (GET static/staticmodel/<version>.json).
+		public readonly string Text;
 
 		public StaticModel(string path)
 		{
 			Folder = Path.GetDirectoryName(Path.GetFullPath(path));
-			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(path)))
+			Text = File.ReadAllText(path);
+			using (JsonDocument document = JsonDocument.Parse(Text))
 			{
 				foreach (JsonProperty smClass in document.RootElement.EnumerateObject())
 				{
