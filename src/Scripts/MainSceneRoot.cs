@@ -69,6 +69,7 @@ public class MainSceneRoot : MonoBehaviour
 			if (AppModel.Instance.AdminModel.videoAdsLowEndEnabled && !PlatformUtils.IsHighEndDevice() || 
 				AppModel.Instance.AdminModel.videoAdsHighEndEnabled && PlatformUtils.IsHighEndDevice ()) {
 				GameObjectUtils.InstantiatePrefab(this.fuseSDK, "FuseSDK(Clone)");
+				FuseSDK.AdFailedToDisplay += zoneId => EventManager.DispatchEvent(null, "AppEvent.VIDEO_AD_ERROR");
 			}
 	
 		}

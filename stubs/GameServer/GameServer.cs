@@ -145,7 +145,7 @@ namespace GameServerStub
 			response.Close();
 		}
 
-		// Static files: asset bundles are absent art (a blank bundle each); messages come from the state.
+		// Static files: an asset bundle is the names of its static-model assets, one a line (the art is absent); messages come from the state.
 		private void AnswerStatic(string name, HttpListenerResponse response)
 		{
 			byte[] body = new byte[0];
@@ -157,7 +157,20 @@ namespace GameServerStub
 				}
 				response.ContentType = "application/json";
 			}
-			else if (!name.StartsWith("static/bundles/"))
+			else if (name.StartsWith("static/bundles/"))
+			{
+				string bundleId = name.Substring(name.LastIndexOf('/') + 1);
+				StringBuilder names = new StringBuilder();
+				foreach (JsonElement asset in State.StaticModel.All("SMAsset"))
+				{
+					if (asset.GetProperty("_bundle").GetString() == bundleId)
+					{
+						names.Append(asset.GetProperty("_id").GetString()).Append('\n');
+					}
+				}
+				body = Encoding.UTF8.GetBytes(names.ToString());
+			}
+			else
 			{
 				response.StatusCode = 404;
 			}

@@ -27,6 +27,8 @@ namespace GameServerStub
 		public readonly List<CrashReport> CrashReports = new List<CrashReport>();
 		// The messages the game reads from static/messages/Message.json.
 		public readonly List<Dictionary<string, object>> Messages = new List<Dictionary<string, object>>();
+		// Receipts of the store purchases already validated.
+		public readonly HashSet<string> IAPReceipts = new HashSet<string>();
 
 		private int publicIdCounter = 100000;
 

@@ -9,8 +9,12 @@ namespace GameServerStub
 	{
 		private readonly Dictionary<string, Dictionary<string, JsonElement>> classes = new Dictionary<string, Dictionary<string, JsonElement>>();
 
+		// The folder of the static model file, which also holds the game's other data files.
+		public readonly string Folder;
+
 		public StaticModel(string path)
 		{
+			Folder = Path.GetDirectoryName(Path.GetFullPath(path));
 			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(path)))
 			{
 				foreach (JsonProperty smClass in document.RootElement.EnumerateObject())

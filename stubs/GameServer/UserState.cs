@@ -51,6 +51,8 @@ namespace GameServerStub
 		public List<string> Missions = new List<string>();
 		public List<string> XPItems = new List<string>();
 		public string MigrationToken;
+		// The daily reward given at the next init and announced in its reply.
+		public string DailyRewardId;
 
 		// Adds the energy recovered since EnergyDate, one point per recoveryRate ms up to maxEnergy; returns the ms since the last point.
 		public int RecoverEnergy(DateTime now, int recoveryRate, int maxEnergy)

@@ -77,6 +77,7 @@ public class App : MonoBehaviour
 		UserBarView userBarView = GameObjectUtils.InstantiatePrefab(USER_BAR_PREFAB_PATH, "AppUserBar", this.rootCanvasView.middleground).GetComponent<UserBarView>();
 		GameObjectUtils.InstantiatePrefab(GUILD_BUTTON_PREFAB_PATH, "AppGuildButton", userBarView.transform).GetComponent<GuildButton>();
 		this.CreateCoreAudio();
+		new GameObject("ParticleSystemPool").AddComponent<ParticleSystemPool>();
 
 		EventManager.AddListener(AppEvent.MAIN_SCENE_READY, this.OnMainSceneReady);
 		EventManager.AddListener(AppEvent.LOAD_SCENE_REQUEST, this.OnLoadSceneRequest);

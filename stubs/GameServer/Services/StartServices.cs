@@ -53,11 +53,13 @@ namespace GameServerStub
 			}
 
 			call.Login(user);
-			return new Dictionary<string, object>
+			Dictionary<string, object> reply = new Dictionary<string, object>
 			{
 				{ "code", INIT_CODE_SUCCESS },
 				{ "user", user.ToJson() }
 			};
+			LotteryServices.AddDailyReward(call.State, user, reply);
+			return reply;
 		}
 
 		// Energy recovered since the last point, at the static model's energyRecoveryRate up to the level's energyTotal.

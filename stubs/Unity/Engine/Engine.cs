@@ -214,11 +214,11 @@ namespace UnityEngine
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.owner = go;
+			go.components.Add(c);
 			if (go.isPlaceholder)
 			{
 				FillSerializedFields(c, go.placeholderDepth, go);
 			}
-			go.components.Add(c);
 			liveComponents.Add(c);
 			if (go.activeInHierarchy)
 			{
@@ -826,6 +826,18 @@ namespace UnityEngine
 			if (type == typeof(GameObject))
 			{
 				return CreatePlaceholder(name, owner.isAsset, owner.transform, depth + 1);
+			}
+			if (typeof(MonoBehaviour).IsAssignableFrom(type))
+			{
+				// A script's reference to the script of an enclosing object (a panel's scene root) points at it, as in the prefab.
+				for (Transform t = owner.transform; t != null; t = t.parent)
+				{
+					Component enclosing = FindComponent(t.gameObject, type);
+					if (enclosing != null)
+					{
+						return enclosing;
+					}
+				}
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{

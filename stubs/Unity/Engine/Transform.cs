@@ -223,6 +223,11 @@ namespace UnityEngine
 
 		public Transform GetChild(int index)
 		{
+			// A placeholder's children are absent: a blank child stands for each index it lacks.
+			while (this.gameObject.isPlaceholder && index >= this.children.Count)
+			{
+				Engine.CreatePlaceholder("Child" + this.children.Count, this.gameObject.isAsset, this, this.gameObject.placeholderDepth + 1);
+			}
 			return this.children[index];
 		}
 
@@ -285,6 +290,11 @@ namespace UnityEngine
 						next = child;
 						break;
 					}
+				}
+				if (next == null && current.gameObject.isPlaceholder)
+				{
+					// A placeholder's named child is a placeholder too, as the absent prefab would have carried it.
+					next = Engine.CreatePlaceholder(part, current.gameObject.isAsset, current, current.gameObject.placeholderDepth + 1).transform;
 				}
 				if (next == null)
 				{

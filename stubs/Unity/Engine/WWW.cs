@@ -1,4 +1,4 @@
-// Stand-in for Unity's WWW download: fetches a URL over HttpClient in the background; asset bundles are absent art (blank bundles).
+// Stand-in for Unity's WWW download: fetches a URL over HttpClient in the background; an asset bundle lists its assets' names, one a line; each asset is absent art.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -101,6 +101,7 @@ namespace UnityEngine
 				}
 				AssetBundle b = new AssetBundle();
 				b.name = this.url;
+				b.assetNames = this.text.Split('\n', StringSplitOptions.RemoveEmptyEntries);
 				return b;
 			}
 		}
@@ -112,9 +113,12 @@ namespace UnityEngine
 
 	public class AssetBundle : Object
 	{
+		// The names of the assets the bundle holds: the downloaded bundle's lines.
+		internal string[] assetNames = new string[0];
+
 		public string[] GetAllAssetNames()
 		{
-			return new string[0];
+			return this.assetNames;
 		}
 
 		public Object LoadAsset(string name)

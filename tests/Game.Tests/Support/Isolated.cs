@@ -33,7 +33,11 @@ public static class Isolated
 		{
 			Assembly tests = context.LoadFromAssemblyPath(type.Assembly.Location);
 			MethodInfo body = tests.GetType(type.FullName).GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
-			body.Invoke(null, null);
+			// Types named at run time (the persistent model's BinaryFormatter) resolve in the fresh context too.
+			using (context.EnterContextualReflection())
+			{
+				body.Invoke(null, null);
+			}
 		}
 		catch (TargetInvocationException e)
 		{

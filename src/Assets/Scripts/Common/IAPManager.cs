@@ -32,6 +32,7 @@ public class IAPManager
 
 	public static void ValidatePendingIAPPurchases()
 	{
+		EventManager.AddListener("AppEvent.SERVICE_ERROR", OnServiceError);
 		ValidateNextPendingIAPPurchase();
 	}
 
