@@ -230,13 +230,14 @@ public class LotteryTests
 	// HELPERS
 	////////////////////
 
-	/// A returning user past the tutorial, at a level that opens the guild machine, with the given guild tokens and cobalt; the game started up to the AREA.
+	/// A returning user past the tutorial (its mission complete), at a level that opens the guild machine, with the given guild tokens and cobalt; the game started up to the AREA.
 	private static UserState StartInArea(GameSession session, int guildTokens, int cobalt, System.Action<UserState> prepare = null)
 	{
 		UserState stored = session.Server.State.CreateUser();
 		stored.NameSelected = true;
 		stored.StarterSelected = true;
 		stored.TutorialComplete = true;
+		stored.Missions.Add("m_tutorial_1");
 		stored.Level = AppModel.Instance.AdminModel.guildUnlockLevel;
 		stored.GuildTokens = guildTokens;
 		stored.Cobalt = cobalt;
