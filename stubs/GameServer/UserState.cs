@@ -62,6 +62,8 @@ namespace GameServerStub
 		public int StaticModelVersion;
 		// What the next update reply carries once, by the key the game's update handler reads (warning, guildChatTopicChanged, warfare, adViewsLeft, ...).
 		public Dictionary<string, object> UpdateNews = new Dictionary<string, object>();
+		// The daily reward given at the next init and announced in its reply.
+		public string DailyRewardId;
 
 		// Adds the energy recovered since EnergyDate, one point per recoveryRate ms up to maxEnergy; returns the ms since the last point.
 		public int RecoverEnergy(DateTime now, int recoveryRate, int maxEnergy)

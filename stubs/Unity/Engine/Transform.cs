@@ -223,6 +223,11 @@ namespace UnityEngine
 
 		public Transform GetChild(int index)
 		{
+			// A placeholder's children are absent: a blank child stands for each index it lacks.
+			while (this.gameObject.isPlaceholder && index >= this.children.Count)
+			{
+				Engine.CreatePlaceholder("Child" + this.children.Count, this.gameObject.isAsset, this, this.gameObject.placeholderDepth + 1);
+			}
 			return this.children[index];
 		}
 
