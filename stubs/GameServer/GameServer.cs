@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -84,7 +85,15 @@ namespace GameServerStub
 				{
 					return;
 				}
-				Answer(context);
+				// A call still being answered when the server stops is dropped.
+				try
+				{
+					Answer(context);
+				}
+				catch (Exception) when (!listener.IsListening)
+				{
+					return;
+				}
 			}
 		}
 
@@ -145,7 +154,8 @@ namespace GameServerStub
 			response.Close();
 		}
 
-		// Static files: asset bundles are absent art (a blank bundle each); messages come from the state.
+		// Static files: asset bundles are absent art (a blank bundle each, listing the names of the static model's assets
+		// in it, one a line); messages come from the state.
 		private void AnswerStatic(string name, HttpListenerResponse response)
 		{
 			byte[] body = new byte[0];
@@ -157,7 +167,12 @@ namespace GameServerStub
 				}
 				response.ContentType = "application/json";
 			}
-			else if (!name.StartsWith("static/bundles/"))
+			else if (name.StartsWith("static/bundles/"))
+			{
+				string bundle = name.Substring(name.LastIndexOf('/') + 1);
+				body = Encoding.UTF8.GetBytes(string.Join("\n", State.StaticModel.All("SMAsset").Where(asset => asset.TryGetProperty("_bundle", out JsonElement b) && b.GetString() == bundle).Select(asset => asset.GetProperty("_id").GetString())));
+			}
+			else
 			{
 				response.StatusCode = 404;
 			}

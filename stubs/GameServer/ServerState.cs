@@ -27,6 +27,15 @@ namespace GameServerStub
 		public readonly List<CrashReport> CrashReports = new List<CrashReport>();
 		// The messages the game reads from static/messages/Message.json.
 		public readonly List<Dictionary<string, object>> Messages = new List<Dictionary<string, object>>();
+		// Guilds by id, as the war and tournament services keep them.
+		public readonly Dictionary<string, WarGuildState> WarGuilds = new Dictionary<string, WarGuildState>();
+		// Added to the real UTC time to give the server's time (dates it writes, wars and tournaments open).
+		public TimeSpan ClockShift = TimeSpan.Zero;
+
+		public DateTime Now
+		{
+			get { return DateTime.UtcNow + ClockShift; }
+		}
 
 		private int publicIdCounter = 100000;
 

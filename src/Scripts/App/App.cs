@@ -14,6 +14,7 @@ public class App : MonoBehaviour
 	private const string GUILD_BUTTON_PREFAB_PATH = "App/UI/AppGuildButton";
 	private const string CORE_AUDIO_PREFAB_PATH = "App/Audio/AppCoreAudio";
 	private const string OUTLAW_INFO_PANEL_PREFAB_PATH = "App/UI/AppOutlawInfoPanel";
+	private const string WAR_INFORMATION_PANEL_PREFAB_PATH = "App/UI/AppWarInformationPanel";
 
 	private const string SCENE_DISABLED_PROMPT_POP_UP_ID = "SceneDisabledPromptPopUp";
 	private const string FATAL_ERROR_POP_UP_ID = "AppFatalErrorPopUp";
@@ -77,6 +78,7 @@ public class App : MonoBehaviour
 		UserBarView userBarView = GameObjectUtils.InstantiatePrefab(USER_BAR_PREFAB_PATH, "AppUserBar", this.rootCanvasView.middleground).GetComponent<UserBarView>();
 		GameObjectUtils.InstantiatePrefab(GUILD_BUTTON_PREFAB_PATH, "AppGuildButton", userBarView.transform).GetComponent<GuildButton>();
 		this.CreateCoreAudio();
+		this.CreateWarInformationPanel(userBarView.transform);
 
 		EventManager.AddListener(AppEvent.MAIN_SCENE_READY, this.OnMainSceneReady);
 		EventManager.AddListener(AppEvent.LOAD_SCENE_REQUEST, this.OnLoadSceneRequest);
@@ -105,6 +107,18 @@ public class App : MonoBehaviour
 		}
 		coreAudio.SetActive(true);
 		DontDestroyOnLoad(coreAudio);
+	}
+
+	/// <summary>
+	/// The war information beside the user bar, shown while the user's guild is at war; its parts: the war's time
+	/// left and the outlaws to capture.
+	/// </summary>
+	private void CreateWarInformationPanel(Transform parent)
+	{
+		GameObject panelGO = GameObjectUtils.InstantiatePrefab(WAR_INFORMATION_PANEL_PREFAB_PATH, "AppWarInformationPanel", parent);
+		GameObjectUtils.InstantiatePrefab("War/WarTimeRemaining", "WarTimeRemaining", panelGO.transform).GetComponent<WarTimeRemaining>();
+		GameObjectUtils.InstantiatePrefab("War/WarOutlawsToCapture", "WarOutlawsToCapture", panelGO.transform).GetComponent<WarOutlawsToCapture>();
+		panelGO.GetComponent<WarInformationPanel>();
 	}
 
 	private void OnDestroy()

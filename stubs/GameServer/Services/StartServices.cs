@@ -23,10 +23,11 @@ namespace GameServerStub
 		// Server time in ms since the Unix epoch.
 		private static object Time(ServiceCall call)
 		{
-			return new Dictionary<string, object> { { "time", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() } };
+			return new Dictionary<string, object> { { "time", new DateTimeOffset(call.State.Now).ToUnixTimeMilliseconds() } };
 		}
 
-		// Logs in the stored user of privateId (with migrationToken: only if it is that user's token), or a new user when the id is empty or unknown.
+		// Logs in the stored user of privateId (with migrationToken: only if it is that user's token), or a new user when the id is empty or unknown;
+		// the reply carries the user's guild with its warfare and participation.
 		private static object Init(ServiceCall call)
 		{
 			if (call.Int("versionNumber") < call.State.MinVersionNumber)
@@ -53,23 +54,27 @@ namespace GameServerStub
 			}
 
 			call.Login(user);
-			return new Dictionary<string, object>
+			Dictionary<string, object> reply = new Dictionary<string, object>
 			{
 				{ "code", INIT_CODE_SUCCESS },
 				{ "user", user.ToJson() }
 			};
+			WarServices.AddInitParts(call.State, user, reply);
+			return reply;
 		}
 
-		// Energy recovered since the last point, at the static model's energyRecoveryRate up to the level's energyTotal.
+		// Energy recovered since the last point, at the static model's energyRecoveryRate up to the level's energyTotal; the guild's warfare.
 		private static object Update(ServiceCall call)
 		{
 			UserState user = call.User;
 			int energyTime = user.RecoverEnergy(DateTime.UtcNow, call.State.StaticModel.ConfigInt("energyRecoveryRate"), call.State.MaxEnergy(user));
-			return new Dictionary<string, object>
+			Dictionary<string, object> reply = new Dictionary<string, object>
 			{
 				{ "energy", user.Energy },
 				{ "energyTime", energyTime }
 			};
+			WarServices.AddUpdateParts(call.State, user, reply);
+			return reply;
 		}
 
 		// A new migration token for the calling user; init with the user's private id and this token logs in as that user once.

@@ -1,10 +1,434 @@
-// Services of guild wars and tournaments.
+// Services of guild wars and tournaments, and the guild, warfare and participation parts of the init, guild and update replies.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json;
+
 namespace GameServerStub
 {
+	// A guild as the war and tournament services keep it: its members by user id with their guild role and joining
+	// date, whether it waits for war opponents, its warfare and its tournament participation.
+	public class WarGuildState
+	{
+		public const int ROLE_BASIC = 1;
+		public const int ROLE_ELITE = 2;
+		public const int ROLE_OWNER = 4;
+
+		public string Id;
+		public string PublicId;
+		public string Name;
+		public int Level = 1;
+		public string CreatorId;
+		public string[] Flag;
+		public readonly Dictionary<string, int> Roles = new Dictionary<string, int>();
+		public readonly Dictionary<string, DateTime> JoinDates = new Dictionary<string, DateTime>();
+		public bool Match;
+		public WarfareState Warfare;
+		public ParticipationState Participation;
+
+		public void Join(UserState user, int role, DateTime date)
+		{
+			Roles[user.Id] = role;
+			JoinDates[user.Id] = date;
+		}
+	}
+
+	// An outlaw of a warfare's distribution or a tournament's drop pools captured by a user: infamy (war) or score (tournament).
+	public class KillState
+	{
+		public string UserId;
+		public string GuildId;
+		public string OutlawId;
+		public int Points;
+		public DateTime Date;
+	}
+
+	// A war between guilds: the war and reward of the static model, the outlaws distributed to encounters, the captures.
+	public class WarfareState
+	{
+		public string Id;
+		public string WarId;
+		public string RewardId;
+		public DateTime CreationDate;
+		public DateTime DistributionDate;
+		public bool Resolved;
+		public readonly List<WarGuildState> Guilds = new List<WarGuildState>();
+		public readonly Dictionary<string, string> Distribution = new Dictionary<string, string>();
+		public readonly List<KillState> Kills = new List<KillState>();
+	}
+
+	// A guild's registration in a tournament and its members' captures.
+	public class ParticipationState
+	{
+		public string Id;
+		public string TournamentId;
+		public DateTime CreationDate;
+		public bool Active = true;
+		public int LastRewardedTier;
+		public readonly List<KillState> Kills = new List<KillState>();
+	}
+
 	public static class WarServices
 	{
+		private const int CONFLICT_UNKNOWN = 0;
+		private const int CONFLICT_USER_HAS_NOT_GUILD = 2;
+		private const string DATE_FORMAT = "yyyy-MM-dd'T'HH:mm:ss.fff'Z'";
+
 		public static void Register(GameServer server)
 		{
+			server.AddService("war/declare", WarDeclare);
+			server.AddService("tournament/register", TournamentRegister);
+		}
+
+		////////////////////
+		// STATE
+		////////////////////
+
+		// A new guild of level 1 with the first flag parts of the static model, the user its owner since the date.
+		public static WarGuildState CreateGuild(ServerState state, string name, UserState owner, DateTime date)
+		{
+			WarGuildState guild = new WarGuildState();
+			guild.Id = ServerState.NewId();
+			guild.PublicId = guild.Id.Substring(0, 6).ToUpperInvariant();
+			guild.Name = name;
+			guild.CreatorId = owner.Id;
+			guild.Flag = new string[] { FirstId(state, "SMFlagForeground"), FirstId(state, "SMFlagBackground"), FirstId(state, "SMFlagColor"), FirstId(state, "SMFlagColor") };
+			guild.Join(owner, WarGuildState.ROLE_OWNER, date);
+			state.WarGuilds[guild.Id] = guild;
+			return guild;
+		}
+
+		public static WarGuildState GuildOf(ServerState state, UserState user)
+		{
+			return state.WarGuilds.Values.FirstOrDefault(guild => guild.Roles.ContainsKey(user.Id));
+		}
+
+		// A warfare of the war between the guilds, created now, with the war's first reward and its drop pool outlaws
+		// distributed, one each, to the first encounters of the missions the guilds' members have done, latest mission
+		// first, up to the war's redistributionKills.
+		public static WarfareState StartWarfare(ServerState state, string warId, IEnumerable<WarGuildState> guilds)
+		{
+			JsonElement war = state.StaticModel.Find("SMWar", warId).Value;
+			WarfareState warfare = new WarfareState();
+			warfare.Id = ServerState.NewId();
+			warfare.WarId = warId;
+			warfare.CreationDate = state.Now;
+			warfare.DistributionDate = warfare.CreationDate;
+			warfare.Guilds.AddRange(guilds);
+			warfare.RewardId = state.StaticModel.All("SMWarReward").Where(reward => Ids(reward, "_wars").Contains(warId)).Select(reward => Text(reward, "_id")).FirstOrDefault();
+
+			List<string> dropPools = Ids(war, "_dropPools");
+			List<JsonElement> outlaws = state.StaticModel.All("SMDropPoolOutlaw").Where(outlaw => dropPools.Contains(Text(outlaw, "_dropPool"))).ToList();
+			List<JsonElement> missions = warfare.Guilds
+				.SelectMany(guild => state.Users.Values.Where(user => guild.Roles.ContainsKey(user.Id)))
+				.SelectMany(user => user.Missions).Distinct()
+				.Select(id => state.StaticModel.Find("SMMission", id)).Where(mission => mission.HasValue).Select(mission => mission.Value)
+				.OrderByDescending(mission => StaticModel.Int(mission, "index")).ToList();
+			int count = Math.Min(Math.Min(outlaws.Count, missions.Count), StaticModel.Int(war, "redistributionKills"));
+			for (int i = 0; i < count; i++)
+			{
+				warfare.Distribution[Ids(missions[i], "_encounters")[0]] = Text(outlaws[i], "_id");
+			}
+
+			foreach (WarGuildState guild in warfare.Guilds)
+			{
+				guild.Match = false;
+				guild.Warfare = warfare;
+			}
+			return warfare;
+		}
+
+		// A warfare is resolved once its war's duration has passed.
+		private static void ResolveIfOver(ServerState state, WarfareState warfare)
+		{
+			JsonElement war = state.StaticModel.Find("SMWar", warfare.WarId).Value;
+			if (state.Now >= warfare.CreationDate.AddMinutes(StaticModel.Int(war, "duration")))
+			{
+				warfare.Resolved = true;
+			}
+		}
+
+		private static bool IsActive(WarfareState warfare)
+		{
+			return warfare != null && !warfare.Resolved;
+		}
+
+		////////////////////
+		// SERVICES
+		////////////////////
+
+		// The guild's owner or an elite declares war in the open war: the guild waits for opponents; once the war's
+		// guildCount guilds wait, they enter a warfare, which the reply carries.
+		private static object WarDeclare(ServiceCall call)
+		{
+			WarGuildState guild = GuildOf(call.State, call.User);
+			if (guild == null)
+			{
+				return Conflict(CONFLICT_USER_HAS_NOT_GUILD);
+			}
+			JsonElement? war = OpenEvent(call.State, "SMWar");
+			if (guild.Roles[call.User.Id] == WarGuildState.ROLE_BASIC || !war.HasValue)
+			{
+				return Conflict(CONFLICT_UNKNOWN);
+			}
+
+			Dictionary<string, object> reply = new Dictionary<string, object>();
+			if (!IsActive(guild.Warfare))
+			{
+				guild.Match = true;
+				List<WarGuildState> waiting = call.State.WarGuilds.Values.Where(other => other != guild && other.Match && !IsActive(other.Warfare)).ToList();
+				int guildCount = StaticModel.Int(war.Value, "guildCount");
+				if (waiting.Count + 1 >= guildCount)
+				{
+					StartWarfare(call.State, Text(war.Value, "_id"), new[] { guild }.Concat(waiting.Take(guildCount - 1)));
+				}
+			}
+			if (IsActive(guild.Warfare))
+			{
+				reply["warfare"] = WarfareJson(guild.Warfare);
+			}
+			return reply;
+		}
+
+		// The guild's owner or an elite registers the guild in the tournament open for registration.
+		private static object TournamentRegister(ServiceCall call)
+		{
+			WarGuildState guild = GuildOf(call.State, call.User);
+			if (guild == null)
+			{
+				return Conflict(CONFLICT_USER_HAS_NOT_GUILD);
+			}
+			JsonElement? tournament = OpenEvent(call.State, "SMTournament");
+			if (guild.Roles[call.User.Id] == WarGuildState.ROLE_BASIC || !tournament.HasValue)
+			{
+				return Conflict(CONFLICT_UNKNOWN);
+			}
+
+			if (guild.Participation == null || guild.Participation.TournamentId != Text(tournament.Value, "_id"))
+			{
+				guild.Participation = new ParticipationState();
+				guild.Participation.Id = ServerState.NewId();
+				guild.Participation.TournamentId = Text(tournament.Value, "_id");
+				guild.Participation.CreationDate = call.State.Now;
+			}
+			return new Dictionary<string, object> { { "participation", ParticipationJson(guild.Participation) } };
+		}
+
+		////////////////////
+		// REPLY PARTS
+		////////////////////
+
+		// Init: the user's guild (unless the reply has it already) with its warfare and participation.
+		public static void AddInitParts(ServerState state, UserState user, Dictionary<string, object> reply)
+		{
+			WarGuildState guild = GuildOf(state, user);
+			if (guild == null)
+			{
+				return;
+			}
+			Dictionary<string, object> userJson = (Dictionary<string, object>)reply["user"];
+			if (!userJson.ContainsKey("_guild"))
+			{
+				userJson["_guild"] = guild.Id;
+				userJson["guildRole"] = guild.Roles[user.Id];
+				userJson["guildDate"] = Date(guild.JoinDates[user.Id]);
+			}
+			if (!reply.ContainsKey("guild"))
+			{
+				reply["guild"] = GuildJson(state, guild);
+			}
+			AddGuildParts(state, guild.Id, reply);
+		}
+
+		// Guild: the guild's warfare (resolved once over) and participation.
+		public static void AddGuildParts(ServerState state, string guildId, Dictionary<string, object> reply)
+		{
+			WarGuildState guild;
+			if (!state.WarGuilds.TryGetValue(guildId, out guild))
+			{
+				return;
+			}
+			if (guild.Warfare != null)
+			{
+				ResolveIfOver(state, guild.Warfare);
+				reply["warfare"] = WarfareJson(guild.Warfare);
+			}
+			if (guild.Participation != null)
+			{
+				reply["participation"] = ParticipationJson(guild.Participation);
+			}
+		}
+
+		// Update: the warfare of the user's guild, resolved once over.
+		public static void AddUpdateParts(ServerState state, UserState user, Dictionary<string, object> reply)
+		{
+			WarGuildState guild = GuildOf(state, user);
+			if (guild != null && guild.Warfare != null)
+			{
+				ResolveIfOver(state, guild.Warfare);
+				reply["warfare"] = WarfareJson(guild.Warfare);
+			}
+		}
+
+		////////////////////
+		// JSON
+		////////////////////
+
+		private static Dictionary<string, object> GuildJson(ServerState state, WarGuildState guild)
+		{
+			List<object> users = new List<object>();
+			foreach (KeyValuePair<string, int> member in guild.Roles)
+			{
+				UserState user = state.Users.Values.FirstOrDefault(u => u.Id == member.Key);
+				users.Add(new Dictionary<string, object>
+				{
+					{ "_id", member.Key },
+					{ "publicId", user != null ? user.PublicId : null },
+					{ "name", user != null ? user.Name : null },
+					{ "level", user != null ? user.Level : 1 },
+					{ "guildRole", member.Value },
+					{ "guildDate", Date(guild.JoinDates[member.Key]) }
+				});
+			}
+			return new Dictionary<string, object>
+			{
+				{ "_id", guild.Id },
+				{ "publicId", guild.PublicId },
+				{ "name", guild.Name },
+				{ "level", guild.Level },
+				{ "_flag", FlagJson(guild) },
+				{ "_creator", guild.CreatorId },
+				{ "_users", users },
+				{ "memberCount", users.Count },
+				{ "match", guild.Match },
+				{ "warfaring", IsActive(guild.Warfare) }
+			};
+		}
+
+		private static Dictionary<string, object> FlagJson(WarGuildState guild)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "_foreground", guild.Flag[0] },
+				{ "_background", guild.Flag[1] },
+				{ "_foregroundColor", guild.Flag[2] },
+				{ "_backgroundColor", guild.Flag[3] }
+			};
+		}
+
+		private static Dictionary<string, object> WarfareJson(WarfareState warfare)
+		{
+			List<object> guilds = new List<object>();
+			foreach (WarGuildState guild in warfare.Guilds)
+			{
+				guilds.Add(new Dictionary<string, object> { { "_id", guild.Id }, { "name", guild.Name }, { "_flag", FlagJson(guild) } });
+			}
+			List<object> contributions = new List<object>();
+			foreach (IGrouping<string, KillState> user in warfare.Kills.GroupBy(kill => kill.UserId))
+			{
+				Dictionary<string, object> contribution = ContributionJson(user, "infamy");
+				contribution["_guild"] = user.First().GuildId;
+				contribution["infamy"] = user.Sum(kill => kill.Points);
+				contributions.Add(contribution);
+			}
+			return new Dictionary<string, object>
+			{
+				{ "_id", warfare.Id },
+				{ "_war", warfare.WarId },
+				{ "_guilds", guilds },
+				{ "creationDate", Date(warfare.CreationDate) },
+				{ "_reward", warfare.RewardId },
+				{ "distributionDate", Date(warfare.DistributionDate) },
+				{ "contributions", contributions },
+				{ "resolved", warfare.Resolved },
+				{ "distribution", warfare.Distribution }
+			};
+		}
+
+		private static Dictionary<string, object> ParticipationJson(ParticipationState participation)
+		{
+			List<object> contributions = new List<object>();
+			foreach (IGrouping<string, KillState> user in participation.Kills.GroupBy(kill => kill.UserId))
+			{
+				Dictionary<string, object> contribution = ContributionJson(user, "score");
+				contribution["score"] = user.Sum(kill => kill.Points);
+				contributions.Add(contribution);
+			}
+			return new Dictionary<string, object>
+			{
+				{ "_id", participation.Id },
+				{ "_tournament", participation.TournamentId },
+				{ "creationDate", Date(participation.CreationDate) },
+				{ "lastRewardedTier", participation.LastRewardedTier },
+				{ "contributions", contributions },
+				{ "active", participation.Active }
+			};
+		}
+
+		// One user's captures: {_user, outlaws: [{_outlaw, kills: [{<points name>, date}]}]}.
+		private static Dictionary<string, object> ContributionJson(IGrouping<string, KillState> user, string pointsName)
+		{
+			List<object> outlaws = new List<object>();
+			foreach (IGrouping<string, KillState> outlaw in user.GroupBy(kill => kill.OutlawId))
+			{
+				List<object> kills = outlaw.Select(kill => (object)new Dictionary<string, object> { { pointsName, kill.Points }, { "date", Date(kill.Date) } }).ToList();
+				outlaws.Add(new Dictionary<string, object> { { "_outlaw", outlaw.Key }, { "kills", kills } });
+			}
+			return new Dictionary<string, object> { { "_user", user.Key }, { "outlaws", outlaws } };
+		}
+
+		////////////////////
+		// STATIC MODEL
+		////////////////////
+
+		// The war (startDate..endDate) or tournament (startDate for registrationDuration minutes) open at the server's time.
+		private static JsonElement? OpenEvent(ServerState state, string className)
+		{
+			foreach (JsonElement smEvent in state.StaticModel.All(className))
+			{
+				DateTime start = ParseDate(Text(smEvent, "startDate"), Text(smEvent, "startTime"));
+				DateTime end = className == "SMWar"
+					? ParseDate(Text(smEvent, "endDate"), Text(smEvent, "endTime"))
+					: start.AddMinutes(StaticModel.Int(smEvent, "registrationDuration"));
+				if (state.Now >= start && state.Now < end)
+				{
+					return smEvent;
+				}
+			}
+			return null;
+		}
+
+		private static string FirstId(ServerState state, string className)
+		{
+			return state.StaticModel.All(className).Select(obj => Text(obj, "_id")).FirstOrDefault();
+		}
+
+		private static string Text(JsonElement obj, string field)
+		{
+			JsonElement value;
+			return obj.TryGetProperty(field, out value) ? value.GetString() : null;
+		}
+
+		private static List<string> Ids(JsonElement obj, string field)
+		{
+			JsonElement value;
+			return obj.TryGetProperty(field, out value) ? value.EnumerateArray().Select(id => id.GetString()).ToList() : new List<string>();
+		}
+
+		private static DateTime ParseDate(string date, string time)
+		{
+			return DateTime.ParseExact(date + time, "yyyy-MM-ddHH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
+		}
+
+		private static string Date(DateTime date)
+		{
+			return date.ToString(DATE_FORMAT, CultureInfo.InvariantCulture);
+		}
+
+		private static object Conflict(int conflict)
+		{
+			return new Dictionary<string, object> { { "conflict", conflict } };
 		}
 	}
 }

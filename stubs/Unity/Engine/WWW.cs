@@ -1,4 +1,5 @@
-// Stand-in for Unity's WWW download: fetches a URL over HttpClient in the background; asset bundles are absent art (blank bundles).
+// Stand-in for Unity's WWW download: fetches a URL over HttpClient in the background; asset bundles are absent art (blank bundles
+// holding the asset names their download lists).
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -101,6 +102,7 @@ namespace UnityEngine
 				}
 				AssetBundle b = new AssetBundle();
 				b.name = this.url;
+				b.assetNames = this.text.Split('\n', StringSplitOptions.RemoveEmptyEntries);
 				return b;
 			}
 		}
@@ -110,11 +112,14 @@ namespace UnityEngine
 		}
 	}
 
+	// A blank bundle: the asset names its download listed, one a line; each asset a blank placeholder.
 	public class AssetBundle : Object
 	{
+		internal string[] assetNames = new string[0];
+
 		public string[] GetAllAssetNames()
 		{
-			return new string[0];
+			return this.assetNames;
 		}
 
 		public Object LoadAsset(string name)

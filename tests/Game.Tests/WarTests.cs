@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using GameServerStub;
+using Opencoding.Console;
+using Pellabex.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// Guild wars and tournaments: declaring war, the war home and rules, the war on the area map and its information,
+/// the war pop-ups, registering for a tournament and the tournament home.
+public class WarTests
+{
+	[Fact] public void OwnerDeclaresWarAndSeesTheWarHomeAndRules() { Isolated.Run(typeof(WarTests), nameof(DeclareWar)); }
+	[Fact] public void DuringAWarTheAreaShowsItsOutlawsAndMarkers() { Isolated.Run(typeof(WarTests), nameof(WarInformation)); }
+	[Fact] public void AWarStartingAndEndingShowsEachPopUpOnce() { Isolated.Run(typeof(WarTests), nameof(WarPopUps)); }
+	[Fact] public void OwnerRegistersForATournamentAndSeesItsTiers() { Isolated.Run(typeof(WarTests), nameof(RegisterTournament)); }
+
+	private static readonly List<string> MissionsDone = new List<string> { "m_tutorial_1", "m_1_1", "m_1_2", "m_1_3", "m_1_4", "m_2_1" };
+
+	// A user with the tutorial done and area 1 cleared, owner of a guild for a week.
+	private static WarGuildState CreateGuild(GameSession session, string name)
+	{
+		ServerState state = session.Server.State;
+		UserState owner = state.CreateUser();
+		owner.TutorialComplete = true;
+		owner.Missions.AddRange(MissionsDone);
+		return WarServices.CreateGuild(state, name, owner, state.Now.AddDays(-7));
+	}
+
+	// Starts the game as the guild's owner and waits for the area.
+	private static void StartAsOwner(GameSession session, WarGuildState guild)
+	{
+		PlayerPrefs.SetString("privateId", session.Server.State.Users.Values.First(user => user.Id == guild.CreatorId).PrivateId);
+		session.Start();
+		session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
+	}
+
+	// No fault in the war and tournament code (faults of other screens are theirs).
+	private static void AssertNoWarFault()
+	{
+		Assert.DoesNotContain(Engine.Exceptions, e => new[] { "War", "Tournament", "Participation" }.Any(name => e.StackTrace.Contains(name)));
+	}
+
+	// The guild window's war tab as its prefab holds it, hidden: the war panel and, in its inner pane, the war
+	// home, declaration, rules and tournament home panes.
+	private static WarPanel CreateWarPanel()
+	{
+		WarPanel warPanel = CreatePane<WarPanel>(App.RootCanvas.foreground, "war_panel");
+		CreatePane<WarHomePanel>(warPanel.innerPane.transform, "war_home_panel");
+		CreatePane<WarDeclarationPanel>(warPanel.innerPane.transform, "war_declaration_panel");
+		CreatePane<WarRulesPanel>(warPanel.innerPane.transform, "war_rules_panel");
+		CreatePane<TournamentHomePanel>(warPanel.innerPane.transform, "tournament_home_panel");
+		return warPanel;
+	}
+
+	private static T CreatePane<T>(Transform parent, string id) where T : Pane
+	{
+		GameObject paneGO = GameObjectUtils.InstantiatePrefab("Guild/" + typeof(T).Name, id, parent);
+		paneGO.SetActive(false);
+		T pane = paneGO.GetComponent<T>();
+		pane.id = id;
+		return pane;
+	}
+
+	private static T Pane<T>(WarPanel warPanel) where T : Pane
+	{
+		return warPanel.GetComponentsInChildren<T>(true)[0];
+	}
+
+	private static T Find<T>(string name) where T : Component
+	{
+		GameObject go = GameObject.Find(name);
+		return go != null ? go.GetComponent<T>() : null;
+	}
+
+	private static void AcceptPrompt(GameSession session, string id)
+	{
+		session.RunUntil(() => Find<PromptPopUpView>(id) != null);
+		Find<PromptPopUpView>(id).OnAcceptButtonClick();
+	}
+
+	public static void DeclareWar()
+	{
+		using (GameSession session = new GameSession())
+		{
+			WarGuildState guild = CreateGuild(session, "Wolves");
+			CreateGuild(session, "Ravens").Match = true;
+			StartAsOwner(session, guild);
+
+			WarPanel warPanel = CreateWarPanel();
+			PaneNavigator.Instance.RequestPane(new PaneRequest("war_panel", null));
+			WarDeclarationPanel declaration = Pane<WarDeclarationPanel>(warPanel);
+			Assert.Equal("Declare war", declaration.view.textAction.text);
+			declaration.OnActionButtonClick();
+			AcceptPrompt(session, "WarDeclarationPanelConfirmationPromptPopUp");
+
+			WarHomePanelView home = Pane<WarHomePanel>(warPanel).view;
+			session.RunUntil(() => home.gameObject.activeInHierarchy && home.textTimeLeft.text != string.Empty && Find<WarStartedPopUpView>("WarStartedPopUp") != null);
+			Assert.NotNull(guild.Warfare);
+			WarGuildView[] guilds = home.guildContainer.GetComponentsInChildren<WarGuildView>();
+			Assert.Equal(new[] { "Wolves", "Ravens" }.OrderBy(name => name), guilds.Select(view => view.textName.text).OrderBy(name => name));
+			Assert.Equal(new[] { "1.", "2." }, guilds.Select(view => view.textPosition.text));
+			Assert.Equal(new[] { "100", "10" }, guilds.Select(view => view.textCurrencyAmount.text));
+			Assert.StartsWith("23:59:", home.textTimeLeft.text);
+
+			PaneNavigator.Instance.RequestPane(new PaneRequest("war_rules_panel", null));
+			Assert.StartsWith("Range War: a war lasts 24 hours between 2 guilds.", Pane<WarRulesPanel>(warPanel).GetComponentInChildren<Text>().text);
+			AssertNoWarFault();
+		}
+	}
+
+	public static void WarInformation()
+	{
+		using (GameSession session = new GameSession())
+		{
+			WarGuildState guild = CreateGuild(session, "Wolves");
+			WarfareState warfare = WarServices.StartWarfare(session.Server.State, "war_1", new[] { guild, CreateGuild(session, "Ravens") });
+			warfare.Kills.Add(new KillState { UserId = guild.CreatorId, GuildId = guild.Id, OutlawId = warfare.Distribution["m_1_4_enc_1"], Points = 10, Date = session.Server.State.Now });
+			StartAsOwner(session, guild);
+
+			WarOutlawsToCapture outlawsToCapture = App.RootCanvas.middleground.GetComponentsInChildren<WarOutlawsToCapture>(true)[0];
+			WantedOutlawsView wanted = outlawsToCapture.scrollingcards;
+			session.RunUntil(() => wanted.outlawCardContainer.childCount == 2 && UnityEngine.Object.FindObjectsOfType<MapMissionRegion>().Length > 0);
+			Assert.True(outlawsToCapture.gameObject.activeSelf);
+			OutlawCardView[] cards = wanted.outlawCardContainer.GetComponentsInChildren<OutlawCardView>();
+			Assert.Equal(new[] { "dp_war_1_1", "dp_war_1_2" }, cards.Select(card => ((SMDropPoolOutlaw)card.CustomData).Id).OrderBy(id => id));
+			Assert.Equal("1", UserBarView.Instance.warKillsRemainingRooster.textCount.text);
+			Assert.Equal(10, AppModel.Instance._User.Infamy);
+
+			MapMissionRegion area1 = UnityEngine.Object.FindObjectsOfType<MapMissionRegion>().First(region => region.MissionRegionData.MissionArea.Id == "area_1");
+			Assert.True(area1.MissionRegionData.ShowWarOutlawIcon);
+
+			DebugConsole.RunCommand("WarfarePrintOutlawsToCapture");
+			DebugConsole.RunCommand("WarfarePrintDistribution");
+			Assert.Contains("Outlaw caught: dp_war_1_2 outlaw_surge m_1_4_enc_1", session.Log);
+			Assert.Contains("Outlaw still free: dp_war_1_1 outlaw_cinder m_2_1_enc_1", session.Log);
+			Assert.Contains("Outlaw outlaw_cinder in m_2_1_enc_1", session.Log);
+			AssertNoWarFault();
+		}
+	}
+
+	public static void WarPopUps()
+	{
+		using (GameSession session = new GameSession())
+		{
+			WarGuildState guild = CreateGuild(session, "Wolves");
+			WarfareState warfare = WarServices.StartWarfare(session.Server.State, "war_1", new[] { guild, CreateGuild(session, "Ravens") });
+			int started = 0;
+			int finished = 0;
+			EventManager.AddListener("AppEvent.WAR_STARTED", (source, data) => started++);
+			EventManager.AddListener("AppEvent.WAR_FINISHED", (source, data) => finished++);
+			AppModel.Instance.AdminModel.updatePollingFrequency = 0.5f;
+			StartAsOwner(session, guild);
+
+			session.RunUntil(() => PopUps("WarStartedPopUp") == 1);
+			session.Run(3f);
+			Assert.Equal(1, started);
+			Assert.Equal(1, PopUps("WarStartedPopUp"));
+
+			lock (session.Server.State)
+			{
+				warfare.CreationDate = warfare.CreationDate.AddDays(-1);
+			}
+			session.RunUntil(() => PopUps("WarEndedPopUp") == 1);
+			session.Run(3f);
+			Assert.Equal(1, finished);
+			Assert.Equal(1, PopUps("WarEndedPopUp"));
+			Assert.True(warfare.Resolved);
+			AssertNoWarFault();
+		}
+	}
+
+	private static int PopUps(string name)
+	{
+		return App.RootCanvas.foreground.GetComponentsInChildren<Transform>(true).Count(popUp => popUp.name == name);
+	}
+
+	public static void RegisterTournament()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// Midday of the day the tournament's registration is open, on the server's clock and the game's.
+			session.Server.State.ClockShift = new DateTime(2030, 1, 1, 12, 0, 0, DateTimeKind.Utc) - DateTime.UtcNow;
+			WarGuildState guild = CreateGuild(session, "Wolves");
+			StartAsOwner(session, guild);
+			AppModel.Instance.SetServerTime(DateTime.Now + session.Server.State.ClockShift);
+
+			WarPanel warPanel = CreateWarPanel();
+			PaneNavigator.Instance.RequestPane(new PaneRequest("war_panel", null));
+			WarDeclarationPanel declaration = Pane<WarDeclarationPanel>(warPanel);
+			Assert.Equal("Bounty Hunt", declaration.view.textTitle.text);
+			declaration.OnActionButtonClick();
+			AcceptPrompt(session, "WarDeclarationPanelConfirmationPromptPopUp");
+
+			TournamentHomePanelView home = Pane<TournamentHomePanel>(warPanel).view;
+			session.RunUntil(() => home.gameObject.activeInHierarchy && home.textTimeLeft.text != string.Empty);
+			Assert.Equal("tournament_1", guild.Participation.TournamentId);
+			Assert.Equal("0", home.textScore.text);
+			Assert.StartsWith("167h:", home.textTimeLeft.text);
+			TournamentRewardView[] tiers = home.rewardContainer.GetComponentsInChildren<TournamentRewardView>();
+			Assert.Equal(new[] { "600", "300", "100" }, tiers.Select(tier => tier.textScore.text));
+			Assert.Equal("10 Cobalt\n500 Oil", tiers[1].textContent.text);
+			Assert.Equal(new[] { true, false, false }, tiers.Select(tier => tier.goldenBackground.activeSelf));
+			AssertNoWarFault();
+		}
+	}
+}
