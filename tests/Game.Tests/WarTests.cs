@@ -16,6 +16,10 @@ public class WarTests
 	[Fact] public void DuringAWarTheAreaShowsItsOutlawsAndMarkers() { Isolated.Run(typeof(WarTests), nameof(WarInformation)); }
 	[Fact] public void AWarStartingAndEndingShowsEachPopUpOnce() { Isolated.Run(typeof(WarTests), nameof(WarPopUps)); }
 	[Fact] public void OwnerRegistersForATournamentAndSeesItsTiers() { Isolated.Run(typeof(WarTests), nameof(RegisterTournament)); }
+	[Fact] public void DeclaringWithNoGuildWaitingLooksForOpponents() { Isolated.Run(typeof(WarTests), nameof(DeclareAlone)); }
+	[Fact] public void ABasicMemberCannotDeclareWar() { Isolated.Run(typeof(WarTests), nameof(DeclareAsBasicMember)); }
+	[Fact] public void DeclaringForAGuildGoneMeanwhileRefreshesTheGuild() { Isolated.Run(typeof(WarTests), nameof(DeclareForGuildGone)); }
+	[Fact] public void AMemberWhoJoinedDuringTheWarSeesOnlyTheLatecomerPopUp() { Isolated.Run(typeof(WarTests), nameof(LatecomerPopUp)); }
 
 	private static readonly List<string> MissionsDone = new List<string> { "m_tutorial_1", "m_1_1", "m_1_2", "m_1_3", "m_1_4", "m_2_1" };
 
@@ -29,12 +33,25 @@ public class WarTests
 		return WarServices.CreateGuild(state, name, owner, state.Now.AddDays(-7));
 	}
 
-	// Starts the game as the guild's owner and waits for the area.
-	private static void StartAsOwner(GameSession session, WarGuildState guild)
+	private static UserState JoinGuild(GameSession session, WarGuildState guild, int role, DateTime date)
 	{
-		PlayerPrefs.SetString("privateId", session.Server.State.Users.Values.First(user => user.Id == guild.CreatorId).PrivateId);
+		UserState member = session.Server.State.CreateUser();
+		member.TutorialComplete = true;
+		guild.Join(member, role, date);
+		return member;
+	}
+
+	// Starts the game as the user and waits for the area.
+	private static void StartAs(GameSession session, string userId)
+	{
+		PlayerPrefs.SetString("privateId", session.Server.State.Users.Values.First(user => user.Id == userId).PrivateId);
 		session.Start();
 		session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
+	}
+
+	private static void StartAsOwner(GameSession session, WarGuildState guild)
+	{
+		StartAs(session, guild.CreatorId);
 	}
 
 	// No fault in the war and tournament code (faults of other screens are theirs).
@@ -62,6 +79,14 @@ public class WarTests
 		T pane = paneGO.GetComponent<T>();
 		pane.id = id;
 		return pane;
+	}
+
+	// Opens the war tab, which shows the declaration pane to a guild neither at war nor in a tournament.
+	private static WarDeclarationPanel OpenWarDeclaration()
+	{
+		WarPanel warPanel = CreateWarPanel();
+		PaneNavigator.Instance.RequestPane(new PaneRequest("war_panel", null));
+		return Pane<WarDeclarationPanel>(warPanel);
 	}
 
 	private static T Pane<T>(WarPanel warPanel) where T : Pane
@@ -122,8 +147,10 @@ public class WarTests
 
 			WarOutlawsToCapture outlawsToCapture = App.RootCanvas.middleground.GetComponentsInChildren<WarOutlawsToCapture>(true)[0];
 			WantedOutlawsView wanted = outlawsToCapture.scrollingcards;
-			session.RunUntil(() => wanted.outlawCardContainer.childCount == 2 && UnityEngine.Object.FindObjectsOfType<MapMissionRegion>().Length > 0);
+			Text timeLeft = App.RootCanvas.middleground.GetComponentsInChildren<WarTimeRemaining>(true)[0].GetComponentsInChildren<Text>(true)[0];
+			session.RunUntil(() => wanted.outlawCardContainer.childCount == 2 && timeLeft.text != string.Empty && UnityEngine.Object.FindObjectsOfType<MapMissionRegion>().Length > 0);
 			Assert.True(outlawsToCapture.gameObject.activeSelf);
+			Assert.StartsWith("23:59:", timeLeft.text);
 			OutlawCardView[] cards = wanted.outlawCardContainer.GetComponentsInChildren<OutlawCardView>();
 			Assert.Equal(new[] { "dp_war_1_1", "dp_war_1_2" }, cards.Select(card => ((SMDropPoolOutlaw)card.CustomData).Id).OrderBy(id => id));
 			Assert.Equal("1", UserBarView.Instance.warKillsRemainingRooster.textCount.text);
@@ -204,6 +231,75 @@ public class WarTests
 			Assert.Equal("10 Cobalt\n500 Oil", tiers[1].textContent.text);
 			Assert.Equal(new[] { true, false, false }, tiers.Select(tier => tier.goldenBackground.activeSelf));
 			AssertNoWarFault();
+		}
+	}
+
+	public static void DeclareAlone()
+	{
+		using (GameSession session = new GameSession())
+		{
+			WarGuildState guild = CreateGuild(session, "Wolves");
+			StartAsOwner(session, guild);
+
+			WarDeclarationPanel declaration = OpenWarDeclaration();
+			declaration.OnActionButtonClick();
+			AcceptPrompt(session, "WarDeclarationPanelConfirmationPromptPopUp");
+			session.RunUntil(() => declaration.view.textMessage.text == "Looking for opponents...");
+			Assert.True(guild.Match);
+			Assert.Null(guild.Warfare);
+			Assert.False(declaration.view.actionButton.interactable);
+		}
+	}
+
+	public static void DeclareAsBasicMember()
+	{
+		using (GameSession session = new GameSession())
+		{
+			WarGuildState guild = CreateGuild(session, "Wolves");
+			UserState member = JoinGuild(session, guild, WarGuildState.ROLE_BASIC, session.Server.State.Now.AddDays(-1));
+			StartAs(session, member.Id);
+
+			OpenWarDeclaration().OnActionButtonClick();
+			Assert.Equal("Only the guild leader can declare war.", Find<PromptPopUpView>("ErrorPopUp").textContent.text);
+			Assert.Null(Find<PromptPopUpView>("WarDeclarationPanelConfirmationPromptPopUp"));
+		}
+	}
+
+	public static void DeclareForGuildGone()
+	{
+		using (GameSession session = new GameSession())
+		{
+			WarGuildState guild = CreateGuild(session, "Wolves");
+			bool refreshed = false;
+			EventManager.AddListener(GuildEvent.GUILD_REFRESH, (source, data) => refreshed = true);
+			StartAsOwner(session, guild);
+
+			WarDeclarationPanel declaration = OpenWarDeclaration();
+			lock (session.Server.State)
+			{
+				session.Server.State.WarGuilds.Remove(guild.Id);
+			}
+			declaration.OnActionButtonClick();
+			AcceptPrompt(session, "WarDeclarationPanelConfirmationPromptPopUp");
+			session.RunUntil(() => refreshed);
+			Assert.NotNull(Find<PromptPopUpView>("ErrorPopUp"));
+		}
+	}
+
+	public static void LatecomerPopUp()
+	{
+		using (GameSession session = new GameSession())
+		{
+			WarGuildState guild = CreateGuild(session, "Wolves");
+			WarfareState warfare = WarServices.StartWarfare(session.Server.State, "war_1", new[] { guild, CreateGuild(session, "Ravens") });
+			// The day's war ends in two seconds; the member joined in its first minute.
+			warfare.CreationDate = warfare.CreationDate.AddDays(-1).AddSeconds(2);
+			UserState member = JoinGuild(session, guild, WarGuildState.ROLE_BASIC, warfare.CreationDate.AddMinutes(1));
+			AppModel.Instance.AdminModel.updatePollingFrequency = 0.5f;
+			StartAs(session, member.Id);
+
+			session.RunUntil(() => PopUps("WarEndedLatecomerPopUp") == 1);
+			Assert.Equal(0, PopUps("WarStartedPopUp") + PopUps("WarEndedPopUp"));
 		}
 	}
 }

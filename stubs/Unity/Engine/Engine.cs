@@ -1,4 +1,4 @@
-// The engine stand-in's driver: runs frames (Start, Update, coroutines, invokes, LateUpdate, destroys, scene loads),
+// The engine stand-in's driver: runs frames (Start, FixedUpdate, Update, coroutines, invokes, LateUpdate, destroys, scene loads),
 // calls the scripts' messages by name as Unity does, builds blank placeholders and clones objects.
 using System;
 using System.Collections;
@@ -80,6 +80,13 @@ namespace UnityEngine
 			Time.Advance(deltaTime);
 			Raise(BeforeUpdate);
 			RunStarts();
+			foreach (Component c in liveComponents.ToArray())
+			{
+				if (c.started && IsRunning(c))
+				{
+					CallMessage(c, "FixedUpdate");
+				}
+			}
 			foreach (Component c in liveComponents.ToArray())
 			{
 				if (c.started && IsRunning(c))
