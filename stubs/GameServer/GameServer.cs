@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -84,7 +85,15 @@ namespace GameServerStub
 				{
 					return;
 				}
-				Answer(context);
+				// A call still being answered when the server stops is dropped.
+				try
+				{
+					Answer(context);
+				}
+				catch (Exception) when (!listener.IsListening)
+				{
+					return;
+				}
 			}
 		}
 

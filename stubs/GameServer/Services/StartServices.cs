@@ -23,10 +23,11 @@ namespace GameServerStub
 		// Server time in ms since the Unix epoch.
 		private static object Time(ServiceCall call)
 		{
-			return new Dictionary<string, object> { { "time", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() } };
+			return new Dictionary<string, object> { { "time", new DateTimeOffset(call.State.Now).ToUnixTimeMilliseconds() } };
 		}
 
-		// Logs in the stored user of privateId (with migrationToken: only if it is that user's token), or a new user when the id is empty or unknown.
+		// Logs in the stored user of privateId (with migrationToken: only if it is that user's token), or a new user when the id is empty or unknown;
+		// the reply carries the user's guild with its warfare and participation.
 		private static object Init(ServiceCall call)
 		{
 			if (call.Int("versionNumber") < call.State.MinVersionNumber)
@@ -59,10 +60,11 @@ namespace GameServerStub
 				{ "user", user.ToJson() }
 			};
 			LotteryServices.AddDailyReward(call.State, user, reply);
+			WarServices.AddInitParts(call.State, user, reply);
 			return reply;
 		}
 
-		// Energy recovered since the last point, at the static model's energyRecoveryRate up to the level's energyTotal; and the user's news.
+		// Energy recovered since the last point, at the static model's energyRecoveryRate up to the level's energyTotal; the user's news; the guild's warfare.
 		private static object Update(ServiceCall call)
 		{
 			UserState user = call.User;
@@ -73,6 +75,7 @@ namespace GameServerStub
 				{ "energyTime", energyTime }
 			};
 			MiscServices.AddUpdateNews(user, reply);
+			WarServices.AddUpdateParts(call.State, user, reply);
 			return reply;
 		}
 
