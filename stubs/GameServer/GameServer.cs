@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -84,7 +85,15 @@ namespace GameServerStub
 				{
 					return;
 				}
-				Answer(context);
+				// A call still being answered when the server stops is dropped.
+				try
+				{
+					Answer(context);
+				}
+				catch (Exception) when (!listener.IsListening)
+				{
+					return;
+				}
 			}
 		}
 
@@ -116,6 +125,7 @@ namespace GameServerStub
 					{
 						throw new ServiceException(401, "no session");
 					}
+					MiscServices.CheckStaticModelVersion(call, request.Headers["staticModelVersion"]);
 					reply = handler(call);
 					if (call.LoggedIn != null)
 					{
@@ -128,7 +138,7 @@ namespace GameServerStub
 			catch (ServiceException e)
 			{
 				status = e.StatusCode;
-				reply = new Dictionary<string, object> { { "error", e.Message } };
+				reply = e.Reply ?? new Dictionary<string, object> { { "error", e.Message } };
 			}
 			catch (Exception e)
 			{
@@ -155,6 +165,16 @@ namespace GameServerStub
 				{
 					body = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(new Dictionary<string, object> { { "Message", State.Messages } }));
 				}
+				response.ContentType = "application/json";
+			}
+			else if (name.StartsWith("static/staticmodel/"))
+			{
+				lock (State)
+				{
+					body = MiscServices.StaticModelFile(State, name.Substring("static/staticmodel/".Length));
+				}
+				response.StatusCode = body != null ? 200 : 404;
+				body = body ?? new byte[0];
 				response.ContentType = "application/json";
 			}
 			else if (name.StartsWith("static/bundles/"))

@@ -22,6 +22,9 @@ namespace GameServerStub
 		public int StartingOil = 500;
 		public int StartingCobalt = 20;
 		public int StartingSlots = 20;
+		// The cobalt an energy refill costs (the admin settings' refillEnergyCobaltCost) and the guild tokens a borrowed leader brings.
+		public int RefillEnergyCobaltCost = 10;
+		public int LeaderTokens = 5;
 
 		public readonly StaticModel StaticModel;
 		public readonly Dictionary<string, UserState> Users = new Dictionary<string, UserState>();
@@ -29,12 +32,27 @@ namespace GameServerStub
 		public readonly List<CrashReport> CrashReports = new List<CrashReport>();
 		// The messages the game reads from static/messages/Message.json.
 		public readonly List<Dictionary<string, object>> Messages = new List<Dictionary<string, object>>();
+		// Receipts of the store purchases already validated.
+		public readonly HashSet<string> IAPReceipts = new HashSet<string>();
+		// Guilds by id, as the war and tournament services keep them.
+		public readonly Dictionary<string, WarGuildState> WarGuilds = new Dictionary<string, WarGuildState>();
+		// Added to the real UTC time to give the server's time (dates it writes, wars and tournaments open).
+		public TimeSpan ClockShift = TimeSpan.Zero;
+
+		public DateTime Now
+		{
+			get { return DateTime.UtcNow + ClockShift; }
+		}
 
 		private int publicIdCounter = 100000;
+
+		// The static model version the server works with (at first the shipped file's); a client with an older one is answered 420.
+		public int StaticModelVersion;
 
 		public ServerState(StaticModel staticModel)
 		{
 			StaticModel = staticModel;
+			StaticModelVersion = staticModel.ConfigInt("staticModelVersion");
 		}
 
 		public static string NewId()
@@ -86,6 +104,8 @@ namespace GameServerStub
 	public class ServiceException : Exception
 	{
 		public readonly int StatusCode;
+		// What the reply carries instead of {"error": message}, when set.
+		public object Reply;
 
 		public ServiceException(int statusCode, string message) : base(message)
 		{

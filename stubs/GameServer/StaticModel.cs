@@ -9,9 +9,16 @@ namespace GameServerStub
 	{
 		private readonly Dictionary<string, Dictionary<string, JsonElement>> classes = new Dictionary<string, Dictionary<string, JsonElement>>();
 
+		// The folder of the static model file, which also holds the game's other data files.
+		public readonly string Folder;
+		// The file as read: the static model file the server hands out (GET static/staticmodel/<version>.json).
+		public readonly string Text;
+
 		public StaticModel(string path)
 		{
-			using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(path)))
+			Folder = Path.GetDirectoryName(Path.GetFullPath(path));
+			Text = File.ReadAllText(path);
+			using (JsonDocument document = JsonDocument.Parse(Text))
 			{
 				foreach (JsonProperty smClass in document.RootElement.EnumerateObject())
 				{

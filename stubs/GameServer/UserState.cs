@@ -53,6 +53,17 @@ namespace GameServerStub
 		public string MigrationToken;
 		// The mission being played, as battle/mission/start answered it: mission, seed, encounters with their drops.
 		public Dictionary<string, object> StartedMission;
+		public string SNSToken;
+		public string SNSEndpointARN;
+		public string FacebookId;
+		public string FacebookGroupId;
+		public List<string> CompletedQuests = new List<string>();
+		// The static model version the client works with: init's field, then the header a retried call carries.
+		public int StaticModelVersion;
+		// What the next update reply carries once, by the key the game's update handler reads (warning, guildChatTopicChanged, warfare, adViewsLeft, ...).
+		public Dictionary<string, object> UpdateNews = new Dictionary<string, object>();
+		// The daily reward given at the next init and announced in its reply.
+		public string DailyRewardId;
 
 		// Adds the energy recovered since EnergyDate, one point per recoveryRate ms up to maxEnergy; returns the ms since the last point.
 		public int RecoverEnergy(DateTime now, int recoveryRate, int maxEnergy)

@@ -14,6 +14,7 @@ public class App : MonoBehaviour
 	private const string GUILD_BUTTON_PREFAB_PATH = "App/UI/AppGuildButton";
 	private const string CORE_AUDIO_PREFAB_PATH = "App/Audio/AppCoreAudio";
 	private const string OUTLAW_INFO_PANEL_PREFAB_PATH = "App/UI/AppOutlawInfoPanel";
+	private const string WAR_INFORMATION_PANEL_PREFAB_PATH = "App/UI/AppWarInformationPanel";
 
 	private const string SCENE_DISABLED_PROMPT_POP_UP_ID = "SceneDisabledPromptPopUp";
 	private const string FATAL_ERROR_POP_UP_ID = "AppFatalErrorPopUp";
@@ -77,7 +78,9 @@ public class App : MonoBehaviour
 		UserBarView userBarView = GameObjectUtils.InstantiatePrefab(USER_BAR_PREFAB_PATH, "AppUserBar", this.rootCanvasView.middleground).GetComponent<UserBarView>();
 		GameObjectUtils.InstantiatePrefab(GUILD_BUTTON_PREFAB_PATH, "AppGuildButton", userBarView.transform).GetComponent<GuildButton>();
 		this.CreateCoreAudio();
-		new GameObject("ParticleSystemPool").AddComponent<ParticleSystemPool>();
+		DontDestroyOnLoad(new GameObject("ParticleSystemPool").AddComponent<ParticleSystemPool>().gameObject);
+		this.gameObject.AddComponent<ForceTouchManager>();
+		this.CreateWarInformationPanel(userBarView.transform);
 
 		EventManager.AddListener(AppEvent.MAIN_SCENE_READY, this.OnMainSceneReady);
 		EventManager.AddListener(AppEvent.LOAD_SCENE_REQUEST, this.OnLoadSceneRequest);
@@ -88,7 +91,7 @@ public class App : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The audio manager with one channel per AudioChannel, each playing through its own source.
+	/// The audio manager with one channel per AudioChannel, each playing through its own source; music loops.
 	/// </summary>
 	private void CreateCoreAudio()
 	{
@@ -102,10 +105,23 @@ public class App : MonoBehaviour
 			channelInfo.channel = channel;
 			channelInfo.id = channel.ToString();
 			channelInfo.source = coreAudio.AddComponent<AudioSource>();
+			channelInfo.source.loop = channel == AudioChannel.Music;
 			audioManager.channelInfos.Add(channelInfo);
 		}
 		coreAudio.SetActive(true);
 		DontDestroyOnLoad(coreAudio);
+	}
+
+	/// <summary>
+	/// The war information beside the user bar, shown while the user's guild is at war; its parts: the war's time
+	/// left and the outlaws to capture.
+	/// </summary>
+	private void CreateWarInformationPanel(Transform parent)
+	{
+		GameObject panelGO = GameObjectUtils.InstantiatePrefab(WAR_INFORMATION_PANEL_PREFAB_PATH, "AppWarInformationPanel", parent);
+		GameObjectUtils.InstantiatePrefab("War/WarTimeRemaining", "WarTimeRemaining", panelGO.transform).GetComponent<WarTimeRemaining>();
+		GameObjectUtils.InstantiatePrefab("War/WarOutlawsToCapture", "WarOutlawsToCapture", panelGO.transform).GetComponent<WarOutlawsToCapture>();
+		panelGO.GetComponent<WarInformationPanel>();
 	}
 
 	private void OnDestroy()
@@ -122,6 +138,7 @@ public class App : MonoBehaviour
 	{
 		this.initialized = true;
 		this.State = AppState.MAIN_SCENE;
+		LogUtils.Log("App :: " + AppEvent.MAIN_SCENE_READY, LogUtils.Categories.GENERAL);
 	}
 
 	////////////////////
@@ -155,9 +172,19 @@ public class App : MonoBehaviour
 		EventManager.DispatchEvent(this, AppEvent.LOAD_SCENE_REQUEST, requestData);
 	}
 
+	/// <summary>
+	/// BATTLE asked with a "missionId" first starts the mission on the server and gets the Mission built from the reply.
+	/// </summary>
 	private void OnLoadSceneRequest(object source, Dictionary<string, object> data)
 	{
 		Scene scene = (Scene)Convert.ToInt32(data["scene"]);
+
+		if (scene == Scene.BATTLE && data.ContainsKey("missionId"))
+		{
+			ServiceManager.CallBattleMissionStartService((request, response, reply, customData) => this.LoadScene(scene, new Dictionary<string, object> { { "mission", new Mission(reply as Dictionary<string, object>) }, { "externalLeader", App.GetValue(data, "externalLeader") } }), data["missionId"] as string);
+			return;
+		}
+
 		this.LoadScene(scene, App.GetSceneData(scene, data));
 	}
 
@@ -252,7 +279,7 @@ public class App : MonoBehaviour
 	private OutlawInfoPanelBase InstantiateOutlawInfoPanel()
 	{
 		GameObject panelGO = GameObjectUtils.InstantiatePrefab(OUTLAW_INFO_PANEL_PREFAB_PATH, "AppOutlawInfoPanel", UserBarView.Instance.outlawInfoPanelContainerTransform);
-		return panelGO.GetComponent<OutlawInfoPanelBase>();
+		return panelGO.GetComponent<OutlawInfoPanel>();
 	}
 
 	/// <summary>

@@ -1,4 +1,4 @@
-// The engine stand-in's driver: runs frames (Start, Update, coroutines, invokes, LateUpdate, destroys, scene loads),
+// The engine stand-in's driver: runs frames (Start, FixedUpdate, Update, coroutines, invokes, LateUpdate, destroys, scene loads),
 // calls the scripts' messages by name as Unity does, builds blank placeholders and clones objects.
 using System;
 using System.Collections;
@@ -80,6 +80,13 @@ namespace UnityEngine
 			Time.Advance(deltaTime);
 			Raise(BeforeUpdate);
 			RunStarts();
+			foreach (Component c in liveComponents.ToArray())
+			{
+				if (c.started && IsRunning(c))
+				{
+					CallMessage(c, "FixedUpdate");
+				}
+			}
 			foreach (Component c in liveComponents.ToArray())
 			{
 				if (c.started && IsRunning(c))
@@ -214,11 +221,11 @@ namespace UnityEngine
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.owner = go;
+			go.components.Add(c);
 			if (go.isPlaceholder)
 			{
 				FillSerializedFields(c, go.placeholderDepth, go);
 			}
-			go.components.Add(c);
 			liveComponents.Add(c);
 			if (go.activeInHierarchy)
 			{
@@ -831,6 +838,18 @@ namespace UnityEngine
 			if (type == typeof(GameObject))
 			{
 				return CreatePlaceholder(name, owner.isAsset, owner.transform, depth + 1);
+			}
+			if (typeof(MonoBehaviour).IsAssignableFrom(type))
+			{
+				// A script's reference to the script of an enclosing object (a panel's scene root) points at it, as in the prefab.
+				for (Transform t = owner.transform; t != null; t = t.parent)
+				{
+					Component enclosing = FindComponent(t.gameObject, type);
+					if (enclosing != null)
+					{
+						return enclosing;
+					}
+				}
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
