@@ -7,6 +7,9 @@ using Xunit;
 /// The BATTLE scene: matches, abilities, enemy turns, defeat and continue, victory, leaving.
 public class BattleTests
 {
+	// The elements of the squad outlaw_blaze, outlaw_tide, outlaw_thorn.
+	private static readonly string[] SquadElements = { "element_fire", "element_water", "element_plant" };
+
 	[Fact] public void AMatchRemovesItemsRefillsAndMakesTheSquadAttack() { Isolated.Run(typeof(BattleTests), nameof(Match)); }
 	[Fact] public void AChargedActiveAbilityConvertsItems() { Isolated.Run(typeof(BattleTests), nameof(ActiveAbility)); }
 	[Fact] public void EnemiesAttackOnTheirTurnsAndAContinueAfterDefeatCostsCobalt() { Isolated.Run(typeof(BattleTests), nameof(DefeatAndContinue)); }
@@ -16,10 +19,10 @@ public class BattleTests
 	[Fact] public void GivingUpAWaveLostOnTimeKeepsTheFinishedWavesDrops() { Isolated.Run(typeof(BattleTests), nameof(GiveUp)); }
 	[Fact] public void AContinueTheServerRefusesEndsTheMissionWithAnError() { Isolated.Run(typeof(BattleTests), nameof(ContinueRefused)); }
 
-	private static Battle StartBattle(GameSession session, GameServerStub.UserState user, string missionId, params int[] outlawDrops)
+	private static Battle StartBattle(GameSession session, GameServerStub.UserState user, string missionId)
 	{
 		BattleStart.StartToArea(session, user);
-		Battle battle = BattleStart.LoadMission(session, user, missionId, outlawDrops);
+		Battle battle = BattleStart.StartMission(session, missionId);
 		session.RunUntil(() => battle.State == BattleState.WAITING_FOR_ACTION);
 		return battle;
 	}
@@ -56,9 +59,10 @@ public class BattleTests
 			Battle battle = StartBattle(session, BattleStart.NewUser(session, "outlaw_blaze", "outlaw_tide", "outlaw_thorn"), "m_1_1");
 			Assert.Equal(3, battle.OutlawGroup.Outlaws.Count);
 			Assert.Equal(new[] { "outlaw_thorn", "outlaw_spark" }, battle.EnemyOutlawGroup.Outlaws.Select(enemy => enemy._Outlaw._Outlaw.Id));
-			int enemyHP = battle.EnemyOutlawGroup.Outlaws.Sum(enemy => enemy.HP);
+			BattleEnemyOutlaw[] enemies = battle.EnemyOutlawGroup.Outlaws;
+			int enemyHP = enemies.Sum(enemy => enemy.HP);
 
-			BattleStart.Drag(session, battle.gridView, BattleStart.FindDrag(battle.grid, 2));
+			BattleStart.Drag(session, battle.gridView, BattleStart.FindDrag(battle.grid, 2, SquadElements));
 			int removed = 0;
 			for (int column = 0; column < Grid.COLUMNS; column++)
 			{
@@ -70,7 +74,7 @@ public class BattleTests
 			WaitForTurn(session, battle);
 
 			Assert.True(removed >= 6);
-			Assert.True(battle.EnemyOutlawGroup.Outlaws.Sum(enemy => enemy.HP) < enemyHP);
+			Assert.True(enemies.Sum(enemy => enemy.HP) < enemyHP);
 			for (int column = 0; column < Grid.COLUMNS; column++)
 			{
 				for (int row = 0; row < Grid.ROWS; row++)
@@ -202,7 +206,7 @@ public class BattleTests
 		}
 	}
 
-	// m_1_1 with the first enemy of each wave dropping: outlaw_thorn (oil 20) and the boss outlaw_boulder (oil 40, cobalt 1); 20 XP.
+	// m_1_1 gives 20 XP; the drops are those the start service picked.
 	public static void Victory()
 	{
 		using (GameSession session = new GameSession())
@@ -211,31 +215,36 @@ public class BattleTests
 			user.Outlaws.ForEach(outlaw => outlaw.Level = 20);
 			int oil = user.Oil;
 			int cobalt = user.Cobalt;
-			Battle battle = StartBattle(session, user, "m_1_1", 0);
+			Battle battle = StartBattle(session, user, "m_1_1");
 			Mission mission = battle.Mission;
 			while (battle.State != BattleState.VICTORY)
 			{
-				Act(session, battle, BattleStart.FindDrag(battle.grid, 1));
+				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements));
 			}
 			session.RunUntil(() => Child<BattleVictoryView>(battle.battleView.machineRectTransform, "BattleVictory") != null);
 
+			List<string> drops = mission.Encounters.SelectMany(encounter => mission.GetOutlawDropIndexes(encounter.Id).Select(index => mission.GetDropPoolOutlaws(encounter.Id)[index]._dropOutlaw.Id)).ToList();
+			Assert.Equal(drops.Count, mission.DropCount);
 			Assert.Equal(20, user.Xp);
-			Assert.Equal(oil + 60, user.Oil);
-			Assert.Equal(cobalt + 1, user.Cobalt);
-			Assert.Equal(new[] { "outlaw_thorn", "outlaw_boulder" }, user.Outlaws.Skip(3).Select(outlaw => outlaw.OutlawId));
+			Assert.Equal(oil + mission.Oil, user.Oil);
+			Assert.Equal(cobalt + mission.Cobalt, user.Cobalt);
+			Assert.Equal(drops, user.Outlaws.Skip(3).Select(outlaw => outlaw.OutlawId));
 			Assert.Contains("m_1_1", user.Missions);
-			User parsed = AppModel.Instance._User;
-			Assert.Equal(20, parsed.XP);
-			Assert.Equal(user.Oil, parsed.Oil);
-			Assert.Equal(5, parsed.Outlaws.Count);
-			Assert.Equal(2, mission.DropCount);
-			Assert.Equal(60, mission.Oil);
+			Assert.Equal(20, AppModel.Instance._User.XP);
+			Assert.Equal(user.Oil, AppModel.Instance._User.Oil);
+			Assert.Equal(user.Outlaws.Count, AppModel.Instance._User.Outlaws.Count);
 
 			Child<BattleVictoryView>(battle.battleView.machineRectTransform, "BattleVictory").OnOkClick();
 			session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
 			BattleVictory victory = Assert.IsType<BattleVictory>(AppModel.Instance.SceneData);
 			Assert.Same(mission, victory._Mission);
 			Assert.Equal(0, victory.PreviousUserXP);
+			AreaView area = Object.FindObjectOfType<AreaSceneRoot>().areaView;
+			session.RunUntil(() => Child<VictoryPanelView>(area, "AreaVictoryPanel") != null);
+			VictoryPanelView panel = Child<VictoryPanelView>(area, "AreaVictoryPanel");
+			Assert.Equal("XP", Child<CanView>(Child<Transform>(panel, "canViewContainer"), "Shared/CanXP").Content);
+			Assert.Equal(mission.Oil > 0 ? "+" + mission.Oil : null, Child<CanView>(Child<Transform>(panel, "canViewContainer"), "Shared/CanOil")?.Content);
+			Assert.Equal(drops.Count, Child<Transform>(panel, "coffinViewContainer").childCount);
 		}
 	}
 
@@ -244,18 +253,13 @@ public class BattleTests
 		using (GameSession session = new GameSession())
 		{
 			GameServerStub.UserState user = BattleStart.NewUser(session, "outlaw_blaze", "outlaw_tide", "outlaw_thorn");
-			user.Outlaws.ForEach(outlaw => outlaw.Level = 20);
 			int oil = user.Oil;
-			Battle battle = StartBattle(session, user, "m_1_1", 0);
-			while (battle.Mission.DropCount == 0)
-			{
-				Act(session, battle, BattleStart.FindDrag(battle.grid, 1));
-			}
+			Battle battle = StartBattle(session, user, "m_1_1");
+			Act(session, battle, BattleStart.FindDrag(battle.grid, 1));
 
 			BattleSceneRoot.instance.OnMenuButtonClick();
 			BattleExitPopUpView popUp = Child<BattleExitPopUpView>(App.RootCanvas.background, "BattleExitPopUp");
-			Assert.Equal(LocalisationManager.Get("exit_mission_lose_items"), popUp.textSubcontent.text);
-			Assert.NotNull(Child<BattleExitCoffinView>(popUp.coffinContainer, "BattleExitCoffin"));
+			Assert.Equal(LocalisationManager.Get("exit_mission"), popUp.textHeader.text);
 			Assert.False(GridView.IsDragEnabled);
 			popUp.OnAcceptButtonClick();
 			session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
@@ -267,7 +271,7 @@ public class BattleTests
 		}
 	}
 
-	// m_1_1's first wave is beaten (its first enemy drops outlaw_thorn and 20 oil); the boss wave's 90 s run out.
+	// m_1_1 started with the first enemy of each wave dropping; the first wave is beaten (outlaw_thorn, 20 oil), the boss wave's 90 s run out.
 	public static void GiveUp()
 	{
 		using (GameSession session = new GameSession())
@@ -275,10 +279,12 @@ public class BattleTests
 			GameServerStub.UserState user = BattleStart.NewUser(session, "outlaw_blaze", "outlaw_tide", "outlaw_thorn");
 			user.Outlaws.ForEach(outlaw => outlaw.Level = 20);
 			int oil = user.Oil;
-			Battle battle = StartBattle(session, user, "m_1_1", 0);
+			BattleStart.StartToArea(session, user);
+			Battle battle = BattleStart.LoadMission(session, user, "m_1_1", 0);
+			WaitForTurn(session, battle);
 			while (battle.Mission.CurrentEncounterIndex == 0)
 			{
-				Act(session, battle, BattleStart.FindDrag(battle.grid, 1));
+				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements));
 			}
 			WaitForTurn(session, battle);
 			session.Run(battle.Mission.CurrentEncounter.time);

@@ -4,9 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// A user with the tutorial done and a squad of the given outlaws, started to the AREA scene; then a mission started
-/// and loaded into the BATTLE scene with the scene data App gives it: a battle/mission/start reply composed from the
-/// static model (every enemy of each encounter's drop pool, the given outlaw drops, oil and cobalt from the first
-/// enemy), kept as the server user's started mission, and the Mission built from it. Grid drags as a pointer makes them.
+/// as the area map asks for it (App calls battle/mission/start and loads BATTLE), or, for set drops, loaded into the
+/// BATTLE scene with the scene data App gives it from a start reply composed from the static model (every enemy of each
+/// encounter's drop pool, the given outlaw drops, oil and cobalt from the first enemy) that the server keeps as the
+/// user's started mission. Grid drags as a pointer makes them.
 /// </summary>
 public static class BattleStart
 {
@@ -28,6 +29,15 @@ public static class BattleStart
 		PlayerPrefs.SetString("privateId", user.PrivateId);
 		session.Start();
 		session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
+	}
+
+	public static Battle StartMission(GameSession session, string missionId)
+	{
+		bool ready = false;
+		EventManager.AddListener("AppEvent.BATTLE_SCENE_READY", (source, data) => ready = true);
+		App.Instance.TryLoadSceneRequestDispatch(Scene.BATTLE, new Dictionary<string, object> { { "missionId", missionId }, { "externalLeader", null } });
+		session.RunUntil(() => ready);
+		return Battle.Instance;
 	}
 
 	public static Battle LoadMission(GameSession session, UserState user, string missionId, params int[] outlawDrops)
@@ -66,15 +76,16 @@ public static class BattleStart
 		return Battle.Instance;
 	}
 
-	/// A drag path (column, row pairs, one cell a step, at most three steps) after which the grid holds at least matchCount matches.
-	public static List<int> FindDrag(Grid grid, int matchCount)
+	/// A drag path (column, row pairs, one cell a step, at most four steps) after which the grid holds at least matchCount
+	/// matches, one of them of the given elements when any are given.
+	public static List<int> FindDrag(Grid grid, int matchCount, params string[] elementIds)
 	{
 		for (int column = 0; column < Grid.COLUMNS; column++)
 		{
 			for (int row = 0; row < Grid.ROWS; row++)
 			{
 				List<int> path = new List<int> { column, row };
-				if (grid.GetItem(column, row)._Type != GridItemType.BOMB && Extend(grid, path, matchCount))
+				if (grid.GetItem(column, row)._Type != GridItemType.BOMB && Extend(grid, path, matchCount, elementIds))
 				{
 					return path;
 				}
@@ -85,7 +96,7 @@ public static class BattleStart
 
 	private static readonly int[][] Steps = { new[] { 1, 0 }, new[] { -1, 0 }, new[] { 0, 1 }, new[] { 0, -1 } };
 
-	private static bool Extend(Grid grid, List<int> path, int matchCount)
+	private static bool Extend(Grid grid, List<int> path, int matchCount, string[] elementIds)
 	{
 		int column = path[path.Count - 2];
 		int row = path[path.Count - 1];
@@ -100,7 +111,7 @@ public static class BattleStart
 			grid.SwitchItems(column, row, nextColumn, nextRow);
 			path.Add(nextColumn);
 			path.Add(nextRow);
-			bool found = grid.GetMatches().Count >= matchCount || (path.Count < 8 && Extend(grid, path, matchCount));
+			bool found = IsWanted(grid.GetMatches(), matchCount, elementIds) || (path.Count < 10 && Extend(grid, path, matchCount, elementIds));
 			grid.SwitchItems(column, row, nextColumn, nextRow);
 			if (found)
 			{
@@ -109,6 +120,11 @@ public static class BattleStart
 			path.RemoveRange(path.Count - 2, 2);
 		}
 		return false;
+	}
+
+	private static bool IsWanted(List<Match> matches, int matchCount, string[] elementIds)
+	{
+		return matches.Count >= matchCount && (elementIds.Length == 0 || matches.Exists(match => match.IsElementType && System.Array.IndexOf(elementIds, match.Element.Id) >= 0));
 	}
 
 	/// Drags the grid item at the path's first cell along the path as a pointer does: down on the item, one cell a few frames, up.
