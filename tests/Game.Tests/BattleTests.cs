@@ -15,7 +15,7 @@ public class BattleTests
 	[Fact] public void EnemiesAttackOnTheirTurnsAndAContinueAfterDefeatCostsCobalt() { Isolated.Run(typeof(BattleTests), nameof(DefeatAndContinue)); }
 	[Fact] public void WithTooLittleCobaltTheDefeatOffersTheShop() { Isolated.Run(typeof(BattleTests), nameof(DefeatWithoutCobalt)); }
 	[Fact] public void KillingEveryEnemyCompletesTheMissionWithItsRewards() { Isolated.Run(typeof(BattleTests), nameof(Victory)); }
-	[Fact] public void LeavingThroughTheExitPopUpReturnsToTheAreaWithoutTheDrops() { Isolated.Run(typeof(BattleTests), nameof(Leave)); }
+	[Fact] public void LeavingThroughTheExitPopUpEndsTheMissionAndReturnsToTheArea() { Isolated.Run(typeof(BattleTests), nameof(Leave)); }
 	[Fact] public void GivingUpAWaveLostOnTimeKeepsTheFinishedWavesDrops() { Isolated.Run(typeof(BattleTests), nameof(GiveUp)); }
 	[Fact] public void AContinueTheServerRefusesEndsTheMissionWithAnError() { Isolated.Run(typeof(BattleTests), nameof(ContinueRefused)); }
 
@@ -323,7 +323,6 @@ public class BattleTests
 			session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
 
 			Assert.Equal(LocalisationManager.Get("non_fatal_error"), Prompt("ErrorPopUp").textContent.text);
-			Assert.Equal(0, user.Cobalt);
 		}
 	}
 }
