@@ -49,6 +49,9 @@ namespace UnityEngine
 			get { return loadedScene; }
 		}
 
+		/// The root component the loaded scene was built with.
+		public static Component LoadedSceneRoot { get; private set; }
+
 		public static string SceneName(int index)
 		{
 			KeyValuePair<string, Type> scene;
@@ -751,7 +754,7 @@ namespace UnityEngine
 			Debug.Log("Loading scene " + index + " (" + scene.Key + ")");
 			GameObject sceneRoot = new GameObject(scene.Value.Name);
 			sceneRoot.isPlaceholder = true;
-			sceneRoot.AddComponent(scene.Value);
+			LoadedSceneRoot = sceneRoot.AddComponent(scene.Value);
 			if (sceneLoad != null)
 			{
 				sceneLoad.isDone = true;

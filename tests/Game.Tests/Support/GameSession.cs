@@ -44,6 +44,23 @@ public sealed class GameSession : IDisposable
 		Engine.LoadFirstScene(0);
 	}
 
+	/// A user with the tutorial done (its mission too), set up on the server (setUp may add to it), logged in and landed on the AREA.
+	public UserState StartInArea(Action<ServerState, UserState> setUp = null)
+	{
+		UserState user = this.Server.State.CreateUser();
+		user.NameSelected = user.StarterSelected = user.TutorialComplete = user.FirstSquadSet = true;
+		user.Missions.Add("m_tutorial_1");
+		if (setUp != null)
+		{
+			setUp(this.Server.State, user);
+		}
+		PlayerPrefs.SetString("privateId", user.PrivateId);
+		this.Start();
+		this.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
+		this.Run(0.5f);
+		return user;
+	}
+
 	/// Steps frames until the condition holds; fails after the given seconds of real time.
 	public void RunUntil(Func<bool> condition, float seconds = 15f)
 	{
