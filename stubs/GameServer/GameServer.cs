@@ -20,6 +20,7 @@ namespace GameServerStub
 
 		private readonly Dictionary<string, ServiceHandler> services = new Dictionary<string, ServiceHandler>();
 		private readonly HashSet<string> servicesWithoutSession = new HashSet<string>();
+		private readonly Dictionary<string, Action<HttpListenerContext>> webSockets = new Dictionary<string, Action<HttpListenerContext>>();
 		private HttpListener listener;
 		private Thread thread;
 
@@ -45,6 +46,12 @@ namespace GameServerStub
 			{
 				servicesWithoutSession.Add(name);
 			}
+		}
+
+		// Adds a WebSocket at ws://127.0.0.1:PORT/<name>: the handler takes the upgrade request and must not block.
+		public void AddWebSocket(string name, Action<HttpListenerContext> handler)
+		{
+			webSockets[name] = handler;
 		}
 
 		// Starts serving on 127.0.0.1; port 0 picks a free port. Returns the port.
@@ -104,6 +111,13 @@ namespace GameServerStub
 			string name = request.Url.AbsolutePath.TrimStart('/');
 			int status = 200;
 			object reply;
+
+			Action<HttpListenerContext> webSocket;
+			if (request.IsWebSocketRequest && webSockets.TryGetValue(name, out webSocket))
+			{
+				webSocket(context);
+				return;
+			}
 
 			if (name.StartsWith("static/"))
 			{

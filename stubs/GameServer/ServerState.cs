@@ -41,6 +41,9 @@ namespace GameServerStub
 		{
 			get { return DateTime.UtcNow + ClockShift; }
 		}
+		// The guilds by id, and the cobalt a guild element change costs (the admin settings' guildElementChangeCobaltCost).
+		public readonly Dictionary<string, GuildState> Guilds = new Dictionary<string, GuildState>();
+		public int GuildElementChangeCobaltCost = 20;
 
 		private int publicIdCounter = 100000;
 

@@ -64,6 +64,10 @@ namespace GameServerStub
 		public Dictionary<string, object> UpdateNews = new Dictionary<string, object>();
 		// The daily reward given at the next init and announced in its reply.
 		public string DailyRewardId;
+		public string GuildId;
+		public int GuildRole;
+		public DateTime GuildDate;
+		public List<GiftState> Gifts = new List<GiftState>();
 
 		// Adds the energy recovered since EnergyDate, one point per recoveryRate ms up to maxEnergy; returns the ms since the last point.
 		public int RecoverEnergy(DateTime now, int recoveryRate, int maxEnergy)
@@ -87,7 +91,7 @@ namespace GameServerStub
 				outlaws.Add(outlaw.ToJson());
 			}
 
-			return new Dictionary<string, object>
+			return WithGuild(new Dictionary<string, object>
 			{
 				{ "_id", Id },
 				{ "privateId", PrivateId },
@@ -111,7 +115,19 @@ namespace GameServerStub
 				{ "_squad", Squad },
 				{ "_missions", Missions },
 				{ "_xPItems", XPItems }
-			};
+			});
+		}
+
+		// Adds the user's guild, role and joining date when the user is in a guild (User.Parse reads a "_guild" as membership).
+		private Dictionary<string, object> WithGuild(Dictionary<string, object> json)
+		{
+			if (GuildId != null)
+			{
+				json["_guild"] = GuildId;
+				json["guildRole"] = GuildRole;
+				json["guildDate"] = GuildDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+			}
+			return json;
 		}
 	}
 }

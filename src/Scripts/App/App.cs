@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The app: one instance kept across scene loads. It owns the root canvas and the user bar, loads scenes on
+/// The app: one instance kept across scene loads. It owns the root canvas, the user bar and the guild panel, loads scenes on
 /// request (and back on exit), opens the outlaw info panel, sets the time scale, and answers fatal errors and app close.
 /// </summary>
 public class App : MonoBehaviour
@@ -77,6 +77,7 @@ public class App : MonoBehaviour
 
 		UserBarView userBarView = GameObjectUtils.InstantiatePrefab(USER_BAR_PREFAB_PATH, "AppUserBar", this.rootCanvasView.middleground).GetComponent<UserBarView>();
 		GameObjectUtils.InstantiatePrefab(GUILD_BUTTON_PREFAB_PATH, "AppGuildButton", userBarView.transform).GetComponent<GuildButton>();
+		GuildPanelRoot.Create(this.rootCanvasView.middleground);
 		this.CreateCoreAudio();
 		DontDestroyOnLoad(new GameObject("ParticleSystemPool").AddComponent<ParticleSystemPool>().gameObject);
 		this.gameObject.AddComponent<ForceTouchManager>();

@@ -31,6 +31,7 @@ public sealed class GameSession : IDisposable
 		}
 		GameHost.Prepare(this.DataFolder);
 		AppModel.Instance.AdminModel.serviceBaseURL = "127.0.0.1:" + port + "/";
+		AppModel.Instance.AdminModel.chatURL = "ws://127.0.0.1:" + port + "/chat";
 	}
 
 	public string Log
