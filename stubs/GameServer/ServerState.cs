@@ -32,8 +32,6 @@ namespace GameServerStub
 		public readonly List<Dictionary<string, object>> Messages = new List<Dictionary<string, object>>();
 		// Receipts of the store purchases already validated.
 		public readonly HashSet<string> IAPReceipts = new HashSet<string>();
-		// Guilds by id, as the war and tournament services keep them.
-		public readonly Dictionary<string, WarGuildState> WarGuilds = new Dictionary<string, WarGuildState>();
 		// Added to the real UTC time to give the server's time (dates it writes, wars and tournaments open).
 		public TimeSpan ClockShift = TimeSpan.Zero;
 

@@ -24,20 +24,23 @@ public class WarTests
 	private static readonly List<string> MissionsDone = new List<string> { "m_tutorial_1", "m_1_1", "m_1_2", "m_1_3", "m_1_4", "m_2_1" };
 
 	// A user with the tutorial done and area 1 cleared, owner of a guild for a week.
-	private static WarGuildState CreateGuild(GameSession session, string name)
+	private static GuildState CreateGuild(GameSession session, string name)
 	{
 		ServerState state = session.Server.State;
 		UserState owner = state.CreateUser();
 		owner.TutorialComplete = true;
 		owner.Missions.AddRange(MissionsDone);
-		return WarServices.CreateGuild(state, name, owner, state.Now.AddDays(-7));
+		GuildState guild = GuildServices.CreateGuild(state, owner, name, true);
+		owner.GuildDate = state.Now.AddDays(-7);
+		return guild;
 	}
 
-	private static UserState JoinGuild(GameSession session, WarGuildState guild, int role, DateTime date)
+	private static UserState JoinGuild(GameSession session, GuildState guild, int role, DateTime date)
 	{
 		UserState member = session.Server.State.CreateUser();
 		member.TutorialComplete = true;
-		guild.Join(member, role, date);
+		GuildServices.AddMember(guild, member, role);
+		member.GuildDate = date;
 		return member;
 	}
 
@@ -49,7 +52,7 @@ public class WarTests
 		session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
 	}
 
-	private static void StartAsOwner(GameSession session, WarGuildState guild)
+	private static void StartAsOwner(GameSession session, GuildState guild)
 	{
 		StartAs(session, guild.CreatorId);
 	}
@@ -60,31 +63,16 @@ public class WarTests
 		Assert.DoesNotContain(Engine.Exceptions, e => new[] { "War", "Tournament", "Participation" }.Any(name => e.StackTrace.Contains(name)));
 	}
 
-	// The guild window's war tab as its prefab holds it, hidden: the war panel and, in its inner pane, the war
-	// home, declaration, rules and tournament home panes.
-	private static WarPanel CreateWarPanel()
+	// The guild window's war tab, with the war home, declaration, rules and tournament home panes in its inner pane.
+	private static WarPanel GuildWarPanel()
 	{
-		WarPanel warPanel = CreatePane<WarPanel>(App.RootCanvas.foreground, "war_panel");
-		CreatePane<WarHomePanel>(warPanel.innerPane.transform, "war_home_panel");
-		CreatePane<WarDeclarationPanel>(warPanel.innerPane.transform, "war_declaration_panel");
-		CreatePane<WarRulesPanel>(warPanel.innerPane.transform, "war_rules_panel");
-		CreatePane<TournamentHomePanel>(warPanel.innerPane.transform, "tournament_home_panel");
-		return warPanel;
-	}
-
-	private static T CreatePane<T>(Transform parent, string id) where T : Pane
-	{
-		GameObject paneGO = GameObjectUtils.InstantiatePrefab("Guild/" + typeof(T).Name, id, parent);
-		paneGO.SetActive(false);
-		T pane = paneGO.GetComponent<T>();
-		pane.id = id;
-		return pane;
+		return App.RootCanvas.middleground.GetComponentsInChildren<WarPanel>(true)[0];
 	}
 
 	// Opens the war tab, which shows the declaration pane to a guild neither at war nor in a tournament.
 	private static WarDeclarationPanel OpenWarDeclaration()
 	{
-		WarPanel warPanel = CreateWarPanel();
+		WarPanel warPanel = GuildWarPanel();
 		PaneNavigator.Instance.RequestPane(new PaneRequest("war_panel", null));
 		return Pane<WarDeclarationPanel>(warPanel);
 	}
@@ -110,11 +98,11 @@ public class WarTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			WarGuildState guild = CreateGuild(session, "Wolves");
+			GuildState guild = CreateGuild(session, "Wolves");
 			CreateGuild(session, "Ravens").Match = true;
 			StartAsOwner(session, guild);
 
-			WarPanel warPanel = CreateWarPanel();
+			WarPanel warPanel = GuildWarPanel();
 			PaneNavigator.Instance.RequestPane(new PaneRequest("war_panel", null));
 			WarDeclarationPanel declaration = Pane<WarDeclarationPanel>(warPanel);
 			Assert.Equal("Declare war", declaration.view.textAction.text);
@@ -140,7 +128,7 @@ public class WarTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			WarGuildState guild = CreateGuild(session, "Wolves");
+			GuildState guild = CreateGuild(session, "Wolves");
 			WarfareState warfare = WarServices.StartWarfare(session.Server.State, "war_1", new[] { guild, CreateGuild(session, "Ravens") });
 			warfare.Kills.Add(new KillState { UserId = guild.CreatorId, GuildId = guild.Id, OutlawId = warfare.Distribution["m_1_4_enc_1"], Points = 10, Date = session.Server.State.Now });
 			StartAsOwner(session, guild);
@@ -172,7 +160,7 @@ public class WarTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			WarGuildState guild = CreateGuild(session, "Wolves");
+			GuildState guild = CreateGuild(session, "Wolves");
 			WarfareState warfare = WarServices.StartWarfare(session.Server.State, "war_1", new[] { guild, CreateGuild(session, "Ravens") });
 			int started = 0;
 			int finished = 0;
@@ -210,11 +198,11 @@ public class WarTests
 		{
 			// Midday of the day the tournament's registration is open, on the server's clock and the game's.
 			session.Server.State.ClockShift = new DateTime(2030, 1, 1, 12, 0, 0, DateTimeKind.Utc) - DateTime.UtcNow;
-			WarGuildState guild = CreateGuild(session, "Wolves");
+			GuildState guild = CreateGuild(session, "Wolves");
 			StartAsOwner(session, guild);
 			AppModel.Instance.SetServerTime(DateTime.Now + session.Server.State.ClockShift);
 
-			WarPanel warPanel = CreateWarPanel();
+			WarPanel warPanel = GuildWarPanel();
 			PaneNavigator.Instance.RequestPane(new PaneRequest("war_panel", null));
 			WarDeclarationPanel declaration = Pane<WarDeclarationPanel>(warPanel);
 			Assert.Equal("Bounty Hunt", declaration.view.textTitle.text);
@@ -238,7 +226,7 @@ public class WarTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			WarGuildState guild = CreateGuild(session, "Wolves");
+			GuildState guild = CreateGuild(session, "Wolves");
 			StartAsOwner(session, guild);
 
 			WarDeclarationPanel declaration = OpenWarDeclaration();
@@ -255,8 +243,8 @@ public class WarTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			WarGuildState guild = CreateGuild(session, "Wolves");
-			UserState member = JoinGuild(session, guild, WarGuildState.ROLE_BASIC, session.Server.State.Now.AddDays(-1));
+			GuildState guild = CreateGuild(session, "Wolves");
+			UserState member = JoinGuild(session, guild, GuildServices.ROLE_BASIC, session.Server.State.Now.AddDays(-1));
 			StartAs(session, member.Id);
 
 			OpenWarDeclaration().OnActionButtonClick();
@@ -269,7 +257,7 @@ public class WarTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			WarGuildState guild = CreateGuild(session, "Wolves");
+			GuildState guild = CreateGuild(session, "Wolves");
 			bool refreshed = false;
 			EventManager.AddListener(GuildEvent.GUILD_REFRESH, (source, data) => refreshed = true);
 			StartAsOwner(session, guild);
@@ -277,7 +265,7 @@ public class WarTests
 			WarDeclarationPanel declaration = OpenWarDeclaration();
 			lock (session.Server.State)
 			{
-				session.Server.State.WarGuilds.Remove(guild.Id);
+				session.Server.State.Guilds.Remove(guild.Id);
 			}
 			declaration.OnActionButtonClick();
 			AcceptPrompt(session, "WarDeclarationPanelConfirmationPromptPopUp");
@@ -290,11 +278,11 @@ public class WarTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			WarGuildState guild = CreateGuild(session, "Wolves");
+			GuildState guild = CreateGuild(session, "Wolves");
 			WarfareState warfare = WarServices.StartWarfare(session.Server.State, "war_1", new[] { guild, CreateGuild(session, "Ravens") });
 			// The day's war ends in two seconds; the member joined in its first minute.
 			warfare.CreationDate = warfare.CreationDate.AddDays(-1).AddSeconds(2);
-			UserState member = JoinGuild(session, guild, WarGuildState.ROLE_BASIC, warfare.CreationDate.AddMinutes(1));
+			UserState member = JoinGuild(session, guild, GuildServices.ROLE_BASIC, warfare.CreationDate.AddMinutes(1));
 			AppModel.Instance.AdminModel.updatePollingFrequency = 0.5f;
 			StartAs(session, member.Id);
 

@@ -37,6 +37,10 @@ namespace GameServerStub
 		public Dictionary<string, int> Donations = new Dictionary<string, int>();
 		public List<ChatMessageState> Chat = new List<ChatMessageState>();
 		public readonly List<ChatConnection> Connections = new List<ChatConnection>();
+		// Whether it waits for war opponents, its warfare and its tournament participation (kept by the war services).
+		public bool Match;
+		public WarfareState Warfare;
+		public ParticipationState Participation;
 	}
 
 	public class GuildRequestState
@@ -202,7 +206,7 @@ namespace GameServerStub
 		////////////////////
 
 		// The guild as Guild.Parse reads it; a full one also has its members, requests and donations.
-		private static Dictionary<string, object> GuildJson(GuildState guild, bool full)
+		public static Dictionary<string, object> GuildJson(GuildState guild, bool full)
 		{
 			Dictionary<string, object> json = new Dictionary<string, object>
 			{
@@ -221,7 +225,9 @@ namespace GameServerStub
 				{ "chatTopic", guild.ChatTopic },
 				{ "memberCount", guild.Members.Count },
 				{ "_flag", new Dictionary<string, object> { { "_foreground", guild.Flag[0] }, { "_background", guild.Flag[1] }, { "_foregroundColor", guild.Flag[2] }, { "_backgroundColor", guild.Flag[3] } } },
-				{ "_elements", guild.Elements.Select(e => new Dictionary<string, object> { { "level", e.Key }, { "_element", e.Value } }).ToList() }
+				{ "_elements", guild.Elements.Select(e => new Dictionary<string, object> { { "level", e.Key }, { "_element", e.Value } }).ToList() },
+				{ "match", guild.Match },
+				{ "warfaring", WarServices.IsActive(guild.Warfare) }
 			};
 			if (full)
 			{
@@ -293,16 +299,25 @@ namespace GameServerStub
 				.Select(g => GuildJson(g, false)).ToList();
 		}
 
-		// The guild of the id, or the user's own guild when no id is given.
+		// The guild of the id, or the user's own guild when no id is given, with its warfare and participation.
 		private static object Data(ServiceCall call)
 		{
+			GuildState guild;
 			if (!call.Has("guildId"))
 			{
-				GuildState own = GuildOf(call);
-				return own != null ? Reply(own, null) : Conflict(CONFLICT_USER_HAS_NOT_GUILD);
+				guild = GuildOf(call);
+				if (guild == null)
+				{
+					return Conflict(CONFLICT_USER_HAS_NOT_GUILD);
+				}
 			}
-			GuildState guild;
-			return call.State.Guilds.TryGetValue(call.String("guildId"), out guild) ? Reply(guild, null) : Conflict(CONFLICT_GUILD_NOT_FOUND);
+			else if (!call.State.Guilds.TryGetValue(call.String("guildId"), out guild))
+			{
+				return Conflict(CONFLICT_GUILD_NOT_FOUND);
+			}
+			Dictionary<string, object> reply = Reply(guild, null);
+			WarServices.AddGuildParts(call.State, guild.Id, reply);
+			return reply;
 		}
 
 		////////////////////

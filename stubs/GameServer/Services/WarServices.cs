@@ -7,33 +7,6 @@ using System.Text.Json;
 
 namespace GameServerStub
 {
-	// A guild as the war and tournament services keep it: its members by user id with their guild role and joining
-	// date, whether it waits for war opponents, its warfare and its tournament participation.
-	public class WarGuildState
-	{
-		public const int ROLE_BASIC = 1;
-		public const int ROLE_ELITE = 2;
-		public const int ROLE_OWNER = 4;
-
-		public string Id;
-		public string PublicId;
-		public string Name;
-		public int Level = 1;
-		public string CreatorId;
-		public string[] Flag;
-		public readonly Dictionary<string, int> Roles = new Dictionary<string, int>();
-		public readonly Dictionary<string, DateTime> JoinDates = new Dictionary<string, DateTime>();
-		public bool Match;
-		public WarfareState Warfare;
-		public ParticipationState Participation;
-
-		public void Join(UserState user, int role, DateTime date)
-		{
-			Roles[user.Id] = role;
-			JoinDates[user.Id] = date;
-		}
-	}
-
 	// An outlaw of a warfare's distribution or a tournament's drop pools captured by a user: infamy (war) or score (tournament).
 	public class KillState
 	{
@@ -53,7 +26,7 @@ namespace GameServerStub
 		public DateTime CreationDate;
 		public DateTime DistributionDate;
 		public bool Resolved;
-		public readonly List<WarGuildState> Guilds = new List<WarGuildState>();
+		public readonly List<GuildState> Guilds = new List<GuildState>();
 		public readonly Dictionary<string, string> Distribution = new Dictionary<string, string>();
 		public readonly List<KillState> Kills = new List<KillState>();
 	}
@@ -85,29 +58,16 @@ namespace GameServerStub
 		// STATE
 		////////////////////
 
-		// A new guild of level 1 with the first flag parts of the static model, the user its owner since the date.
-		public static WarGuildState CreateGuild(ServerState state, string name, UserState owner, DateTime date)
+		public static GuildState GuildOf(ServerState state, UserState user)
 		{
-			WarGuildState guild = new WarGuildState();
-			guild.Id = ServerState.NewId();
-			guild.PublicId = guild.Id.Substring(0, 6).ToUpperInvariant();
-			guild.Name = name;
-			guild.CreatorId = owner.Id;
-			guild.Flag = new string[] { FirstId(state, "SMFlagForeground"), FirstId(state, "SMFlagBackground"), FirstId(state, "SMFlagColor"), FirstId(state, "SMFlagColor") };
-			guild.Join(owner, WarGuildState.ROLE_OWNER, date);
-			state.WarGuilds[guild.Id] = guild;
-			return guild;
-		}
-
-		public static WarGuildState GuildOf(ServerState state, UserState user)
-		{
-			return state.WarGuilds.Values.FirstOrDefault(guild => guild.Roles.ContainsKey(user.Id));
+			GuildState guild;
+			return user.GuildId != null && state.Guilds.TryGetValue(user.GuildId, out guild) ? guild : null;
 		}
 
 		// A warfare of the war between the guilds, created now, with the war's first reward and its drop pool outlaws
 		// distributed, one each, to the first encounters of the missions the guilds' members have done, latest mission
 		// first, up to the war's redistributionKills.
-		public static WarfareState StartWarfare(ServerState state, string warId, IEnumerable<WarGuildState> guilds)
+		public static WarfareState StartWarfare(ServerState state, string warId, IEnumerable<GuildState> guilds)
 		{
 			JsonElement war = state.StaticModel.Find("SMWar", warId).Value;
 			WarfareState warfare = new WarfareState();
@@ -121,7 +81,7 @@ namespace GameServerStub
 			List<string> dropPools = Ids(war, "_dropPools");
 			List<JsonElement> outlaws = state.StaticModel.All("SMDropPoolOutlaw").Where(outlaw => dropPools.Contains(Text(outlaw, "_dropPool"))).ToList();
 			List<JsonElement> missions = warfare.Guilds
-				.SelectMany(guild => state.Users.Values.Where(user => guild.Roles.ContainsKey(user.Id)))
+				.SelectMany(guild => guild.Members)
 				.SelectMany(user => user.Missions).Distinct()
 				.Select(id => state.StaticModel.Find("SMMission", id)).Where(mission => mission.HasValue).Select(mission => mission.Value)
 				.OrderByDescending(mission => StaticModel.Int(mission, "index")).ToList();
@@ -131,7 +91,7 @@ namespace GameServerStub
 				warfare.Distribution[Ids(missions[i], "_encounters")[0]] = Text(outlaws[i], "_id");
 			}
 
-			foreach (WarGuildState guild in warfare.Guilds)
+			foreach (GuildState guild in warfare.Guilds)
 			{
 				guild.Match = false;
 				guild.Warfare = warfare;
@@ -149,7 +109,7 @@ namespace GameServerStub
 			}
 		}
 
-		private static bool IsActive(WarfareState warfare)
+		public static bool IsActive(WarfareState warfare)
 		{
 			return warfare != null && !warfare.Resolved;
 		}
@@ -162,13 +122,13 @@ namespace GameServerStub
 		// guildCount guilds wait, they enter a warfare, which the reply carries.
 		private static object WarDeclare(ServiceCall call)
 		{
-			WarGuildState guild = GuildOf(call.State, call.User);
+			GuildState guild = GuildOf(call.State, call.User);
 			if (guild == null)
 			{
 				return Conflict(CONFLICT_USER_HAS_NOT_GUILD);
 			}
 			JsonElement? war = OpenEvent(call.State, "SMWar");
-			if (guild.Roles[call.User.Id] == WarGuildState.ROLE_BASIC || !war.HasValue)
+			if (call.User.GuildRole == GuildServices.ROLE_BASIC || !war.HasValue)
 			{
 				return Conflict(CONFLICT_UNKNOWN);
 			}
@@ -177,7 +137,7 @@ namespace GameServerStub
 			if (!IsActive(guild.Warfare))
 			{
 				guild.Match = true;
-				List<WarGuildState> waiting = call.State.WarGuilds.Values.Where(other => other != guild && other.Match && !IsActive(other.Warfare)).ToList();
+				List<GuildState> waiting = call.State.Guilds.Values.Where(other => other != guild && other.Match && !IsActive(other.Warfare)).ToList();
 				int guildCount = StaticModel.Int(war.Value, "guildCount");
 				if (waiting.Count + 1 >= guildCount)
 				{
@@ -194,13 +154,13 @@ namespace GameServerStub
 		// The guild's owner or an elite registers the guild in the tournament open for registration.
 		private static object TournamentRegister(ServiceCall call)
 		{
-			WarGuildState guild = GuildOf(call.State, call.User);
+			GuildState guild = GuildOf(call.State, call.User);
 			if (guild == null)
 			{
 				return Conflict(CONFLICT_USER_HAS_NOT_GUILD);
 			}
 			JsonElement? tournament = OpenEvent(call.State, "SMTournament");
-			if (guild.Roles[call.User.Id] == WarGuildState.ROLE_BASIC || !tournament.HasValue)
+			if (call.User.GuildRole == GuildServices.ROLE_BASIC || !tournament.HasValue)
 			{
 				return Conflict(CONFLICT_UNKNOWN);
 			}
@@ -222,21 +182,14 @@ namespace GameServerStub
 		// Init: the user's guild (unless the reply has it already) with its warfare and participation.
 		public static void AddInitParts(ServerState state, UserState user, Dictionary<string, object> reply)
 		{
-			WarGuildState guild = GuildOf(state, user);
+			GuildState guild = GuildOf(state, user);
 			if (guild == null)
 			{
 				return;
 			}
-			Dictionary<string, object> userJson = (Dictionary<string, object>)reply["user"];
-			if (!userJson.ContainsKey("_guild"))
-			{
-				userJson["_guild"] = guild.Id;
-				userJson["guildRole"] = guild.Roles[user.Id];
-				userJson["guildDate"] = Date(guild.JoinDates[user.Id]);
-			}
 			if (!reply.ContainsKey("guild"))
 			{
-				reply["guild"] = GuildJson(state, guild);
+				reply["guild"] = GuildServices.GuildJson(guild, true);
 			}
 			AddGuildParts(state, guild.Id, reply);
 		}
@@ -244,8 +197,8 @@ namespace GameServerStub
 		// Guild: the guild's warfare (resolved once over) and participation.
 		public static void AddGuildParts(ServerState state, string guildId, Dictionary<string, object> reply)
 		{
-			WarGuildState guild;
-			if (!state.WarGuilds.TryGetValue(guildId, out guild))
+			GuildState guild;
+			if (!state.Guilds.TryGetValue(guildId, out guild))
 			{
 				return;
 			}
@@ -263,7 +216,7 @@ namespace GameServerStub
 		// Update: the warfare of the user's guild, resolved once over.
 		public static void AddUpdateParts(ServerState state, UserState user, Dictionary<string, object> reply)
 		{
-			WarGuildState guild = GuildOf(state, user);
+			GuildState guild = GuildOf(state, user);
 			if (guild != null && guild.Warfare != null)
 			{
 				ResolveIfOver(state, guild.Warfare);
@@ -275,38 +228,7 @@ namespace GameServerStub
 		// JSON
 		////////////////////
 
-		private static Dictionary<string, object> GuildJson(ServerState state, WarGuildState guild)
-		{
-			List<object> users = new List<object>();
-			foreach (KeyValuePair<string, int> member in guild.Roles)
-			{
-				UserState user = state.Users.Values.FirstOrDefault(u => u.Id == member.Key);
-				users.Add(new Dictionary<string, object>
-				{
-					{ "_id", member.Key },
-					{ "publicId", user != null ? user.PublicId : null },
-					{ "name", user != null ? user.Name : null },
-					{ "level", user != null ? user.Level : 1 },
-					{ "guildRole", member.Value },
-					{ "guildDate", Date(guild.JoinDates[member.Key]) }
-				});
-			}
-			return new Dictionary<string, object>
-			{
-				{ "_id", guild.Id },
-				{ "publicId", guild.PublicId },
-				{ "name", guild.Name },
-				{ "level", guild.Level },
-				{ "_flag", FlagJson(guild) },
-				{ "_creator", guild.CreatorId },
-				{ "_users", users },
-				{ "memberCount", users.Count },
-				{ "match", guild.Match },
-				{ "warfaring", IsActive(guild.Warfare) }
-			};
-		}
-
-		private static Dictionary<string, object> FlagJson(WarGuildState guild)
+		private static Dictionary<string, object> FlagJson(GuildState guild)
 		{
 			return new Dictionary<string, object>
 			{
@@ -320,7 +242,7 @@ namespace GameServerStub
 		private static Dictionary<string, object> WarfareJson(WarfareState warfare)
 		{
 			List<object> guilds = new List<object>();
-			foreach (WarGuildState guild in warfare.Guilds)
+			foreach (GuildState guild in warfare.Guilds)
 			{
 				guilds.Add(new Dictionary<string, object> { { "_id", guild.Id }, { "name", guild.Name }, { "_flag", FlagJson(guild) } });
 			}
@@ -397,11 +319,6 @@ namespace GameServerStub
 				}
 			}
 			return null;
-		}
-
-		private static string FirstId(ServerState state, string className)
-		{
-			return state.StaticModel.All(className).Select(obj => Text(obj, "_id")).FirstOrDefault();
 		}
 
 		private static string Text(JsonElement obj, string field)

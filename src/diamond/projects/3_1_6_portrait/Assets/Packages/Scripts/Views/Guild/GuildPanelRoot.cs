@@ -52,6 +52,10 @@ public class GuildPanelRoot : GuildPanel
 		// The wars tab: WarPanel shows the war and tournament panes held in its innerPane.
 		WarPanel warPanel = this.AddPane<WarPanel>("WarPanel", "war_panel", this.mainTabContainer);
 		this.AddTab(this.mainTabContainer, warPanel);
+		this.AddPane<WarHomePanel>("WarHomePanel", "war_home_panel", warPanel.innerPane);
+		this.AddPane<WarDeclarationPanel>("WarDeclarationPanel", "war_declaration_panel", warPanel.innerPane);
+		this.AddPane<WarRulesPanel>("WarRulesPanel", "war_rules_panel", warPanel.innerPane);
+		this.AddPane<TournamentHomePanel>("TournamentHomePanel", "tournament_home_panel", warPanel.innerPane);
 
 		this.AddTab(memberTabContainer, this.AddPane<GuildMainPanel>("GuildMainPanel", "main", memberTabContainer));
 		this.AddTab(memberTabContainer, this.AddPane<GuildExplorerPanel>("GuildExplorerPanel", "explorer", memberTabContainer));
