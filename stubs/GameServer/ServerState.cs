@@ -32,8 +32,6 @@ namespace GameServerStub
 		public readonly List<Dictionary<string, object>> Messages = new List<Dictionary<string, object>>();
 		// Receipts of the store purchases already validated.
 		public readonly HashSet<string> IAPReceipts = new HashSet<string>();
-		// Guilds by id, as the war and tournament services keep them.
-		public readonly Dictionary<string, WarGuildState> WarGuilds = new Dictionary<string, WarGuildState>();
 		// Added to the real UTC time to give the server's time (dates it writes, wars and tournaments open).
 		public TimeSpan ClockShift = TimeSpan.Zero;
 
@@ -41,6 +39,9 @@ namespace GameServerStub
 		{
 			get { return DateTime.UtcNow + ClockShift; }
 		}
+		// The guilds by id, and the cobalt a guild element change costs (the admin settings' guildElementChangeCobaltCost).
+		public readonly Dictionary<string, GuildState> Guilds = new Dictionary<string, GuildState>();
+		public int GuildElementChangeCobaltCost = 20;
 
 		private int publicIdCounter = 100000;
 
