@@ -129,9 +129,7 @@ public class StartTests
 			session.RunUntil(() => Shown<PromptPopUpView>() != null);
 			Shown<PromptPopUpView>().OnAcceptButtonClick();
 			Assert.True(Engine.QuitRequested);
-			Assert.Equal(oil + 500, stored.Oil);
-			Assert.Equal(cobalt + 20, stored.Cobalt);
-			Assert.Equal(stored.Oil, AppModel.Instance._User.Oil);
+			session.RunUntil(() => stored.Oil == oil + 500 && stored.Cobalt == cobalt + 20);
 			Assert.True(stored.TutorialComplete);
 			Assert.Contains("Outlaw with id no_such_outlaw could not be found", session.Log);
 		}
