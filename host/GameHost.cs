@@ -97,5 +97,6 @@ public static class GameHost
 			}
 			Thread.Sleep(15);
 		}
+		Engine.Quit();
 	}
 }

@@ -20,6 +20,7 @@ public class AreaTests
 	[Fact] public void TutorialMissionVictoryCompletesTheTutorialAndOpensTheFirstArea() { Isolated.Run(typeof(AreaTests), nameof(TutorialCompletes)); }
 	[Fact] public void LossShowsTheLossPanelAndUnlocksNothing() { Isolated.Run(typeof(AreaTests), nameof(LossUnlocksNothing)); }
 	[Fact] public void VictoryInTheLastMissionOfAnAreaUnlocksTheNextArea() { Isolated.Run(typeof(AreaTests), nameof(VictoryUnlocksArea)); }
+	[Fact] public void OutlawsOverTheSlotsWithTooLittleCobaltForASlotOfferTheShop() { Isolated.Run(typeof(AreaTests), nameof(SlotOverflowOffersShop)); }
 
 	////////////////////
 	// HELPERS
@@ -349,6 +350,24 @@ public class AreaTests
 			Assert.Equal("area_2", PlayerPrefs.GetString("furthest_mission_area"));
 			Assert.False(Region("area_2").MissionRegionData.Hidden);
 			Assert.True(Flag("m_2_1").Unlocked);
+		}
+	}
+
+	public static void SlotOverflowOffersShop()
+	{
+		using (GameSession session = new GameSession())
+		{
+			UserState stored = AreaUser(session);
+			session.Server.State.AwardOutlaw(stored, "outlaw_tide");
+			stored.Slots = 1;
+			stored.Cobalt = 0;
+			StartToArea(session);
+			AcceptMission(session, "m_1_1");
+			Prompt("OutlawSlotOverflowPromptPopUp").OnAcceptButtonClick();
+			session.Run(0.2f);
+			Prompt("GoToShopPromptPopUp").OnAcceptButtonClick();
+			session.RunUntil(() => Engine.LoadedScene == (int)Scene.SHOP);
+			Assert.Equal(1, stored.Slots);
 		}
 	}
 }

@@ -15,6 +15,7 @@ public class MiscTests
 	[Fact] public void NewMessagesRaiseTheRoosterAndReadOnesAreKept() { Isolated.Run(typeof(MiscTests), nameof(Messages)); }
 	[Fact] public void ObsoleteStaticModelIsReloadedAndTheCallRetried() { Isolated.Run(typeof(MiscTests), nameof(StaticModelRefresh)); }
 	[Fact] public void ConsoleCommandsRunFromTheHost() { Isolated.Run(typeof(MiscTests), nameof(ConsoleCommands)); }
+	[Fact] public void QuittingSchedulesTheEnergyAndReminderNotificationsAndCallsQuit() { Isolated.Run(typeof(MiscTests), nameof(QuitNotifications)); }
 
 	private static GameServerStub.UserState user;
 
@@ -238,6 +239,18 @@ public class MiscTests
 			Assert.False(PlayerPrefs.HasKey("privateId"));
 			Object.FindObjectOfType<PromptPopUpView>().OnAcceptButtonClick();
 			Assert.True(Engine.QuitRequested);
+		}
+	}
+
+	public static void QuitNotifications()
+	{
+		using (GameSession session = new GameSession())
+		{
+			session.StartInArea((state, stored) => stored.Energy = 0);
+			Engine.Quit();
+			Assert.Equal(2, PersistentModelManager.persistentModel.androidLocalNotificationIds.Count);
+			session.RunUntil(() => Engine.QuitRequested);
+			Assert.Contains("/quit 200", session.Log);
 		}
 	}
 }

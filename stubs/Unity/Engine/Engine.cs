@@ -111,6 +111,18 @@ namespace UnityEngine
 			LoadPendingScene();
 		}
 
+		/// Ends the run as the player quits: every live component gets OnApplicationQuit.
+		public static void Quit()
+		{
+			foreach (Component c in liveComponents.ToArray())
+			{
+				if (!c.isDestroyed)
+				{
+					CallMessage(c, "OnApplicationQuit");
+				}
+			}
+		}
+
 		/// Destroys every object and clears coroutines, invokes, scenes loaded and time; plug-in frame hooks stay.
 		public static void Reset()
 		{
