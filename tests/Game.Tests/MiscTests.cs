@@ -249,8 +249,8 @@ public class MiscTests
 			session.StartInArea((state, stored) => stored.Energy = 0);
 			Engine.Quit();
 			Assert.Equal(2, PersistentModelManager.persistentModel.androidLocalNotificationIds.Count);
-			session.RunUntil(() => Engine.QuitRequested);
-			Assert.Contains("/quit 200", session.Log);
+			Assert.True(Engine.QuitRequested);
+			session.RunUntil(() => session.Log.Contains("/quit 200"));
 		}
 	}
 }
