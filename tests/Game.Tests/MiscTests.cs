@@ -19,17 +19,10 @@ public class MiscTests
 
 	private static GameServerStub.UserState user;
 
-	/// A user with the tutorial done, started to the AREA scene.
+	/// A user with the tutorial done and outlaw_blaze in the squad, started to the AREA scene.
 	private static GameSession StartInArea(GameSession session)
 	{
-		user = session.Server.State.CreateUser();
-		user.TutorialComplete = true;
-		user.NameSelected = true;
-		user.StarterSelected = true;
-		user.Squad.Add(session.Server.State.AwardOutlaw(user, "outlaw_blaze").Id);
-		PlayerPrefs.SetString("privateId", user.PrivateId);
-		session.Start();
-		session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
+		user = session.StartInArea((state, stored) => stored.Squad.Add(state.AwardOutlaw(stored, "outlaw_blaze").Id));
 		return session;
 	}
 

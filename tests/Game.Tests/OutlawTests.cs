@@ -290,13 +290,7 @@ public class OutlawTests
 	private static GameSession StartInArea(Action<ServerState, UserState> setUp)
 	{
 		GameSession session = new GameSession();
-		UserState user = session.Server.State.CreateUser();
-		user.NameSelected = user.StarterSelected = user.TutorialComplete = user.FirstSquadSet = true;
-		setUp(session.Server.State, user);
-		PlayerPrefs.SetString("privateId", user.PrivateId);
-		session.Start();
-		session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
-		session.Run(0.5f);
+		session.StartInArea(setUp);
 		return session;
 	}
 
