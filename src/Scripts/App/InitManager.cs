@@ -99,9 +99,24 @@ public static class InitManager
 	// POST LOGIN METHODS
 	////////////////////
 
+	/// <summary>
+	/// Analytics for the signed-in user, and the server's time, which the app's dates are offset by.
+	/// </summary>
 	public static void InitAnalyticManager()
 	{
 		AnalyticManager.Init(AppModel.Instance._User.Id);
+		ServiceManager.CallTimeService(InitManager.OnCallTimeServiceResponse);
+	}
+
+	private static void OnCallTimeServiceResponse(IServiceRequest request, IServiceResponse response, object responseData, object customData)
+	{
+		Dictionary<string, object> data = responseData as Dictionary<string, object>;
+
+		if (data != null && data.ContainsKey("time"))
+		{
+			DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			AppModel.Instance.SetServerTime(epoch.AddMilliseconds(Convert.ToInt64(data["time"])).ToLocalTime());
+		}
 	}
 
 	public static void InitAdjustManager()
