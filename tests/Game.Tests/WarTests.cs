@@ -200,7 +200,7 @@ public class WarTests
 			session.Server.State.ClockShift = new DateTime(2030, 1, 1, 12, 0, 0, DateTimeKind.Utc) - DateTime.UtcNow;
 			GuildState guild = CreateGuild(session, "Wolves");
 			StartAsOwner(session, guild);
-			AppModel.Instance.SetServerTime(DateTime.Now + session.Server.State.ClockShift);
+			session.RunUntil(() => AppModel.Instance.ServerTime.Year == 2030);
 
 			WarPanel warPanel = GuildWarPanel();
 			PaneNavigator.Instance.RequestPane(new PaneRequest("war_panel", null));
