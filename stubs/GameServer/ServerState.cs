@@ -14,16 +14,16 @@ namespace GameServerStub
 
 	public class ServerState
 	{
+		// How replies write dates, as the game's parsers read them.
+		public const string DATE_FORMAT = "yyyy-MM-dd'T'HH:mm:ss.fff'Z'";
+
 		// Settings: init answers code 1 to a client whose version number is below MinVersionNumber.
 		public int MinVersionNumber = 0;
-		// The cobalt a continue after a defeat costs (the admin settings' battleContinueCobaltCost).
-		public int BattleContinueCobaltCost = 10;
 		public string DefaultUserName = "Player";
 		public int StartingOil = 500;
 		public int StartingCobalt = 20;
 		public int StartingSlots = 20;
-		// The cobalt an energy refill costs (the admin settings' refillEnergyCobaltCost) and the guild tokens a borrowed leader brings.
-		public int RefillEnergyCobaltCost = 10;
+		// The guild tokens a borrowed leader brings.
 		public int LeaderTokens = 5;
 
 		public readonly StaticModel StaticModel;
@@ -41,9 +41,8 @@ namespace GameServerStub
 		{
 			get { return DateTime.UtcNow + ClockShift; }
 		}
-		// The guilds by id, and the cobalt a guild element change costs (the admin settings' guildElementChangeCobaltCost).
+		// The guilds by id.
 		public readonly Dictionary<string, GuildState> Guilds = new Dictionary<string, GuildState>();
-		public int GuildElementChangeCobaltCost = 20;
 
 		private int publicIdCounter = 100000;
 

@@ -13,6 +13,7 @@ namespace GameServerStub
 		public readonly string Folder;
 		// The file as read: the static model file the server hands out (GET static/staticmodel/<version>.json).
 		public readonly string Text;
+		private JsonElement admin;
 
 		public StaticModel(string path)
 		{
@@ -33,6 +34,19 @@ namespace GameServerStub
 					classes[smClass.Name] = objects;
 				}
 			}
+		}
+
+		// A value of the admin settings the game ships beside its static model (AdminModel.json).
+		public JsonElement Admin(string key)
+		{
+			if (admin.ValueKind == JsonValueKind.Undefined)
+			{
+				using (JsonDocument document = JsonDocument.Parse(File.ReadAllText(Path.Combine(Folder, "AdminModel.json"))))
+				{
+					admin = document.RootElement.Clone();
+				}
+			}
+			return admin.GetProperty(key);
 		}
 
 		public IEnumerable<JsonElement> All(string className)

@@ -69,6 +69,16 @@ namespace GameServerStub
 		public DateTime GuildDate;
 		public List<GiftState> Gifts = new List<GiftState>();
 
+		// Takes the cobalt a purchase costs; a user without it is refused.
+		public void SpendCobalt(int cost)
+		{
+			if (Cobalt < cost)
+			{
+				throw new ServiceException(400, "not enough cobalt");
+			}
+			Cobalt -= cost;
+		}
+
 		// Adds the energy recovered since EnergyDate, one point per recoveryRate ms up to maxEnergy; returns the ms since the last point.
 		public int RecoverEnergy(DateTime now, int recoveryRate, int maxEnergy)
 		{
@@ -125,7 +135,7 @@ namespace GameServerStub
 			{
 				json["_guild"] = GuildId;
 				json["guildRole"] = GuildRole;
-				json["guildDate"] = GuildDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+				json["guildDate"] = GuildDate.ToString(ServerState.DATE_FORMAT);
 			}
 			return json;
 		}

@@ -53,11 +53,7 @@ namespace GameServerStub
 		private static object EnergyRefill(ServiceCall call)
 		{
 			UserState user = call.User;
-			if (user.Cobalt < call.State.RefillEnergyCobaltCost)
-			{
-				throw new ServiceException(400, "not enough cobalt");
-			}
-			user.Cobalt -= call.State.RefillEnergyCobaltCost;
+			user.SpendCobalt(call.State.StaticModel.Admin("refillEnergyCobaltCost").GetInt32());
 			user.Energy = call.State.MaxEnergy(user);
 			user.EnergyDate = DateTime.UtcNow;
 			return UserReply(user);

@@ -23,11 +23,7 @@ namespace GameServerStub
 			{
 				throw new ServiceException(400, "no mission started");
 			}
-			if (user.Cobalt < call.State.BattleContinueCobaltCost)
-			{
-				throw new ServiceException(400, "not enough cobalt");
-			}
-			user.Cobalt -= call.State.BattleContinueCobaltCost;
+			user.SpendCobalt(call.State.StaticModel.Admin("battleContinueCobaltCost").GetInt32());
 			return new Dictionary<string, object> { { "user", user.ToJson() } };
 		}
 

@@ -103,7 +103,6 @@ namespace GameServerStub
 		private const int CONFLICT_USER_HAS_NOT_GUILD = 2;
 
 		private const int GUILDS_PER_PAGE = 20;
-		private const string DATE_FORMAT = "yyyy-MM-dd'T'HH:mm:ss.fff'Z'";
 
 		public static void Register(GameServer server)
 		{
@@ -217,7 +216,7 @@ namespace GameServerStub
 				{ "web", guild.Web },
 				{ "minRank", guild.MinRank },
 				{ "open", guild.Open },
-				{ "creationDate", guild.CreationDate.ToString(DATE_FORMAT) },
+				{ "creationDate", guild.CreationDate.ToString(ServerState.DATE_FORMAT) },
 				{ "level", guild.Level },
 				{ "xp", guild.Xp },
 				{ "tokens", guild.Tokens },
@@ -233,7 +232,7 @@ namespace GameServerStub
 			{
 				json["_creator"] = guild.CreatorId;
 				json["_users"] = guild.Members.Select(MemberJson).ToList();
-				json["_requests"] = guild.Requests.Select(r => new Dictionary<string, object> { { "_id", r.Id }, { "_user", MemberJson(r.User) }, { "date", r.Date.ToString(DATE_FORMAT) } }).ToList();
+				json["_requests"] = guild.Requests.Select(r => new Dictionary<string, object> { { "_id", r.Id }, { "_user", MemberJson(r.User) }, { "date", r.Date.ToString(ServerState.DATE_FORMAT) } }).ToList();
 				json["_donations"] = guild.Donations.Select(d => new Dictionary<string, object> { { "_user", new Dictionary<string, object> { { "_id", d.Key } } }, { "tokens", d.Value } }).ToList();
 			}
 			return json;
@@ -249,7 +248,7 @@ namespace GameServerStub
 				{ "name", user.Name },
 				{ "level", user.Level },
 				{ "guildRole", user.GuildRole },
-				{ "guildDate", user.GuildDate.ToString(DATE_FORMAT) },
+				{ "guildDate", user.GuildDate.ToString(ServerState.DATE_FORMAT) },
 				{ "_outlaws", user.Outlaws.Where(o => user.Squad.Contains(o.Id)).Select(o => o.ToJson()).ToList() },
 				{ "_squad", user.Squad }
 			};
@@ -381,11 +380,7 @@ namespace GameServerStub
 			}
 			if (guild.Elements.ContainsKey(level))
 			{
-				if (call.User.Cobalt < call.State.GuildElementChangeCobaltCost)
-				{
-					throw new ServiceException(400, "not enough cobalt");
-				}
-				call.User.Cobalt -= call.State.GuildElementChangeCobaltCost;
+				call.User.SpendCobalt(call.State.StaticModel.Admin("guildElementChangeCobaltCost").GetInt32());
 			}
 			guild.Elements[level] = elementId;
 			return Reply(guild, call.User);
@@ -565,7 +560,7 @@ namespace GameServerStub
 
 		private static object GiftList(ServiceCall call)
 		{
-			return call.User.Gifts.Select(g => new Dictionary<string, object> { { "_id", g.Id }, { "_giftItem", g.GiftItemId }, { "creationDate", g.CreationDate.ToString(DATE_FORMAT) } }).ToList();
+			return call.User.Gifts.Select(g => new Dictionary<string, object> { { "_id", g.Id }, { "_giftItem", g.GiftItemId }, { "creationDate", g.CreationDate.ToString(ServerState.DATE_FORMAT) } }).ToList();
 		}
 
 		// Gives the user the content packs of the gift's static item.

@@ -1,7 +1,6 @@
 // Services of machines, shop purchases and video ads, and the daily reward the init reply announces.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 
@@ -9,8 +8,6 @@ namespace GameServerStub
 {
 	public static class LotteryServices
 	{
-		private const string ADMIN_MODEL = "AdminModel.json";
-
 		public static void Register(GameServer server)
 		{
 			server.AddService("lottery/machine/basic", MachineBasic);
@@ -24,7 +21,7 @@ namespace GameServerStub
 		{
 			UserState user = call.User;
 			int spins = call.Int("spins");
-			int cost = spins * AdminInt(call.State, "basicMachineGuildTokenCost");
+			int cost = spins * call.State.StaticModel.Admin("basicMachineGuildTokenCost").GetInt32();
 			if (spins < 1 || user.GuildTokens < cost)
 			{
 				throw new ServiceException(400, "not enough guild tokens");
@@ -37,12 +34,7 @@ namespace GameServerStub
 		private static object MachinePremium(ServiceCall call)
 		{
 			UserState user = call.User;
-			int cost = AdminInt(call.State, "premiumMachineCobaltCost");
-			if (user.Cobalt < cost)
-			{
-				throw new ServiceException(400, "not enough cobalt");
-			}
-			user.Cobalt -= cost;
+			user.SpendCobalt(call.State.StaticModel.Admin("premiumMachineCobaltCost").GetInt32());
 			return MachineReply(call.State, user, "premium", "premWeight", 1);
 		}
 
@@ -134,7 +126,7 @@ namespace GameServerStub
 				{
 					{ "_id", ServerState.NewId() },
 					{ "_giftItem", g.GetString() },
-					{ "creationDate", DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'") }
+					{ "creationDate", DateTime.UtcNow.ToString(ServerState.DATE_FORMAT) }
 				}).ToList();
 			}
 			reply["user"] = user.ToJson();
@@ -223,16 +215,6 @@ namespace GameServerStub
 			int min = (int)reward.GetProperty(prefix + "Base").GetDouble();
 			int max = (int)reward.GetProperty(prefix + "Max").GetDouble();
 			return Random.Shared.Next(min, max + 1);
-		}
-
-		// A number of the admin settings the game ships beside its static model.
-		private static int AdminInt(ServerState state, string key)
-		{
-			string path = Path.Combine(state.StaticModel.Folder, ADMIN_MODEL);
-			using (JsonDocument admin = JsonDocument.Parse(File.ReadAllText(path)))
-			{
-				return admin.RootElement.GetProperty(key).GetInt32();
-			}
 		}
 	}
 }

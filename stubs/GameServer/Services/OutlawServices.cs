@@ -1,7 +1,6 @@
 // Services of outlaws: slots, selling, squad, forge, evolution.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.Json;
 
 namespace GameServerStub
@@ -123,7 +122,7 @@ namespace GameServerStub
 				user.Outlaws.Remove(outlaw);
 			}
 			JsonElement smBuilt = SMOutlaw(call, built);
-			built.Level = Math.Min(OutlawCurve.LevelFromXP(model.Folder, built.Xp, smBuilt.GetProperty("maxXPTier").GetSingle()), StaticModel.Int(smBuilt, "levelCap"));
+			built.Level = Math.Min(OutlawCurve.LevelFromXP(model, built.Xp, smBuilt.GetProperty("maxXPTier").GetSingle()), StaticModel.Int(smBuilt, "levelCap"));
 			user.Oil -= oil;
 			user.FirstOutlawBuilt = true;
 			return UserReply(user);
@@ -210,28 +209,22 @@ namespace GameServerStub
 		// The game's outlaw level curve, with the values of the admin settings it ships beside the static model.
 		private static class OutlawCurve
 		{
-			private static JsonElement admin;
-
-			public static int LevelFromXP(string folder, int xp, float maxXPTier)
+			public static int LevelFromXP(StaticModel model, int xp, float maxXPTier)
 			{
-				if (admin.ValueKind == JsonValueKind.Undefined)
-				{
-					admin = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "AdminModel.json"))).RootElement.Clone();
-				}
 				int level = 0;
-				while (RequiredXP(level + 1, maxXPTier) <= xp)
+				while (RequiredXP(model, level + 1, maxXPTier) <= xp)
 				{
 					level++;
 				}
 				return level;
 			}
 
-			private static int RequiredXP(int level, float maxXPTier)
+			private static int RequiredXP(StaticModel model, int level, float maxXPTier)
 			{
-				float maxXP = admin.GetProperty("maxXPTierMultiplierFactor").GetSingle() * maxXPTier;
-				float normalizedLevel = (level - 1.0f) / (admin.GetProperty("outlawLevelCap").GetSingle() - 1.0f);
-				float xpFromCurve = maxXP * (float)Math.Pow(normalizedLevel, admin.GetProperty("outlawLevelCurveFactor").GetSingle());
-				float xpFromBase = (level - 1.0f) * admin.GetProperty("outlawBaseLevel").GetSingle();
+				float maxXP = model.Admin("maxXPTierMultiplierFactor").GetSingle() * maxXPTier;
+				float normalizedLevel = (level - 1.0f) / (model.Admin("outlawLevelCap").GetSingle() - 1.0f);
+				float xpFromCurve = maxXP * (float)Math.Pow(normalizedLevel, model.Admin("outlawLevelCurveFactor").GetSingle());
+				float xpFromBase = (level - 1.0f) * model.Admin("outlawBaseLevel").GetSingle();
 				return (int)Math.Round(Math.Max(xpFromCurve, xpFromBase), MidpointRounding.ToEven);
 			}
 		}

@@ -46,7 +46,6 @@ namespace GameServerStub
 	{
 		private const int CONFLICT_UNKNOWN = 0;
 		private const int CONFLICT_USER_HAS_NOT_GUILD = 2;
-		private const string DATE_FORMAT = "yyyy-MM-dd'T'HH:mm:ss.fff'Z'";
 
 		public static void Register(GameServer server)
 		{
@@ -340,7 +339,7 @@ namespace GameServerStub
 
 		private static string Date(DateTime date)
 		{
-			return date.ToString(DATE_FORMAT, CultureInfo.InvariantCulture);
+			return date.ToString(ServerState.DATE_FORMAT, CultureInfo.InvariantCulture);
 		}
 
 		private static object Conflict(int conflict)
