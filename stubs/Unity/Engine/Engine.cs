@@ -240,6 +240,7 @@ namespace UnityEngine
 			if (go.isPlaceholder)
 			{
 				FillSerializedFields(c, go.placeholderDepth, go);
+				PrefabData.ApplyComponent(c);
 			}
 			liveComponents.Add(c);
 			if (go.activeInHierarchy)
@@ -764,6 +765,7 @@ namespace UnityEngine
 			loadedScene = index;
 			KeyValuePair<string, Type> scene = scenes[index];
 			Debug.Log("Loading scene " + index + " (" + scene.Key + ")");
+			PrefabData.BuildScene(scene.Key);
 			GameObject sceneRoot = new GameObject(scene.Value.Name);
 			sceneRoot.isPlaceholder = true;
 			LoadedSceneRoot = sceneRoot.AddComponent(scene.Value);

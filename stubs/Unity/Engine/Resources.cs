@@ -1,5 +1,5 @@
 // Stand-in for Unity's Resources: text assets read from the game's Resources folder; every other asset is absent art,
-// a blank placeholder of the asked type named after its path.
+// a blank placeholder of the asked type named after its path, a prefab with what Prefabs.json says it holds.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,13 +40,11 @@ namespace UnityEngine
 				}
 				asset = new TextAsset(File.ReadAllText(file));
 			}
-			else if (type == typeof(GameObject) || type == typeof(Object))
+			else if (type == typeof(GameObject) || type == typeof(Object) || typeof(Component).IsAssignableFrom(type))
 			{
-				asset = Engine.CreatePlaceholder(Path.GetFileName(path), true, null, 0);
-			}
-			else if (typeof(Component).IsAssignableFrom(type))
-			{
-				asset = Engine.CreatePlaceholder(Path.GetFileName(path), true, null, 0).GetComponent(type);
+				GameObject prefab = Engine.CreatePlaceholder(Path.GetFileName(path), true, null, 0);
+				PrefabData.ApplyPrefab(prefab, path);
+				asset = typeof(Component).IsAssignableFrom(type) ? (Object)prefab.GetComponent(type) : prefab;
 			}
 			else
 			{
