@@ -18,7 +18,6 @@ public class AreaTests
 	[Fact] public void RefusedMissionStartShowsAnErrorAndGivesTheMapBack() { Isolated.Run(typeof(AreaTests), nameof(MissionStartRefused)); }
 	[Fact] public void NameTheServerRefusesCanBeEnteredAgain() { Isolated.Run(typeof(AreaTests), nameof(NameRefused)); }
 	[Fact] public void TutorialMissionVictoryCompletesTheTutorialAndOpensTheFirstArea() { Isolated.Run(typeof(AreaTests), nameof(TutorialCompletes)); }
-	[Fact] public void LossShowsTheLossPanelAndUnlocksNothing() { Isolated.Run(typeof(AreaTests), nameof(LossUnlocksNothing)); }
 	[Fact] public void VictoryInTheLastMissionOfAnAreaUnlocksTheNextArea() { Isolated.Run(typeof(AreaTests), nameof(VictoryUnlocksArea)); }
 	[Fact] public void OutlawsOverTheSlotsWithTooLittleCobaltForASlotOfferTheShop() { Isolated.Run(typeof(AreaTests), nameof(SlotOverflowOffersShop)); }
 
@@ -57,14 +56,20 @@ public class AreaTests
 		WaitForArea(session);
 	}
 
-	/// Comes back to the map from a battle of the mission as Battle does: the user as the completion service answers it, then AREA with the result.
-	private static void ReturnFromBattle(GameSession session, UserState stored, bool victory, string missionId)
+	/// Plays the mission as the user does (its flag, the launch, the confirmation when one is asked for), wins it with the console's CompleteMission
+	/// and presses OK on the victory screen.
+	private static void WinMission(GameSession session, string missionId)
 	{
-		User user = AppModel.Instance._User;
-		user.Parse(MiniJSON.Json.Deserialize(JsonSerializer.Serialize(stored.ToJson())) as Dictionary<string, object>);
-		Mission mission = new Mission(new Dictionary<string, object> { { "mission", missionId }, { "seed", 1 }, { "encounters", new List<object>() } });
-		BattleVictory result = victory ? new BattleVictory(mission, user.Level, user.XP, new List<string>(), 0) : new BattleLoss(mission, new List<string>());
-		App.Instance.TryLoadSceneRequestDispatch(Scene.AREA, new Dictionary<string, object> { { "battleVictory", result } });
+		AcceptMission(session, missionId);
+		session.RunUntil(() => Shown<MissionConfirmationPanelPopUpView>() != null || Engine.LoadedScene == (int)Scene.BATTLE);
+		if (Shown<MissionConfirmationPanelPopUpView>() != null)
+		{
+			Shown<MissionConfirmationPanelPopUpView>().OnAcceptButtonClick();
+		}
+		session.RunUntil(() => Engine.LoadedScene == (int)Scene.BATTLE && Battle.Instance != null && Battle.Instance.State == BattleState.WAITING_FOR_ACTION);
+		Opencoding.Console.DebugConsole.RunCommand("CompleteMission");
+		session.RunUntil(() => GameObject.Find("BattleVictory") != null);
+		GameObject.Find("BattleVictory").SendMessage("OnOkClick");
 		WaitForArea(session);
 	}
 
@@ -98,11 +103,19 @@ public class AreaTests
 		return Object.FindObjectsOfType<PromptPopUpView>().SingleOrDefault(prompt => prompt.Id == id);
 	}
 
+	/// Taps the mission's flag as a pointer does: down and up on it.
+	private static void TapFlag(GameSession session, string missionId)
+	{
+		GameObject flag = GameObject.Find(missionId);
+		flag.SendMessage("OnFlagDown");
+		flag.SendMessage("OnFlagUp");
+		session.Run(0.2f);
+	}
+
 	/// Taps the mission's flag and accepts it in the info panel.
 	private static void AcceptMission(GameSession session, string missionId)
 	{
-		EventManager.DispatchEvent(Flag(missionId), "AreaViewEvent.MISSION_TAP");
-		session.Run(0.2f);
+		TapFlag(session, missionId);
 		Shown<MissionInfoPanelView>().OnLaunchMissionClick();
 		session.Run(0.5f);
 	}
@@ -142,8 +155,7 @@ public class AreaTests
 			UserState stored = AreaUser(session);
 			StartToArea(session);
 
-			EventManager.DispatchEvent(Flag("m_1_1"), "AreaViewEvent.MISSION_TAP");
-			session.Run(0.2f);
+			TapFlag(session, "m_1_1");
 			MissionInfoPanelView info = Shown<MissionInfoPanelView>();
 			Assert.Equal(LocalisationManager.Get("m_1_1_name"), TextOf(info, "missionNameText"));
 			info.OnLaunchMissionClick();
@@ -214,8 +226,7 @@ public class AreaTests
 			bool unlocked = false;
 			EventManager.AddListener("AreaViewEvent.NEW_MISSION_UNLOCK_ANIMATION_COMPLETE", (source, data) => unlocked = true);
 
-			stored.Missions.Add("m_1_1");
-			ReturnFromBattle(session, stored, true, "m_1_1");
+			WinMission(session, "m_1_1");
 			VictoryPanelView panel = Shown<VictoryPanelView>();
 			Assert.Equal("AreaVictoryPanel", panel.name);
 			Assert.Equal(LocalisationManager.Get("battle_victory_title"), TextOf(panel, "titleText"));
@@ -258,6 +269,7 @@ public class AreaTests
 			StartToArea(session);
 
 			AcceptMission(session, "m_1_1");
+			session.RunUntil(() => Shown<MissionConfirmationPanelPopUpView>() != null);
 			stored.Energy = 0;
 			Shown<MissionConfirmationPanelPopUpView>().OnAcceptButtonClick();
 			session.RunUntil(() => Prompt("ErrorPopUp") != null);
@@ -303,31 +315,11 @@ public class AreaTests
 			StartToArea(session);
 			Assert.True(Flag("m_tutorial_1").Unlocked);
 
-			stored.Missions.Add("m_tutorial_1");
-			ReturnFromBattle(session, stored, true, "m_tutorial_1");
+			WinMission(session, "m_tutorial_1");
 			session.RunUntil(() => AppModel.Instance._User.TutorialComplete);
 
 			Assert.True(stored.TutorialComplete);
 			Assert.True(Flag("m_1_1").Unlocked);
-		}
-	}
-
-	public static void LossUnlocksNothing()
-	{
-		using (GameSession session = new GameSession())
-		{
-			UserState stored = AreaUser(session);
-			StartToArea(session);
-
-			ReturnFromBattle(session, stored, false, "m_1_1");
-			VictoryPanelView panel = Shown<VictoryPanelView>();
-			Assert.Equal("AreaLossPanel", panel.name);
-			Assert.Equal(LocalisationManager.Get("victory_panel_lose_title"), TextOf(panel, "titleText"));
-
-			panel.OnCloseButtonClick();
-			session.Run(1.5f);
-			Assert.True(Flag("m_1_1").Unlocked && !Flag("m_1_1").Beaten);
-			Assert.False(Flag("m_1_2").Unlocked);
 		}
 	}
 
@@ -341,8 +333,7 @@ public class AreaTests
 			bool unlocked = false;
 			EventManager.AddListener("AreaViewEvent.NEW_AREA_UNLOCK_ANIMATION_COMPLETE", (source, data) => unlocked = true);
 
-			stored.Missions.Add("m_1_4");
-			ReturnFromBattle(session, stored, true, "m_1_4");
+			WinMission(session, "m_1_4");
 			Shown<VictoryPanelView>().OnCloseButtonClick();
 			session.RunUntil(() => unlocked);
 			session.Run(1.5f);

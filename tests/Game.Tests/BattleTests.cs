@@ -16,7 +16,7 @@ public class BattleTests
 	[Fact] public void WithTooLittleCobaltTheDefeatOffersTheShop() { Isolated.Run(typeof(BattleTests), nameof(DefeatWithoutCobalt)); }
 	[Fact] public void KillingEveryEnemyCompletesTheMissionWithItsRewards() { Isolated.Run(typeof(BattleTests), nameof(Victory)); }
 	[Fact] public void LeavingThroughTheExitPopUpEndsTheMissionAndReturnsToTheArea() { Isolated.Run(typeof(BattleTests), nameof(Leave)); }
-	[Fact] public void GivingUpAWaveLostOnTimeKeepsTheFinishedWavesDrops() { Isolated.Run(typeof(BattleTests), nameof(GiveUp)); }
+	[Fact] public void GivingUpAWaveLostOnTimeKeepsTheFinishedWavesDropsAndTheMapShowsTheLoss() { Isolated.Run(typeof(BattleTests), nameof(GiveUp)); }
 	[Fact] public void AContinueTheServerRefusesEndsTheMissionWithAnError() { Isolated.Run(typeof(BattleTests), nameof(ContinueRefused)); }
 
 	private static Battle StartBattle(GameSession session, GameServerStub.UserState user, string missionId)
@@ -221,7 +221,7 @@ public class BattleTests
 			{
 				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements));
 			}
-			session.RunUntil(() => Child<BattleVictoryView>(battle.battleView.machineRectTransform, "BattleVictory") != null);
+			session.RunUntil(() => GameObject.Find("BattleVictory") != null);
 
 			List<string> drops = mission.Encounters.SelectMany(encounter => mission.GetOutlawDropIndexes(encounter.Id).Select(index => mission.GetDropPoolOutlaws(encounter.Id)[index]._dropOutlaw.Id)).ToList();
 			Assert.Equal(drops.Count, mission.DropCount);
@@ -234,7 +234,7 @@ public class BattleTests
 			Assert.Equal(user.Oil, AppModel.Instance._User.Oil);
 			Assert.Equal(user.Outlaws.Count, AppModel.Instance._User.Outlaws.Count);
 
-			Child<BattleVictoryView>(battle.battleView.machineRectTransform, "BattleVictory").OnOkClick();
+			GameObject.Find("BattleVictory").SendMessage("OnOkClick");
 			session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
 			BattleVictory victory = Assert.IsType<BattleVictory>(AppModel.Instance.SceneData);
 			Assert.Same(mission, victory._Mission);
@@ -278,6 +278,7 @@ public class BattleTests
 		{
 			GameServerStub.UserState user = BattleStart.NewUser(session, "outlaw_blaze", "outlaw_tide", "outlaw_thorn");
 			user.Outlaws.ForEach(outlaw => outlaw.Level = 20);
+			GameServerStub.AreaServices.CompleteTutorial(session.Server.State, user);
 			int oil = user.Oil;
 			BattleStart.StartToArea(session, user);
 			Battle battle = BattleStart.LoadMission(session, user, "m_1_1", 0);
@@ -294,7 +295,7 @@ public class BattleTests
 			session.Run(GameSession.Frame);
 			Child<BattleDefeatPanelView>(battle.battleView, "BattleDefeatPanel").OnCancelButtonClick();
 			session.Run(GameSession.Frame);
-			Child<BattleGameOverView>(battle.battleView, "BattleGameOver").OnOkClick();
+			GameObject.Find("BattleGameOver").SendMessage("OnOkClick");
 			session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
 
 			Assert.IsType<BattleLoss>(AppModel.Instance.SceneData);
@@ -302,6 +303,15 @@ public class BattleTests
 			Assert.Equal(oil + 20, user.Oil);
 			Assert.Equal(1, user.ConsecutiveLoses);
 			Assert.Empty(user.Missions.Where(mission => mission == "m_1_1"));
+			AreaView area = Object.FindObjectOfType<AreaSceneRoot>().areaView;
+			session.RunUntil(() => Child<VictoryPanelView>(area, "AreaLossPanel") != null);
+			VictoryPanelView panel = Child<VictoryPanelView>(area, "AreaLossPanel");
+			Assert.Equal(LocalisationManager.Get("victory_panel_lose_title"), panel.GetComponentsInChildren<Text>(true).Single(text => text.name == "titleText").text);
+			panel.OnCloseButtonClick();
+			session.Run(1.5f);
+			MissionFlag[] flags = area.GetComponentsInChildren<MissionFlag>(true).Where(flag => flag.MissionData != null).ToArray();
+			Assert.True(flags.Single(flag => flag.name == "m_1_1").MissionData.Unlocked);
+			Assert.False(flags.Single(flag => flag.name == "m_1_2").MissionData.Unlocked);
 		}
 	}
 

@@ -389,8 +389,6 @@ public class GuildTests
 		session.Start();
 		session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA);
 		session.Run(0.5f);
-		GiveRankIcons(Find<GuildMainPanelView>());
-		GiveRankIcons(Find<GuildInfoPanelView>());
 	}
 
 	// Opens the guild panel on the pane, as a pop-up's button asks for it.
@@ -430,15 +428,6 @@ public class GuildTests
 	private static T Field<T>(Component owner, string name) where T : Component
 	{
 		return owner.transform.Find(name).GetComponent<T>();
-	}
-
-	// The member rows' rank icons are sprites that the row prefab holds, one per role, and a placeholder holds none:
-	// the prefab gets blank ones named after the roles.
-	private static void GiveRankIcons(GuildInfoPanelViewBase view)
-	{
-		GuildUserListItem rowPrefab = Field<GuildUserListItem>(view, "guildUserListItemPrefab");
-		Sprite[] sprites = new[] { "basic", "elite", "owner" }.Select(role => { Sprite sprite = Resources.Load<Sprite>(role); sprite.name = role; return sprite; }).ToArray();
-		typeof(GuildUserRankIconView).GetField("rankIconImages", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(Field<GuildUserRankIconView>(rowPrefab, "rankIconView"), sprites);
 	}
 
 	private static string[] GuildNames(GuildExplorerPanel explorer)

@@ -41,11 +41,7 @@ public class LotteryTests
 			Assert.Equal(5, stored.GuildTokens);
 			Assert.Equal(5, AppModel.Instance._User.GuildTokens);
 
-			// The drops' appear animations end (the animator's event), then OPEN ALL opens them one by one.
-			foreach (MonoBehaviour drop in Drops())
-			{
-				drop.gameObject.SendMessage("OnShowAnimationComplete");
-			}
+			// The drops' appear animations end, then OPEN ALL opens them one by one.
 			session.RunUntil(() => machine.openAllButton.gameObject.activeSelf);
 			// What the opened drops show before the machine clears them: outlaw cards and can contents.
 			HashSet<OutlawCardView> cards = new HashSet<OutlawCardView>();
@@ -81,7 +77,7 @@ public class LotteryTests
 			session.RunUntil(() => Object.FindObjectOfType<MachinePackDropView>() != null);
 
 			MachinePackDropView pack = Object.FindObjectOfType<MachinePackDropView>();
-			pack.SendMessage("OnShowAnimationComplete");
+			session.Run(0.2f);
 			pack.SendMessage("OnMouseDown");
 			session.RunUntil(() => DropCount() == 1);
 			MachineCanView can = Object.FindObjectOfType<MachineCanView>();

@@ -93,10 +93,10 @@ public class StartTests
 			GameServerStub.UserState other = session.Server.State.CreateUser();
 			other.MigrationToken = "TOKEN123";
 			Object.FindObjectOfType<MainSceneRoot>().OnMigrateButtonClick();
-			DeviceMigrationPanelView panel = GameObject.Find("MainDeviceMigrationPanel").GetComponent<DeviceMigrationPanelView>();
+			DeviceMigrationPanelView panel = Object.FindObjectOfType<DeviceMigrationPanelView>();
 			panel.privateIdInputField.text = other.PrivateId;
 			panel.migrationTokenInputField.text = "TOKEN123";
-			panel.SendMessage("TryMigrate");
+			GameObject.Find("MainDeviceMigrationPanel").SendMessage("OnMigrateButtonClick");
 			session.RunUntil(() => AppModel.Instance._User.Id == other.Id);
 			Assert.Equal(other.PrivateId, PlayerPrefs.GetString("privateId"));
 			Assert.Null(other.MigrationToken);
