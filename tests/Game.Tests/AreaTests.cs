@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json;
 using GameServerStub;
 using UnityEngine;
 using UnityEngine.UI;
@@ -221,7 +220,7 @@ public class AreaTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			UserState stored = AreaUser(session);
+			AreaUser(session);
 			StartToArea(session);
 			bool unlocked = false;
 			EventManager.AddListener("AreaViewEvent.NEW_MISSION_UNLOCK_ANIMATION_COMPLETE", (source, data) => unlocked = true);
