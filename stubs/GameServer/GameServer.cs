@@ -38,6 +38,21 @@ namespace GameServerStub
 			MiscServices.Register(this);
 		}
 
+		// The server the options describe (ServerOptions), with their settings applied to its state.
+		public GameServer(ServerOptions options) : this(options.StaticModelFile())
+		{
+			options.Apply(State);
+		}
+
+		// Applies a line of options, as the command line takes them, to the running server: its static model version, minimum version, clock.
+		public void ApplyOptions(string line)
+		{
+			lock (State)
+			{
+				ServerOptions.Parse(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Apply(State);
+			}
+		}
+
 		// Adds a service; unless needsSession is false, a call without a known session cookie is answered 401.
 		public void AddService(string name, ServiceHandler handler, bool needsSession = true)
 		{

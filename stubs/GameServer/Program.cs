@@ -1,5 +1,5 @@
-// Runs the game's server stand-in: --port N (default 8080), --static-model PATH (default the game's src/Resources/StaticModel.json),
-// --static-model-version N (default the file's; a client with an older one reloads it); stops on Ctrl+C or SIGTERM.
+// Runs the game's server stand-in with the options of ServerOptions; each line typed on its standard input takes the same
+// options and applies them at once (the static model version, the minimum version, the clock). Stops on Ctrl+C or SIGTERM.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -9,46 +9,26 @@ namespace GameServerStub
 {
 	public static class Program
 	{
-		private const string STATIC_MODEL = "src/Resources/StaticModel.json";
-
 		public static int Main(string[] args)
 		{
-			int port = 8080;
-			string staticModelPath = null;
-			int staticModelVersion = 0;
-			for (int i = 0; i < args.Length; i += 2)
+			ServerOptions options;
+			try
 			{
-				if (i + 1 < args.Length && args[i] == "--port")
-				{
-					port = int.Parse(args[i + 1]);
-				}
-				else if (i + 1 < args.Length && args[i] == "--static-model")
-				{
-					staticModelPath = args[i + 1];
-				}
-				else if (i + 1 < args.Length && args[i] == "--static-model-version")
-				{
-					staticModelVersion = int.Parse(args[i + 1]);
-				}
-				else
-				{
-					Console.Error.WriteLine("Usage: GameServer [--port N] [--static-model PATH] [--static-model-version N]");
-					return 2;
-				}
+				options = ServerOptions.Parse(args);
 			}
-			// From the repository root, or from stubs/GameServer.
-			if (staticModelPath == null)
+			catch (ArgumentException e)
 			{
-				staticModelPath = File.Exists(STATIC_MODEL) ? STATIC_MODEL : Path.Combine("..", "..", STATIC_MODEL);
+				Console.Error.WriteLine(e.Message);
+				return 2;
 			}
 
-			GameServer server = new GameServer(staticModelPath);
-			if (staticModelVersion > 0)
-			{
-				server.State.StaticModelVersion = staticModelVersion;
-			}
-			port = server.Start(port);
-			Console.WriteLine("GameServer listening on http://127.0.0.1:" + port + "/ (static model " + Path.GetFullPath(staticModelPath) + ")");
+			GameServer server = new GameServer(options);
+			int port = server.Start(options.Port);
+			Console.WriteLine("GameServer listening on http://127.0.0.1:" + port + "/ (static model " + Path.GetFullPath(options.StaticModelFile()) + ", clock " + server.State.Now.ToString(ServerState.DATE_FORMAT) + ")");
+
+			Thread input = new Thread(() => ReadOptions(server));
+			input.IsBackground = true;
+			input.Start();
 
 			ManualResetEvent stop = new ManualResetEvent(false);
 			using (PosixSignalRegistration interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, context => { context.Cancel = true; stop.Set(); }))
@@ -58,6 +38,24 @@ namespace GameServerStub
 			}
 			server.Stop();
 			return 0;
+		}
+
+		// Applies the options of each line of standard input until it ends.
+		private static void ReadOptions(GameServer server)
+		{
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				try
+				{
+					server.ApplyOptions(line);
+					Console.WriteLine("Options applied: " + line + " (clock " + server.State.Now.ToString(ServerState.DATE_FORMAT) + ", min version " + server.State.MinVersionNumber + ")");
+				}
+				catch (ArgumentException e)
+				{
+					Console.Error.WriteLine(e.Message);
+				}
+			}
 		}
 	}
 }

@@ -1,6 +1,7 @@
 // The server's in-memory state: settings, users by private id, sessions, crash reports, and the static model it checks against.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 
 namespace GameServerStub
@@ -22,7 +23,8 @@ namespace GameServerStub
 		public string DefaultUserName = "Player";
 		public int StartingOil = 500;
 		public int StartingCobalt = 20;
-		public int StartingSlots = 20;
+		// One slot increment (the admin settings' outlawSlotIncrement) below the first SMOutlawSlot, the first one the game offers to buy.
+		public int StartingSlots;
 		// The guild tokens a borrowed leader brings.
 		public int LeaderTokens = 5;
 
@@ -53,6 +55,7 @@ namespace GameServerStub
 		{
 			StaticModel = staticModel;
 			StaticModelVersion = staticModel.ConfigInt("staticModelVersion");
+			StartingSlots = staticModel.All("SMOutlawSlot").Min(slot => StaticModel.Int(slot, "slotNumber")) - staticModel.Admin("outlawSlotIncrement").GetInt32();
 		}
 
 		public static string NewId()
@@ -60,7 +63,7 @@ namespace GameServerStub
 			return Guid.NewGuid().ToString("N");
 		}
 
-		// A level 1 user with the starting currencies and the level's full energy; tutorial not done, no outlaws.
+		// A level 1 user with the starting currencies and the level's full energy; tutorial not done, no outlaws; its first daily reward on the next day.
 		public UserState CreateUser()
 		{
 			UserState user = new UserState();
@@ -70,10 +73,11 @@ namespace GameServerStub
 			user.Name = DefaultUserName;
 			user.Level = 1;
 			user.Energy = MaxEnergy(user);
-			user.EnergyDate = DateTime.UtcNow;
+			user.EnergyDate = Now;
 			user.Oil = StartingOil;
 			user.Cobalt = StartingCobalt;
 			user.Slots = StartingSlots;
+			user.DailyRewardDay = Now.Date;
 			Users[user.PrivateId] = user;
 			return user;
 		}

@@ -62,8 +62,9 @@ namespace GameServerStub
 		public int StaticModelVersion;
 		// What the next update reply carries once, by the key the game's update handler reads (warning, guildChatTopicChanged, warfare, adViewsLeft, ...).
 		public Dictionary<string, object> UpdateNews = new Dictionary<string, object>();
-		// The daily reward given at the next init and announced in its reply.
-		public string DailyRewardId;
+		// The index of the last SMDailyReward given (0 before the first) and the server's day it was given (at first the day the user started).
+		public int DailyRewardIndex;
+		public DateTime DailyRewardDay;
 		public string GuildId;
 		public int GuildRole;
 		public DateTime GuildDate;

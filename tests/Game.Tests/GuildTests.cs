@@ -18,7 +18,7 @@ public class GuildTests
 	[Fact] public void OwnerManagesMembersAndAMemberLeaves() { Isolated.Run(typeof(GuildTests), nameof(Members)); }
 	[Fact] public void AMemberBootedMeanwhileFindsTheExplorer() { Isolated.Run(typeof(GuildTests), nameof(Booted)); }
 	[Fact] public void DonatedTokensUpgradeTheGuildLevel() { Isolated.Run(typeof(GuildTests), nameof(Donate)); }
-	[Fact] public void GiftsAreRedeemedAndTheLeaderboardShowsTheUsersRank() { Isolated.Run(typeof(GuildTests), nameof(GiftsAndLeaderboard)); }
+	[Fact] public void AWarsRewardGiftIsRedeemedAndTheLeaderboardShowsTheUsersRank() { Isolated.Run(typeof(GuildTests), nameof(GiftsAndLeaderboard)); }
 	[Fact] public void BonusPanelShowsTheStaticLevelsBonuses() { Isolated.Run(typeof(GuildTests), nameof(Bonus)); }
 	[Fact] public void ChatSendsShowsOthersMessagesAndSetsTheTopic() { Isolated.Run(typeof(GuildTests), nameof(Chat)); }
 	[Fact] public void ChatWithoutItsSocketPolls() { Isolated.Run(typeof(GuildTests), nameof(ChatPolling)); }
@@ -155,8 +155,8 @@ public class GuildTests
 			GuildState guild = GuildServices.CreateGuild(state, player, "Dust Devils", false);
 			UserState accepted = Named(state, "Ann");
 			UserState declined = Named(state, "Bob");
-			GuildServices.AddRequest(guild, accepted);
-			GuildServices.AddRequest(guild, declined);
+			GuildServices.AddRequest(state, guild, accepted);
+			GuildServices.AddRequest(state, guild, declined);
 			Start(session, player);
 			OpenPanel<GuildMainPanel>(session);
 
@@ -182,7 +182,7 @@ public class GuildTests
 			UserState ann = Named(state, "Ann"), bob = Named(state, "Bob"), cid = Named(state, "Cid");
 			foreach (UserState member in new[] { ann, bob, cid })
 			{
-				GuildServices.AddMember(guild, member, GuildServices.ROLE_BASIC);
+				GuildServices.AddMember(state, guild, member, GuildServices.ROLE_BASIC);
 			}
 			Start(session, player);
 			GuildMainPanel main = OpenPanel<GuildMainPanel>(session);
@@ -214,7 +214,7 @@ public class GuildTests
 			ServerState state = session.Server.State;
 			UserState player = Player(session, 3);
 			GuildState guild = GuildServices.CreateGuild(state, state.CreateUser(), "Iron Riders", true);
-			GuildServices.AddMember(guild, player, GuildServices.ROLE_BASIC);
+			GuildServices.AddMember(state, guild, player, GuildServices.ROLE_BASIC);
 			Start(session, player);
 			Assert.True(AppModel.Instance._User.HasGuild);
 
@@ -254,32 +254,33 @@ public class GuildTests
 
 	public static void GiftsAndLeaderboard()
 	{
-		using (GameSession session = new GameSession())
+		using (GameSession session = new GameSession(serverOptions: "--clock 2030-01-01T12:00:00"))
 		{
 			ServerState state = session.Server.State;
 			UserState player = Player(session, 3);
-			player.Gifts.Add(new GiftState { Id = "g1", GiftItemId = "gift_cobalt_small", CreationDate = System.DateTime.UtcNow });
-			player.Gifts.Add(new GiftState { Id = "g2", GiftItemId = "gift_oil_small", CreationDate = System.DateTime.UtcNow });
+			GuildState wolves = GuildServices.CreateGuild(state, player, "Wolves", true);
+			WarServices.StartWarfare(state, "war_1", new[] { wolves, GuildServices.CreateGuild(state, Named(state, "Cid"), "Ravens", true) });
 			Named(state, "Ann").Level = 5;
 			Named(state, "Bob").Level = 1;
+			// A day later the war is over: the first guild's members get the reward's first participant gift (100 oil).
+			session.Server.ApplyOptions("--clock 2030-01-02T12:00:01");
 			Start(session, player);
-			int cobalt = player.Cobalt;
-			OpenPanel<GuildExplorerPanel>(session);
+			int oil = player.Oil;
+			OpenPanel<GuildMainPanel>(session);
 
 			Tab("leaderboard_tabs").onClick.Invoke();
 			Tab("gifts").onClick.Invoke();
 			GuildGiftPanel gifts = Shown<GuildGiftPanel>(session);
-			GuildGiftView gift = Under<GuildGiftView>(gifts.view).Single(view => view.GiftId == "g1");
-			gift.OnClick();
+			Under<GuildGiftView>(gifts.view).Single().OnClick();
 			Object.FindObjectOfType<PromptPopUpView>().OnAcceptButtonClick();
-			session.RunUntil(() => AppModel.Instance._User.Cobalt == cobalt + 10);
-			Assert.Equal(new[] { "g2" }, Under<GuildGiftView>(gifts.view).Select(view => view.GiftId));
+			session.RunUntil(() => AppModel.Instance._User.Oil == oil + 100);
+			Assert.Empty(Under<GuildGiftView>(gifts.view));
 
 			Tab("leaderboard").onClick.Invoke();
 			Shown<GuildLeaderboardMenuPanel>(session).OnPlayerRankClicked();
 			GuildLeaderboardPlayerRankPanel rank = Shown<GuildLeaderboardPlayerRankPanel>(session);
 			GuildLeaderboardPlayerRankView view = rank.GetComponentInChildren<GuildLeaderboardPlayerRankView>();
-			Assert.Equal(new[] { "Ann", "Player", "Bob" }, Under<GuildLeaderboardPlayerRankListItem>(view).Select(item => Field<Text>(item, "userNameText").text));
+			Assert.Equal(new[] { "Ann", "Player", "Bob", "Cid" }, Under<GuildLeaderboardPlayerRankListItem>(view).Select(item => Field<Text>(item, "userNameText").text));
 			Assert.Equal("2", Field<Text>(view, "positionText").text);
 		}
 	}
@@ -291,7 +292,7 @@ public class GuildTests
 			ServerState state = session.Server.State;
 			UserState player = Player(session, 3);
 			GuildState guild = GuildServices.CreateGuild(state, state.CreateUser(), "Iron Riders", true);
-			GuildServices.AddMember(guild, player, GuildServices.ROLE_BASIC);
+			GuildServices.AddMember(state, guild, player, GuildServices.ROLE_BASIC);
 			guild.Level = 2;
 			guild.Elements[1] = "element_water";
 			Start(session, player);
@@ -316,7 +317,7 @@ public class GuildTests
 			UserState player = Player(session, 3);
 			GuildState guild = GuildServices.CreateGuild(state, player, "Dust Devils", true);
 			UserState ann = Named(state, "Ann");
-			GuildServices.AddMember(guild, ann, GuildServices.ROLE_BASIC);
+			GuildServices.AddMember(state, guild, ann, GuildServices.ROLE_BASIC);
 			GuildServices.PostChatMessage(state, guild, ann, "Morning");
 			Start(session, player);
 			GuildChatPanel chat = OpenPanelOn<GuildChatPanel>(session, "chat");
@@ -347,7 +348,7 @@ public class GuildTests
 			UserState player = Player(session, 3);
 			GuildState guild = GuildServices.CreateGuild(state, player, "Dust Devils", true);
 			UserState ann = Named(state, "Ann");
-			GuildServices.AddMember(guild, ann, GuildServices.ROLE_BASIC);
+			GuildServices.AddMember(state, guild, ann, GuildServices.ROLE_BASIC);
 			Start(session, player);
 			OpenPanel<GuildMainPanel>(session);
 			Tab("chat").onClick.Invoke();

@@ -136,9 +136,10 @@ public class LotteryTests
 
 	public static void DailyReward()
 	{
-		using (GameSession session = new GameSession())
+		// The server's clock a second before midnight: the user made then returns on the next day.
+		using (GameSession session = new GameSession(serverOptions: "--clock 2030-01-01T23:59:59"))
 		{
-			UserState stored = StartInArea(session, 0, 20, user => user.DailyRewardId = "daily_reward_1");
+			UserState stored = StartInArea(session, 0, 20, user => System.Threading.SpinWait.SpinUntil(() => session.Server.State.Now.Date > user.DailyRewardDay));
 			DailyRewardGridItem[] items = Object.FindObjectsOfType<DailyRewardGridItem>().Where(i => i.name.StartsWith("RewardItem_")).ToArray();
 			Assert.Equal(7, items.Length);
 			Assert.Equal("RewardItem_daily_reward_1", items.Single(i => i.IsActiveItem).name);
@@ -151,7 +152,7 @@ public class LotteryTests
 			Assert.True(Object.FindObjectsOfType<UnityEngine.UI.Button>().Any(b => b.name == "okButton" && b.interactable));
 			Assert.Equal(1000, stored.Oil);
 			Assert.Equal(1000, AppModel.Instance._User.Oil);
-			Assert.Null(stored.DailyRewardId);
+			Assert.Equal(1, stored.DailyRewardIndex);
 		}
 	}
 

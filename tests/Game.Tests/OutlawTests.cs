@@ -94,11 +94,11 @@ public class OutlawTests
 			Assert.Equal(500 + 250 * 3, user.Oil);
 			Assert.Equal(500 + 250 * 3, stored.Oil);
 			Assert.Equal("outlaw_blaze", (Cards(root).Single().CustomData as UserOutlaw).Outlaw.Id);
-			Assert.Equal("1/20", root.outlawView.textSlot.text);
+			Assert.Equal("1/25", root.outlawView.textSlot.text);
 		}
 	}
 
-	[Fact] public void BuyingASlotSpendsCobaltAndRaisesTheSlotCount() { Isolated.Run(typeof(OutlawTests), nameof(BuySlot)); }
+	[Fact] public void ANewUserBuysSlotAfterSlotUntilItCannotAffordTheNext() { Isolated.Run(typeof(OutlawTests), nameof(BuySlot)); }
 
 	private static void BuySlot()
 	{
@@ -106,24 +106,26 @@ public class OutlawTests
 		using (GameSession session = StartInArea((server, user) =>
 		{
 			stored = user;
-			user.Slots = 35;
-			user.Cobalt = 15;
 			Award(server, user, "outlaw_blaze", true);
 		}))
 		{
-			OutlawSceneRoot root = GoToOutlaws(session);
 			User user = AppModel.Instance._User;
+			Opencoding.Console.DebugConsole.RunCommand("AddUserOil 2500");
+			session.RunUntil(() => stored.Oil == 3000);
+			OutlawSceneRoot root = GoToOutlaws(session);
 
-			root.OnBuySlotButtonClick();
-			UnityEngine.Object.FindObjectOfType<PromptPopUpView>().OnAcceptButtonClick();
-			session.RunUntil(() => user.Slots == 40);
-
-			Assert.Equal(5, user.Cobalt);
-			Assert.Equal(5, stored.Cobalt);
+			// 30 and 35 slots for 1000 and 2000 oil, 40 for 10 cobalt; the 20 cobalt of 45 are more than the user has left.
+			while (root.outlawView.buySlotButton.interactable)
+			{
+				int slots = user.Slots;
+				root.OnBuySlotButtonClick();
+				UnityEngine.Object.FindObjectOfType<PromptPopUpView>().OnAcceptButtonClick();
+				session.RunUntil(() => user.Slots == slots + 5);
+			}
 			Assert.Equal(40, stored.Slots);
+			Assert.Equal(0, stored.Oil);
+			Assert.Equal(10, stored.Cobalt);
 			Assert.Equal("1/40", root.outlawView.textSlot.text);
-			// The next slot costs 20 cobalt: its button is not offered.
-			Assert.False(root.outlawView.buySlotButton.interactable);
 		}
 	}
 

@@ -76,9 +76,8 @@ public class StartTests
 
 	public static void OutdatedClient()
 	{
-		using (GameSession session = new GameSession())
+		using (GameSession session = new GameSession(serverOptions: "--min-version 2"))
 		{
-			session.Server.State.MinVersionNumber = 2;
 			session.Start();
 			session.RunUntil(() => Shown<FatalErrorPopUpView>() != null);
 			Assert.Equal(LocalText("new_version_available"), Shown<FatalErrorPopUpView>().textContent.text);

@@ -39,7 +39,7 @@ public class WarTests
 	{
 		UserState member = session.Server.State.CreateUser();
 		member.TutorialComplete = true;
-		GuildServices.AddMember(guild, member, role);
+		GuildServices.AddMember(session.Server.State, guild, member, role);
 		member.GuildDate = date;
 		return member;
 	}
@@ -194,10 +194,9 @@ public class WarTests
 
 	public static void RegisterTournament()
 	{
-		using (GameSession session = new GameSession())
+		// Midday of the day the tournament's registration is open, on the server's clock and the game's.
+		using (GameSession session = new GameSession(serverOptions: "--clock 2030-01-01T12:00:00"))
 		{
-			// Midday of the day the tournament's registration is open, on the server's clock and the game's.
-			session.Server.State.ClockShift = new DateTime(2030, 1, 1, 12, 0, 0, DateTimeKind.Utc) - DateTime.UtcNow;
 			GuildState guild = CreateGuild(session, "Wolves");
 			StartAsOwner(session, guild);
 			session.RunUntil(() => AppModel.Instance.ServerTime.Year == 2030);

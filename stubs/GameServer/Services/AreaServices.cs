@@ -55,7 +55,7 @@ namespace GameServerStub
 			UserState user = call.User;
 			user.SpendCobalt(call.State.StaticModel.Admin("refillEnergyCobaltCost").GetInt32());
 			user.Energy = call.State.MaxEnergy(user);
-			user.EnergyDate = DateTime.UtcNow;
+			user.EnergyDate = call.State.Now;
 			return UserReply(user);
 		}
 
@@ -70,7 +70,7 @@ namespace GameServerStub
 			JsonElement mission = model.Find("SMMission", missionId) ?? throw new ServiceException(400, "unknown mission " + missionId);
 
 			int energy = StaticModel.Int(mission, "energy");
-			user.RecoverEnergy(DateTime.UtcNow, model.ConfigInt("energyRecoveryRate"), call.State.MaxEnergy(user));
+			user.RecoverEnergy(call.State.Now, model.ConfigInt("energyRecoveryRate"), call.State.MaxEnergy(user));
 			if (user.Energy < energy)
 			{
 				throw new ServiceException(400, "not enough energy");

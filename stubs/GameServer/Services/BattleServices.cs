@@ -99,7 +99,7 @@ namespace GameServerStub
 		}
 
 		// Adds XP; each user level whose xPRequired it reaches refills the energy and gives its reward in its currency.
-		private static void AddXp(ServerState state, UserState user, int xp)
+		public static void AddXp(ServerState state, UserState user, int xp)
 		{
 			user.Xp += xp;
 			JsonElement? next;
@@ -107,7 +107,7 @@ namespace GameServerStub
 			{
 				user.Level++;
 				user.Energy = state.MaxEnergy(user);
-				user.EnergyDate = DateTime.UtcNow;
+				user.EnergyDate = state.Now;
 				int reward = StaticModel.Int(next.Value, "reward");
 				if (next.Value.GetProperty("currency").GetString() == "Oil")
 				{

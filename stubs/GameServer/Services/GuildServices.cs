@@ -142,7 +142,7 @@ namespace GameServerStub
 			guild.PublicId = guild.Id.Substring(0, 6);
 			guild.Name = name;
 			guild.Open = open;
-			guild.CreationDate = DateTime.UtcNow;
+			guild.CreationDate = state.Now;
 			guild.CreatorId = owner.Id;
 			string[] flagClasses = { "SMFlagForeground", "SMFlagBackground", "SMFlagColor", "SMFlagColor" };
 			for (int i = 0; i < flagClasses.Length; i++)
@@ -150,21 +150,21 @@ namespace GameServerStub
 				guild.Flag[i] = state.StaticModel.All(flagClasses[i]).First().GetProperty("_id").GetString();
 			}
 			state.Guilds[guild.Id] = guild;
-			AddMember(guild, owner, ROLE_OWNER);
+			AddMember(state, guild, owner, ROLE_OWNER);
 			return guild;
 		}
 
-		public static void AddMember(GuildState guild, UserState user, int role)
+		public static void AddMember(ServerState state, GuildState guild, UserState user, int role)
 		{
 			guild.Members.Add(user);
 			user.GuildId = guild.Id;
 			user.GuildRole = role;
-			user.GuildDate = DateTime.UtcNow;
+			user.GuildDate = state.Now;
 		}
 
-		public static void AddRequest(GuildState guild, UserState user)
+		public static void AddRequest(ServerState state, GuildState guild, UserState user)
 		{
-			guild.Requests.Add(new GuildRequestState { Id = ServerState.NewId(), User = user, Date = DateTime.UtcNow });
+			guild.Requests.Add(new GuildRequestState { Id = ServerState.NewId(), User = user, Date = state.Now });
 		}
 
 		// The member leaves; an empty guild is gone, and an owner's guild passes to the longest member.
@@ -401,7 +401,7 @@ namespace GameServerStub
 			{
 				throw new ServiceException(400, "cannot join " + guild.Name);
 			}
-			AddMember(guild, call.User, ROLE_BASIC);
+			AddMember(call.State, guild, call.User, ROLE_BASIC);
 			guild.Requests.RemoveAll(r => r.User == call.User);
 			return Reply(guild, call.User);
 		}
@@ -426,7 +426,7 @@ namespace GameServerStub
 			}
 			if (!guild.Requests.Any(r => r.User == call.User))
 			{
-				AddRequest(guild, call.User);
+				AddRequest(call.State, guild, call.User);
 			}
 			return new Dictionary<string, object>();
 		}
@@ -447,7 +447,7 @@ namespace GameServerStub
 			guild.Requests.Remove(request);
 			if (call.Field("accept").GetBoolean() && request.User.GuildId == null)
 			{
-				AddMember(guild, request.User, ROLE_BASIC);
+				AddMember(call.State, guild, request.User, ROLE_BASIC);
 			}
 			return Reply(guild, null);
 		}
@@ -558,6 +558,12 @@ namespace GameServerStub
 		// GIFTS
 		////////////////////
 
+		// A gift of the static gift item for the user to redeem, made now.
+		public static void GiveGift(ServerState state, UserState user, string giftItemId)
+		{
+			user.Gifts.Add(new GiftState { Id = ServerState.NewId(), GiftItemId = giftItemId, CreationDate = state.Now });
+		}
+
 		private static object GiftList(ServiceCall call)
 		{
 			return call.User.Gifts.Select(g => new Dictionary<string, object> { { "_id", g.Id }, { "_giftItem", g.GiftItemId }, { "creationDate", g.CreationDate.ToString(ServerState.DATE_FORMAT) } }).ToList();
@@ -648,7 +654,7 @@ namespace GameServerStub
 			{
 				return Conflict(CONFLICT_USER_HAS_NOT_GUILD);
 			}
-			ChatMessageState message = Post(guild, call.User, call.String("message"), null, -1);
+			ChatMessageState message = Post(call.State, guild, call.User, call.String("message"), null, -1);
 			return new Dictionary<string, object> { { "date", message.Date } };
 		}
 
@@ -669,14 +675,14 @@ namespace GameServerStub
 		{
 			lock (state)
 			{
-				Post(guild, user, text, null, -1);
+				Post(state, guild, user, text, null, -1);
 			}
 		}
 
 		// Keeps the message and sends it to the guild's open chats; the sender's own chat gets back the index it gave.
-		private static ChatMessageState Post(GuildState guild, UserState user, string text, ChatConnection sender, int index)
+		private static ChatMessageState Post(ServerState state, GuildState guild, UserState user, string text, ChatConnection sender, int index)
 		{
-			long date = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+			long date = new DateTimeOffset(state.Now).ToUnixTimeMilliseconds();
 			if (guild.Chat.Count > 0)
 			{
 				date = Math.Max(date, guild.Chat[guild.Chat.Count - 1].Date + 1);
@@ -743,7 +749,7 @@ namespace GameServerStub
 								case "msg":
 									if (connection != null)
 									{
-										Post(connection.Guild, connection.User, command.GetProperty("chatMessage").GetString(), connection, command.GetProperty("index").GetInt32());
+										Post(state, connection.Guild, connection.User, command.GetProperty("chatMessage").GetString(), connection, command.GetProperty("index").GetInt32());
 									}
 									break;
 							}

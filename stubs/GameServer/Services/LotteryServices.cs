@@ -79,7 +79,8 @@ namespace GameServerStub
 			return new Dictionary<string, object> { { "user", user.ToJson() }, { "drops", drops } };
 		}
 
-		// Validates a store purchase by its receipt (a receipt counts once) and gives the IAP item's content packs.
+		// Validates a store purchase by its receipt (a receipt counts once) and gives the IAP item's content packs; each of its
+		// guild gifts, with its probability, goes to every member of the buyer's guild.
 		private static object ShopIAPBuy(ServiceCall call)
 		{
 			string iAPItemId = call.String("iAPItemId");
@@ -92,6 +93,20 @@ namespace GameServerStub
 			foreach (JsonElement packId in item.Value.GetProperty("_contentPacks").EnumerateArray())
 			{
 				GiveContent(call.State, call.User, call.State.StaticModel.Find("SMIAPContent", packId.GetString()).Value);
+			}
+			GuildState guild = WarServices.GuildOf(call.State, call.User);
+			JsonElement guildGifts;
+			if (guild != null && item.Value.TryGetProperty("_guildGifts", out guildGifts))
+			{
+				List<JsonElement> probabilities = item.Value.GetProperty("guildGiftProbability").EnumerateArray().ToList();
+				int i = 0;
+				foreach (JsonElement giftId in guildGifts.EnumerateArray())
+				{
+					if (Random.Shared.NextDouble() < probabilities[i++].GetDouble())
+					{
+						guild.Members.ForEach(member => GuildServices.GiveGift(call.State, member, giftId.GetString()));
+					}
+				}
 			}
 			return new Dictionary<string, object> { { "receipt", receipt }, { "user", call.User.ToJson() } };
 		}
@@ -126,38 +141,50 @@ namespace GameServerStub
 				{
 					{ "_id", ServerState.NewId() },
 					{ "_giftItem", g.GetString() },
-					{ "creationDate", DateTime.UtcNow.ToString(ServerState.DATE_FORMAT) }
+					{ "creationDate", call.State.Now.ToString(ServerState.DATE_FORMAT) }
 				}).ToList();
 			}
 			reply["user"] = user.ToJson();
 			return reply;
 		}
 
-		// The init reply's daily reward: the one set on the user is given now and announced once (dailyRewardId), the user written anew.
+		// The init reply's daily reward: at the first init of a day of the server's clock after the user's last reward day, the
+		// SMDailyReward after the last one given by index (after the last, the first again) is given (currency, XP, outlaws,
+		// gifts) and announced (dailyRewardId), the user written anew.
 		public static void AddDailyReward(ServerState state, UserState user, Dictionary<string, object> reply)
 		{
-			string dailyRewardId = user.DailyRewardId;
-			user.DailyRewardId = null;
-			JsonElement? reward = state.StaticModel.Find("SMDailyReward", dailyRewardId);
-			if (!reward.HasValue)
+			List<JsonElement> rewards = state.StaticModel.All("SMDailyReward").OrderBy(r => StaticModel.Int(r, "index")).ToList();
+			if (state.Now.Date <= user.DailyRewardDay || rewards.Count == 0)
 			{
 				return;
 			}
+			JsonElement reward = rewards.FirstOrDefault(r => StaticModel.Int(r, "index") > user.DailyRewardIndex);
+			reward = reward.ValueKind == JsonValueKind.Undefined ? rewards[0] : reward;
+			user.DailyRewardIndex = StaticModel.Int(reward, "index");
+			user.DailyRewardDay = state.Now.Date;
+
 			JsonElement field;
-			if (reward.Value.TryGetProperty("currency", out field))
+			if (reward.TryGetProperty("currency", out field))
 			{
-				AddCurrency(user, field.GetString(), StaticModel.Int(reward.Value, "currencyAmount"));
+				AddCurrency(user, field.GetString(), StaticModel.Int(reward, "currencyAmount"));
 			}
-			user.Xp += StaticModel.Int(reward.Value, "xP");
-			if (reward.Value.TryGetProperty("_outlaws", out field))
+			BattleServices.AddXp(state, user, StaticModel.Int(reward, "xP"));
+			if (reward.TryGetProperty("_outlaws", out field))
 			{
 				foreach (JsonElement outlawId in field.EnumerateArray())
 				{
 					state.AwardOutlaw(user, outlawId.GetString());
 				}
 			}
+			if (reward.TryGetProperty("_gifts", out field))
+			{
+				foreach (JsonElement giftId in field.EnumerateArray())
+				{
+					GuildServices.GiveGift(state, user, giftId.GetString());
+				}
+			}
 			reply["user"] = user.ToJson();
-			reply["dailyRewardId"] = dailyRewardId;
+			reply["dailyRewardId"] = reward.GetProperty("_id").GetString();
 		}
 
 		private static void GiveContent(ServerState state, UserState user, JsonElement content)

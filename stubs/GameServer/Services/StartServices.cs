@@ -68,7 +68,7 @@ namespace GameServerStub
 		private static object Update(ServiceCall call)
 		{
 			UserState user = call.User;
-			int energyTime = user.RecoverEnergy(DateTime.UtcNow, call.State.StaticModel.ConfigInt("energyRecoveryRate"), call.State.MaxEnergy(user));
+			int energyTime = user.RecoverEnergy(call.State.Now, call.State.StaticModel.ConfigInt("energyRecoveryRate"), call.State.MaxEnergy(user));
 			Dictionary<string, object> reply = new Dictionary<string, object>
 			{
 				{ "energy", user.Energy },

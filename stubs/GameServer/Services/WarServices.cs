@@ -98,13 +98,45 @@ namespace GameServerStub
 			return warfare;
 		}
 
-		// A warfare is resolved once its war's duration has passed.
+		// A warfare is resolved once its war's duration has passed; then its reward is given.
 		private static void ResolveIfOver(ServerState state, WarfareState warfare)
 		{
 			JsonElement war = state.StaticModel.Find("SMWar", warfare.WarId).Value;
-			if (state.Now >= warfare.CreationDate.AddMinutes(StaticModel.Int(war, "duration")))
+			if (!warfare.Resolved && state.Now >= warfare.CreationDate.AddMinutes(StaticModel.Int(war, "duration")))
 			{
 				warfare.Resolved = true;
+				GiveReward(state, warfare);
+			}
+		}
+
+		// The warfare's SMWarReward by the guilds' ranks (most infamy first, as the game ranks them): each member of the guild
+		// at rank i gets the reward's _participantReward[i], and the guild's top contributor (MVP) also its _mVPReward[i].
+		private static void GiveReward(ServerState state, WarfareState warfare)
+		{
+			JsonElement? reward = state.StaticModel.Find("SMWarReward", warfare.RewardId);
+			if (!reward.HasValue)
+			{
+				return;
+			}
+			List<string> participantGifts = Ids(reward.Value, "_participantReward");
+			List<string> mVPGifts = Ids(reward.Value, "_mVPReward");
+			List<GuildState> ranked = warfare.Guilds.OrderByDescending(guild => warfare.Kills.Where(kill => kill.GuildId == guild.Id).Sum(kill => kill.Points)).ToList();
+			for (int rank = 0; rank < ranked.Count; rank++)
+			{
+				foreach (UserState member in ranked[rank].Members)
+				{
+					if (rank < participantGifts.Count)
+					{
+						GuildServices.GiveGift(state, member, participantGifts[rank]);
+					}
+				}
+				string mVPId = warfare.Kills.Where(kill => kill.GuildId == ranked[rank].Id).GroupBy(kill => kill.UserId)
+					.OrderByDescending(user => user.Sum(kill => kill.Points)).Select(user => user.Key).FirstOrDefault();
+				UserState mVP = ranked[rank].Members.FirstOrDefault(member => member.Id == mVPId);
+				if (mVP != null && rank < mVPGifts.Count)
+				{
+					GuildServices.GiveGift(state, mVP, mVPGifts[rank]);
+				}
 			}
 		}
 

@@ -18,7 +18,8 @@ public sealed class GameSession : IDisposable
 	private readonly StringWriter log = new StringWriter();
 	private readonly TextWriter console = Console.Out;
 
-	public GameSession(bool withServer = true, string dataFolder = null)
+	/// serverOptions: the server stand-in's options as its command line takes them, e.g. "--min-version 2".
+	public GameSession(bool withServer = true, string dataFolder = null, string serverOptions = "")
 	{
 		this.DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
 		Directory.CreateDirectory(this.DataFolder);
@@ -26,7 +27,8 @@ public sealed class GameSession : IDisposable
 		int port = 1;
 		if (withServer)
 		{
-			this.Server = new GameServer(Path.Combine(AppContext.BaseDirectory, "Resources", "StaticModel.json"));
+			string[] options = ("--static-model " + Path.Combine(AppContext.BaseDirectory, "Resources", "StaticModel.json") + " " + serverOptions).Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			this.Server = new GameServer(ServerOptions.Parse(options));
 			port = this.Server.Start(0);
 		}
 		GameHost.Prepare(this.DataFolder);
