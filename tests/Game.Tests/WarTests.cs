@@ -20,6 +20,7 @@ public class WarTests
 	[Fact] public void ABasicMemberCannotDeclareWar() { Isolated.Run(typeof(WarTests), nameof(DeclareAsBasicMember)); }
 	[Fact] public void DeclaringForAGuildGoneMeanwhileRefreshesTheGuild() { Isolated.Run(typeof(WarTests), nameof(DeclareForGuildGone)); }
 	[Fact] public void AMemberWhoJoinedDuringTheWarSeesOnlyTheLatecomerPopUp() { Isolated.Run(typeof(WarTests), nameof(LatecomerPopUp)); }
+	[Fact] public void AnOwnerAwayWhileTheWarRanAndEndedSeesItsEndAtTheNextStart() { Isolated.Run(typeof(WarTests), nameof(AwayOwner)); }
 
 	private static readonly List<string> MissionsDone = new List<string> { "m_tutorial_1", "m_1_1", "m_1_2", "m_1_3", "m_1_4", "m_2_1" };
 
@@ -287,6 +288,22 @@ public class WarTests
 
 			session.RunUntil(() => PopUps("WarEndedLatecomerPopUp") == 1);
 			Assert.Equal(0, PopUps("WarStartedPopUp") + PopUps("WarEndedPopUp"));
+		}
+	}
+
+	public static void AwayOwner()
+	{
+		using (GameSession session = new GameSession())
+		{
+			// The first owner declares and goes away; the second declares and their war starts; ten days on, on the server's
+			// clock, it is over (the owner's guild is a week old).
+			GuildState guild = CreateGuild(session, "Wolves");
+			WarServices.StartWarfare(session.Server.State, "war_1", new[] { CreateGuild(session, "Ravens"), guild });
+			session.Server.ApplyOptions("--clock " + session.Server.State.Now.AddDays(10).ToString("s"));
+			AppModel.Instance.AdminModel.updatePollingFrequency = 0.5f;
+			StartAsOwner(session, guild);
+
+			session.RunUntil(() => PopUps("WarEndedPopUp") == 1);
 		}
 	}
 }

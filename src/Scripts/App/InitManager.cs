@@ -115,7 +115,15 @@ public static class InitManager
 		if (data != null && data.ContainsKey("time"))
 		{
 			DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+			User user = AppModel.Instance._User;
+			DateTime guildDate = user.GuildDate - AppModel.Instance.TimeOffset;
 			AppModel.Instance.SetServerTime(epoch.AddMilliseconds(Convert.ToInt64(data["time"])).ToLocalTime());
+
+			// The login's guild date was offset before the server's time was known: it is offset anew, as later dates are
+			if (user.HasGuild)
+			{
+				user.SetGuildDate(guildDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'"));
+			}
 		}
 	}
 
