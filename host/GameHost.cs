@@ -28,7 +28,8 @@ public static class GameHost
 		new string[] { "SETTINGS", "SettingSceneRoot" }
 	};
 
-	/// Registers every scene of the game's Scene enum whose root class is in the build, and the debug console's commands.
+	/// Registers every scene of the game's Scene enum whose root class is in the build, and the debug console's commands;
+	/// adds the plug-ins' objects that the build's first scene holds.
 	public static void Prepare(string persistentDataPath)
 	{
 		Application.persistentDataPath = persistentDataPath;
@@ -47,6 +48,7 @@ public static class GameHost
 		{
 			RuntimeHelpers.RunClassConstructor(commands.TypeHandle);
 		}
+		new GameObject("ReplayKitManager").AddComponent<ReplayKitManager>();
 	}
 
 	/// Loads scene 0 and runs frames in real time; each line of standard input goes to the debug console between frames.

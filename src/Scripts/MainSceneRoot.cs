@@ -70,6 +70,7 @@ public class MainSceneRoot : MonoBehaviour
 				AppModel.Instance.AdminModel.videoAdsHighEndEnabled && PlatformUtils.IsHighEndDevice ()) {
 				GameObjectUtils.InstantiatePrefab(this.fuseSDK, "FuseSDK(Clone)");
 				FuseSDK.AdFailedToDisplay += zoneId => EventManager.DispatchEvent(null, "AppEvent.VIDEO_AD_ERROR");
+				FuseSDK.AdWillClose += () => EventManager.DispatchEvent(null, "AppEvent.VIDEO_AD_CLOSED");
 			}
 	
 		}

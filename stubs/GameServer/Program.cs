@@ -13,7 +13,30 @@ namespace GameServerStub
 
 		public static int Main(string[] args)
 		{
-			int port = 8080;
+			int port;
+			GameServer server = Create(args, out port);
+			if (server == null)
+			{
+				Console.Error.WriteLine("Usage: GameServer [--port N] [--static-model PATH] [--static-model-version N]");
+				return 2;
+			}
+			port = server.Start(port);
+			Console.WriteLine("GameServer listening on http://127.0.0.1:" + port + "/ (static model in " + server.State.StaticModel.Folder + ")");
+
+			ManualResetEvent stop = new ManualResetEvent(false);
+			using (PosixSignalRegistration interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, context => { context.Cancel = true; stop.Set(); }))
+			using (PosixSignalRegistration terminate = PosixSignalRegistration.Create(PosixSignal.SIGTERM, context => { context.Cancel = true; stop.Set(); }))
+			{
+				stop.WaitOne();
+			}
+			server.Stop();
+			return 0;
+		}
+
+		// A server set up from the options above, with --port's value in port; null for an option it doesn't know.
+		public static GameServer Create(string[] args, out int port)
+		{
+			port = 8080;
 			string staticModelPath = null;
 			int staticModelVersion = 0;
 			for (int i = 0; i < args.Length; i += 2)
@@ -32,8 +55,7 @@ namespace GameServerStub
 				}
 				else
 				{
-					Console.Error.WriteLine("Usage: GameServer [--port N] [--static-model PATH] [--static-model-version N]");
-					return 2;
+					return null;
 				}
 			}
 			// From the repository root, or from stubs/GameServer.
@@ -47,17 +69,7 @@ namespace GameServerStub
 			{
 				server.State.StaticModelVersion = staticModelVersion;
 			}
-			port = server.Start(port);
-			Console.WriteLine("GameServer listening on http://127.0.0.1:" + port + "/ (static model " + Path.GetFullPath(staticModelPath) + ")");
-
-			ManualResetEvent stop = new ManualResetEvent(false);
-			using (PosixSignalRegistration interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, context => { context.Cancel = true; stop.Set(); }))
-			using (PosixSignalRegistration terminate = PosixSignalRegistration.Create(PosixSignal.SIGTERM, context => { context.Cancel = true; stop.Set(); }))
-			{
-				stop.WaitOne();
-			}
-			server.Stop();
-			return 0;
+			return server;
 		}
 	}
 }

@@ -11,7 +11,7 @@ public class LotteryTests
 	[Fact] public void BasicMachineSpendsGuildTokensAndItsDropsOpenToTheOutlawsGiven() { Isolated.Run(typeof(LotteryTests), nameof(BasicMachine)); }
 	[Fact] public void PremiumMachineSpendsTheAdminCobaltCostAndDropsAPack() { Isolated.Run(typeof(LotteryTests), nameof(PremiumMachine)); }
 	[Fact] public void ShopListsTheStoreItemsTheStoreAnswersUnpaidAndACompletedPurchaseIsValidated() { Isolated.Run(typeof(LotteryTests), nameof(ShopPurchase)); }
-	[Fact] public void VideoAdButtonSaysNoAdIsAvailable() { Isolated.Run(typeof(LotteryTests), nameof(VideoAd)); }
+	[Fact] public void VideoAdOfAZoneTheAdsDoNotKnowSaysNoAdIsAvailable() { Isolated.Run(typeof(LotteryTests), nameof(VideoAd)); }
 	[Fact] public void DailyRewardPanelShowsTheDaysRewardAndItsPopUpGivesIt() { Isolated.Run(typeof(LotteryTests), nameof(DailyReward)); }
 	[Fact] public void PendingPurchaseIsValidatedAtTheNextStart() { Isolated.Run(typeof(LotteryTests), nameof(PendingPurchase)); }
 	[Fact] public void PendingPurchaseRefusedByTheServerStaysPendingAndTheGameStarts() { Isolated.Run(typeof(LotteryTests), nameof(PendingPurchaseRefused)); }
@@ -48,14 +48,26 @@ public class LotteryTests
 			}
 			session.RunUntil(() => machine.openAllButton.gameObject.activeSelf);
 			// What the opened drops show before the machine clears them: outlaw cards and can contents.
+			// An outlaw the user gets for the first time is revealed in the info panel, which the user closes.
 			HashSet<OutlawCardView> cards = new HashSet<OutlawCardView>();
 			Dictionary<MachineCanContentView, string> cans = new Dictionary<MachineCanContentView, string>();
+			HashSet<string> firstTimes = new HashSet<string>();
+			HashSet<OutlawCardView> panelCards = new HashSet<OutlawCardView>();
 			bool revealed = false;
 			EventManager.AddListener("MachineEvent.REVEALED", (source, data) => revealed = true);
 			Object.FindObjectOfType<MachineSceneRoot>().OnOpenAllPressed();
 			session.RunUntil(() =>
 			{
-				cards.UnionWith(Object.FindObjectsOfType<OutlawCardView>());
+				foreach (OutlawInfoPanel panel in Object.FindObjectsOfType<OutlawInfoPanel>())
+				{
+					if (panel.newOutlawIndicator.activeSelf)
+					{
+						firstTimes.Add((panel.outlawCardView.CustomData as UserOutlaw).Outlaw.Id);
+					}
+					panelCards.Add(panel.outlawCardView);
+					panel.OnCloseButtonClick();
+				}
+				cards.UnionWith(Object.FindObjectsOfType<OutlawCardView>().Except(panelCards));
 				foreach (MachineCanContentView can in Object.FindObjectsOfType<MachineCanContentView>())
 				{
 					cans.TryAdd(can, can.GetComponentInChildren<UnityEngine.UI.Text>().text);
@@ -64,6 +76,7 @@ public class LotteryTests
 			});
 
 			Assert.Equal(stored.Outlaws.Select(o => o.OutlawId).OrderBy(id => id), cards.Select(c => (c.CustomData as UserOutlaw).Outlaw.Id).OrderBy(id => id));
+			Assert.Equal(stored.Outlaws.Select(o => o.OutlawId).Distinct().OrderBy(id => id), firstTimes.OrderBy(id => id));
 			Assert.Equal(2, cards.Count + cans.Count);
 			Assert.Equal(stored.Oil - 500 + stored.Cobalt - 20, cans.Values.Sum(label => int.Parse(label.TrimStart('+'))));
 			Assert.False(machine.buttonBasicView.playButton.interactable);
@@ -122,10 +135,8 @@ public class LotteryTests
 	{
 		using (GameSession session = new GameSession())
 		{
-			// A build with video ads, as the admin settings may say.
-			AppModel.Instance.AdminModel.videoAdsHighEndEnabled = true;
-			AppModel.Instance.AdminModel.videoAdsLowEndEnabled = true;
 			StartInArea(session, 0, 20);
+			Assert.True(Opencoding.Console.DebugConsole.RunCommand("SetConfigString fuseVideoZone \"\""));
 			OpenLottery(session).OnIronLotteryButtonClick();
 			session.Run(0.5f);
 			Object.FindObjectOfType<VideoAdPanel>().ViewVideo();

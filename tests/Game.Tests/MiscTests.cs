@@ -5,15 +5,15 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// Settings, the misc scene's prize spinner, update polling, messages, the static model refresh and the debug console.
+/// Settings, the video ad's prize spinner, update polling, messages, the static model refresh and the debug console.
 public class MiscTests
 {
 	[Fact] public void SettingsSwitchAudioLanguageAndShowAMigrationToken() { Isolated.Run(typeof(MiscTests), nameof(Settings)); }
 	[Fact] public void AudioSettingsAreReadBackAtTheNextStart() { Isolated.Run(typeof(MiscTests), nameof(AudioSettingsKept)); }
-	[Fact] public void PrizeSpinnerSpinsAndShowsItsWin() { Isolated.Run(typeof(MiscTests), nameof(PrizeSpinnerWin)); }
+	[Fact] public void AreaVideoAdPlaysAndThePrizeSpinnerShowsTheServersPrize() { Isolated.Run(typeof(MiscTests), nameof(PrizeSpinnerWin)); }
 	[Fact] public void UpdateIsPolledAndItsWarningShown() { Isolated.Run(typeof(MiscTests), nameof(UpdatePolling)); }
 	[Fact] public void NewMessagesRaiseTheRoosterAndReadOnesAreKept() { Isolated.Run(typeof(MiscTests), nameof(Messages)); }
-	[Fact] public void ObsoleteStaticModelIsReloadedAndTheCallRetried() { Isolated.Run(typeof(MiscTests), nameof(StaticModelRefresh)); }
+	[Fact] public void ObsoleteStaticModelIsReloadedTheCallRetriedAndTheStartReachesTheArea() { Isolated.Run(typeof(MiscTests), nameof(StaticModelRefresh)); }
 	[Fact] public void ConsoleCommandsRunFromTheHost() { Isolated.Run(typeof(MiscTests), nameof(ConsoleCommands)); }
 	[Fact] public void QuittingSchedulesTheEnergyAndReminderNotificationsAndCallsQuit() { Isolated.Run(typeof(MiscTests), nameof(QuitNotifications)); }
 
@@ -95,19 +95,19 @@ public class MiscTests
 	{
 		using (GameSession session = StartInArea(new GameSession()))
 		{
-			UserBarView.Instance.OnMiscButtonClick();
-			GoTo<MiscSceneRoot>(session, Scene.MISC);
-			PrizeSpinner spinner = ViewUtils.ShowVideoAdsPanel().GetComponentInChildren<PrizeSpinner>();
-			Prize prize = new Prize();
-			prize.Parse(new Dictionary<string, object> { { "adRewardId", "ad_reward_oil" }, { "oil", 150L } });
-			spinner.Initialise(prize);
-			PrizeSpinnerWinPopup popup = spinner.transform.Find("winPopup").GetComponent<PrizeSpinnerWinPopup>();
-			spinner.Reset();
-			Assert.False(popup.gameObject.activeSelf);
+			int before = user.Oil + user.Cobalt + user.Energy;
+			Object.FindObjectOfType<AreaSceneRoot>().OnVideoAdsButtonClick();
+			session.Run(0.2f);
+			Object.FindObjectOfType<VideoAdPanel>().ViewVideo();
+			session.RunUntil(() => Count(session, "/ads/play 200") == 1);
+			session.Run(0.2f);
+			PrizeSpinner spinner = Object.FindObjectOfType<PrizeSpinner>();
+			Text prizeAmount = spinner.transform.Find("winPopup").Find("prizeAmount").GetComponent<Text>();
 
 			spinner.Spin();
-			session.RunUntil(() => popup.gameObject.activeSelf);
-			Assert.Equal("150", popup.transform.Find("prizeAmount").GetComponent<Text>().text);
+			session.RunUntil(() => prizeAmount.text != "");
+			Assert.True(prizeAmount.gameObject.activeInHierarchy);
+			Assert.Equal((user.Oil + user.Cobalt + user.Energy - before).ToString(), prizeAmount.text);
 		}
 	}
 
@@ -168,18 +168,12 @@ public class MiscTests
 
 	public static void StaticModelRefresh()
 	{
-		using (GameSession session = StartInArea(new GameSession()))
+		using (GameSession session = StartInArea(new GameSession(serverOptions: "--static-model-version 2")))
 		{
-			UserBarView.Instance.OnMiscButtonClick();
-			GoTo<MiscSceneRoot>(session, Scene.MISC).OnSettingButtonClick();
-			SettingSceneRoot root = GoTo<SettingSceneRoot>(session, Scene.SETTINGS);
-			session.Server.State.StaticModelVersion = 2;
-
-			root.OnIssueDeviceChangeCodeButtonClick();
-			session.RunUntil(() => user.MigrationToken != null && root.settingView.textMigrationToken.text == user.MigrationToken);
 			Assert.Equal(2, AppModel.Instance.AdminModel.staticModelVersion);
 			Assert.Equal(2, user.StaticModelVersion);
 			Assert.Equal(1, Count(session, " 420"));
+			Assert.Contains("GET /time 200", session.Log);
 		}
 	}
 
@@ -189,7 +183,7 @@ public class MiscTests
 		session.Run(0.2f);
 	}
 
-	/// A representative set: objects, audio, server, admin settings, Facebook, and forgetting the user.
+	/// A representative set: objects, audio, server, admin settings, Facebook, the ReplayKit plug-in, and forgetting the user.
 	public static void ConsoleCommands()
 	{
 		using (GameSession session = StartInArea(new GameSession()))
@@ -216,6 +210,7 @@ public class MiscTests
 			GameObject guildButton = GameObject.Find("AppGuildButton");
 			Run(session, "DisableGameObjectByName AppGuildButton");
 			Run(session, "FacebookLogin");
+			Run(session, "SendMessageToReplayKit");
 			Assert.False(AppModel.Instance.AdminModel.guildEnabled);
 			Assert.Equal("zone_1", AppModel.Instance.AdminModel.fuseVideoZone);
 			Assert.True(AppModel.Instance.AdminModel.showAllMissions);

@@ -125,12 +125,13 @@ public class StartTests
 			Opencoding.Console.DebugConsole.RunCommand("AwardOutlaw outlaw_blaze");
 			Opencoding.Console.DebugConsole.RunCommand("AwardOutlaw no_such_outlaw");
 			session.RunUntil(() => AppModel.Instance._User.Outlaws.Count == 1);
-			Opencoding.Console.DebugConsole.RunCommand("SkipTutorial outlaw_tide");
+			Opencoding.Console.DebugConsole.RunCommand("SkipTutorial no_such_outlaw");
 			session.RunUntil(() => Shown<PromptPopUpView>() != null);
 			Shown<PromptPopUpView>().OnAcceptButtonClick();
 			Assert.True(Engine.QuitRequested);
 			session.RunUntil(() => stored.Oil == oil + 500 && stored.Cobalt == cobalt + 20);
 			Assert.True(stored.TutorialComplete);
+			Assert.Contains(stored.Outlaws, outlaw => outlaw.OutlawId == "aki");
 			Assert.Contains("Outlaw with id no_such_outlaw could not be found", session.Log);
 		}
 	}

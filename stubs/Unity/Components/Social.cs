@@ -1,4 +1,6 @@
-// Stand-in for Unity's Social API (Game Center / Google Play sign-in): the local user is not signed in.
+// Stand-in for Unity's Social API (Game Center / Google Play sign-in): the local user is not signed in, so a report
+// answers its callback with false and the platform's screens do not open.
+using System;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
@@ -11,6 +13,24 @@ namespace UnityEngine
 		{
 			get { return platform; }
 			set { platform = value; }
+		}
+
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
+		{
+			callback(false);
+		}
+
+		public static void ReportScore(long score, string board, Action<bool> callback)
+		{
+			callback(false);
+		}
+
+		public static void ShowAchievementsUI()
+		{
+		}
+
+		public static void ShowLeaderboardUI()
+		{
 		}
 
 		private class LocalPlatform : ISocialPlatform

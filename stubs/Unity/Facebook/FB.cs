@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity 7.x): never logged in; calls with a callback answer with a "not logged in" error.
+// Stand-in for the Facebook SDK (Facebook.Unity 7.x): never logged in; calls with a callback, a login included, answer with a "not logged in" error.
 using System;
 using System.Collections.Generic;
 
@@ -26,6 +26,11 @@ namespace Facebook.Unity
 	{
 	}
 
+	public interface ILoginResult : IResult
+	{
+		AccessToken AccessToken { get; }
+	}
+
 	public class AccessToken
 	{
 		private AccessToken()
@@ -47,6 +52,22 @@ namespace Facebook.Unity
 		public static bool IsLoggedIn
 		{
 			get { return AccessToken.CurrentAccessToken != null; }
+		}
+
+		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+		{
+			if (callback != null)
+			{
+				callback(new NotLoggedInResult());
+			}
+		}
+
+		public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+		{
+			if (callback != null)
+			{
+				callback(new NotLoggedInResult());
+			}
 		}
 
 		public static void LogOut()
@@ -80,7 +101,7 @@ namespace Facebook.Unity
 			}
 		}
 
-		private class NotLoggedInResult : IShareResult, IAppRequestResult, IAppInviteResult
+		private class NotLoggedInResult : IShareResult, IAppRequestResult, IAppInviteResult, ILoginResult
 		{
 			public string Error
 			{
@@ -98,6 +119,11 @@ namespace Facebook.Unity
 			}
 
 			public string PostId
+			{
+				get { return null; }
+			}
+
+			public AccessToken AccessToken
 			{
 				get { return null; }
 			}

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using GameServerStub;
 using UnityEngine;
@@ -18,7 +19,8 @@ public sealed class GameSession : IDisposable
 	private readonly StringWriter log = new StringWriter();
 	private readonly TextWriter console = Console.Out;
 
-	public GameSession(bool withServer = true, string dataFolder = null)
+	/// serverOptions: the server's command-line options (as its Program takes them) beyond its port and static model file.
+	public GameSession(bool withServer = true, string dataFolder = null, string serverOptions = "")
 	{
 		this.DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Path.GetRandomFileName());
 		Directory.CreateDirectory(this.DataFolder);
@@ -26,8 +28,9 @@ public sealed class GameSession : IDisposable
 		int port = 1;
 		if (withServer)
 		{
-			this.Server = new GameServer(Path.Combine(AppContext.BaseDirectory, "Resources", "StaticModel.json"));
-			port = this.Server.Start(0);
+			string[] options = { "--port", "0", "--static-model", Path.Combine(AppContext.BaseDirectory, "Resources", "StaticModel.json") };
+			this.Server = GameServerStub.Program.Create(options.Concat(serverOptions.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray(), out port);
+			port = this.Server.Start(port);
 		}
 		GameHost.Prepare(this.DataFolder);
 		AppModel.Instance.AdminModel.serviceBaseURL = "127.0.0.1:" + port + "/";

@@ -7,8 +7,7 @@ using Facebook.Unity;
 namespace Pellabex.Social.Facebook
 {
 	/// <summary>
-	/// Facebook sign-in. A login attempt succeeds when the SDK already holds a user with the asked permissions;
-	/// the SDK used here has no login dialog, so otherwise the attempt fails with the reason.
+	/// Facebook sign-in through the SDK's login, with read permissions or with the publish permissions a handler asks for.
 	/// </summary>
 	public static class FacebookAdapter
 	{
@@ -28,7 +27,7 @@ namespace Pellabex.Social.Facebook
 		/// </summary>
 		public static void AttemptLogin(Action<bool, object> callback)
 		{
-			FacebookAdapter.Login(FacebookAdapter.READ_PERMISSIONS, callback);
+			FB.LogInWithReadPermissions(FacebookAdapter.READ_PERMISSIONS, result => FacebookAdapter.OnLoginResult(result, callback));
 		}
 
 		/// <summary>
@@ -36,22 +35,14 @@ namespace Pellabex.Social.Facebook
 		/// </summary>
 		public static void AttemptLogin<T>(T handler) where T : FacebookPublishRequestHandler
 		{
-			FacebookAdapter.Login(handler.Permissions, handler.OnLoginResult);
+			FB.LogInWithPublishPermissions(handler.Permissions, result => FacebookAdapter.OnLoginResult(result, handler.OnLoginResult));
 		}
 
-		private static void Login(IEnumerable<string> permissions, Action<bool, object> callback)
+		private static void OnLoginResult(ILoginResult result, Action<bool, object> callback)
 		{
-			AccessToken accessToken = AccessToken.CurrentAccessToken;
-
-			if (!FB.IsLoggedIn)
+			if (result.AccessToken == null)
 			{
-				callback(false, "Facebook login failed: user is not logged in");
-				return;
-			}
-
-			if (!permissions.All(permission => accessToken.Permissions.Contains(permission)))
-			{
-				callback(false, "Facebook login failed: permission not granted");
+				callback(false, result.Cancelled ? "Facebook login cancelled" : "Facebook login failed: " + result.Error);
 				return;
 			}
 
@@ -62,7 +53,7 @@ namespace Pellabex.Social.Facebook
 				loginSuccessCallback();
 			}
 
-			callback(true, accessToken);
+			callback(true, result.AccessToken);
 		}
 	}
 }

@@ -156,10 +156,9 @@ public class MachineSceneRoot : MonoBehaviour
         if (data != null)
         {
             User user = AppModel.Instance._User;
+            previousOwnedOutlawIds = PersistentModelManager.persistentModel.GetOwnedOutlawIdClone();
             user.Parse(data["user"] as Dictionary<string, object>);
             UserBarView.Instance.Refresh();
-
-            previousOwnedOutlawIds = PersistentModelManager.persistentModel.GetOwnedOutlawIdClone();
 
             // Parse Drops
             drops = new List<Drop>();

@@ -148,7 +148,6 @@ public class TokenAssetManager
 	private static IEnumerator LoadBundleInternal(SMBundle bundle)
 	{
 		float bundleLoadNoProgressMaxTime = AppModel.Instance.AdminModel.bundleLoadNoProgressMaxTime;
-		UnloadBundle(bundle);
 
 		string sPlatform = PlatformUtils.GetPlatformString();
 
@@ -205,6 +204,7 @@ public class TokenAssetManager
 
 		if (string.IsNullOrEmpty(loader.error))
 		{
+			UnloadBundle(bundle);
 			AssetBundle assetBundle = loader.assetBundle;
 			assetBundles[bundle.Id] = assetBundle;
 			string[] assetNames = assetBundle.GetAllAssetNames();
