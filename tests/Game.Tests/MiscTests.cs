@@ -183,7 +183,7 @@ public class MiscTests
 		session.Run(0.2f);
 	}
 
-	/// A representative set: objects, audio, server, admin settings, Facebook, the ReplayKit plug-in, and forgetting the user.
+	/// A representative set: objects, audio, server, admin settings, Facebook, the ReplayKit plug-in, a battle's, and forgetting the user.
 	public static void ConsoleCommands()
 	{
 		using (GameSession session = StartInArea(new GameSession()))
@@ -222,6 +222,12 @@ public class MiscTests
 
 			Run(session, "SendMessageToObject AppUserBar OnMiscButtonClick _");
 			session.RunUntil(() => Engine.LoadedScene == (int)Scene.MISC);
+
+			// The battle's commands, in a battle.
+			BattleStart.StartMission(session, "m_1_1");
+			Run(session, "AddHealth");
+			Run(session, "CompleteMission");
+			session.RunUntil(() => Count(session, "/battle/mission/complete 200") == 1);
 
 			Run(session, "ForgetUser");
 			Assert.False(PlayerPrefs.HasKey("privateId"));
