@@ -183,7 +183,7 @@ public class MiscTests
 		session.Run(0.2f);
 	}
 
-	/// A representative set: objects, audio, server, admin settings, Facebook, the ReplayKit plug-in, a battle's, and forgetting the user.
+	/// A representative set: objects, audio, server, admin settings, Facebook, the ReplayKit plug-in, the battle commands in a battle, and forgetting the user.
 	public static void ConsoleCommands()
 	{
 		using (GameSession session = StartInArea(new GameSession()))
