@@ -1,8 +1,11 @@
-// Does Unity's part for the game: the scene table, the persistent data folder, the first scene, frames and the debug console.
+// Does Unity's part for the game: the scene table, the persistent data folder, the first scene, frames, the pointer and the debug console.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using Opencoding.Console;
@@ -49,7 +52,10 @@ public static class GameHost
 		}
 	}
 
-	/// Loads scene 0 and runs frames in real time; each line of standard input goes to the debug console between frames.
+	/// The object the pointer pressed, until it is released.
+	private static GameObject pressed;
+
+	/// Loads scene 0 and runs frames in real time; one line of standard input is run a frame (RunLine).
 	/// Stops at Application.Quit, or lingerSeconds after standard input ends.
 	public static void Run(TextReader input, float lingerSeconds)
 	{
@@ -77,12 +83,9 @@ public static class GameHost
 			Engine.Step((float)(now - last));
 			last = now;
 			string command;
-			while (lines.TryDequeue(out command))
+			if (lines.TryDequeue(out command))
 			{
-				if (command.Trim().Length > 0)
-				{
-					DebugConsole.RunCommand(command);
-				}
+				RunLine(command);
 			}
 			if (inputEnded && lines.IsEmpty)
 			{
@@ -98,5 +101,96 @@ public static class GameHost
 			Thread.Sleep(15);
 		}
 		Engine.Quit();
+	}
+
+	////////////////////
+	// TYPED LINES
+	////////////////////
+
+	/// Runs a typed line. A pointer line moves the pointer to the screen position X Y (pixels from the bottom left) when
+	/// one is given: `@move X Y`; `@down X Y` presses it (OnMouseDown to the object under it); `@up` releases it
+	/// (OnMouseUp to the object pressed). Any other line goes to the debug console.
+	public static void RunLine(string line)
+	{
+		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+		{
+			return;
+		}
+		if (!words[0].StartsWith("@"))
+		{
+			DebugConsole.RunCommand(line);
+			return;
+		}
+		float x = 0f;
+		float y = 0f;
+		bool moves = words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
+			&& float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+		if ((words.Length != 1 && !moves) || (words[0] != "@move" && words[0] != "@down" && words[0] != "@up") || (words[0] == "@move" && !moves))
+		{
+			Console.WriteLine("Unknown pointer line: " + line + " (@move X Y, @down [X Y], @up [X Y])");
+			return;
+		}
+		if (moves)
+		{
+			Input.mousePosition = new Vector3(x, y, 0f);
+		}
+		if (words[0] == "@down")
+		{
+			pressed = ObjectUnderPointer();
+			Console.WriteLine("Pointer down at " + Input.mousePosition + ": " + (pressed != null ? pressed.name : "nothing"));
+			if (pressed != null)
+			{
+				pressed.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
+			}
+		}
+		else if (words[0] == "@up" && pressed != null)
+		{
+			pressed.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
+			pressed = null;
+		}
+	}
+
+	/// The shown object taking OnMouseDown whose screen position (through the first enabled camera) is nearest to the
+	/// pointer, when the pointer is inside its cell: nearer to it, along each axis, than half the way to the next such object.
+	private static GameObject ObjectUnderPointer()
+	{
+		Camera camera = Array.Find(UnityEngine.Object.FindObjectsOfType<Camera>(), c => c.enabled);
+		if (camera == null)
+		{
+			return null;
+		}
+		List<GameObject> targets = new List<GameObject>();
+		List<Vector3> points = new List<Vector3>();
+		foreach (MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			if (behaviour.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null && !targets.Contains(behaviour.gameObject))
+			{
+				targets.Add(behaviour.gameObject);
+				points.Add(camera.WorldToScreenPoint(behaviour.transform.position));
+			}
+		}
+		int nearest = -1;
+		for (int i = 0; i < targets.Count; i++)
+		{
+			if (nearest < 0 || Distance(points[i], Input.mousePosition) < Distance(points[nearest], Input.mousePosition))
+			{
+				nearest = i;
+			}
+		}
+		for (int i = 0; i < targets.Count && nearest >= 0; i++)
+		{
+			if (i != nearest && Distance(points[nearest], Input.mousePosition) > Distance(points[nearest], points[i]) / 2f)
+			{
+				return null;
+			}
+		}
+		return nearest >= 0 ? targets[nearest] : null;
+	}
+
+	/// The larger of the horizontal and vertical distances on the screen.
+	private static float Distance(Vector3 a, Vector3 b)
+	{
+		return Mathf.Max(Mathf.Abs(a.x - b.x), Mathf.Abs(a.y - b.y));
 	}
 }

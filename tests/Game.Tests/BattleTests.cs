@@ -104,8 +104,8 @@ public class BattleTests
 	private static BattleActiveAbilityPopUpView TapOutlaw(GameSession session, Battle battle, int index)
 	{
 		BattleOutlawCardView card = battle.battleView.GetOutlawCardView(index);
-		card.OnPointerDown();
-		card.OnPointerUp();
+		session.Press(card.name, "OnPointerDown");
+		session.Press(card.name, "OnPointerUp");
 		session.Run(GameSession.Frame);
 		return Child<BattleActiveAbilityPopUpView>(battle.battleView, "BattleActiveAbilityPopUp");
 	}
@@ -219,7 +219,7 @@ public class BattleTests
 			Mission mission = battle.Mission;
 			while (battle.State != BattleState.VICTORY)
 			{
-				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements));
+				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements) ?? BattleStart.FindDrag(battle.grid, 0));
 			}
 			session.RunUntil(() => Child<BattleVictoryView>(battle.battleView.machineRectTransform, "BattleVictory") != null);
 
@@ -284,7 +284,7 @@ public class BattleTests
 			WaitForTurn(session, battle);
 			while (battle.Mission.CurrentEncounterIndex == 0)
 			{
-				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements));
+				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements) ?? BattleStart.FindDrag(battle.grid, 0));
 			}
 			WaitForTurn(session, battle);
 			session.Run(battle.Mission.CurrentEncounter.time);

@@ -83,7 +83,7 @@ public class GuildTests
 			Assert.Equal("Dust Devils", Field<Text>(main.view, "textName").text);
 
 			// The first element is free; replacing it costs the element change cobalt.
-			Tab("bonus").onClick.Invoke();
+			Tab(session, "bonus");
 			GuildBonusPanel bonus = Shown<GuildBonusPanel>(session);
 			ChooseElement(session, bonus, 1);
 			string element = guild.Elements[1];
@@ -92,7 +92,7 @@ public class GuildTests
 			Assert.NotEqual(element, guild.Elements[1]);
 			Assert.Equal(cobalt - AppModel.Instance.AdminModel.guildElementChangeCobaltCost, AppModel.Instance._User.Cobalt);
 
-			Tab("main").onClick.Invoke();
+			Tab(session, "main");
 			Shown<GuildMainPanel>(session).OnEditButtonClick();
 			edit = Shown<GuildEditPanel>(session);
 			Field<InputField>(edit.view, "descriptionInputField").text = "Kings of the plain";
@@ -160,7 +160,7 @@ public class GuildTests
 			Start(session, player);
 			OpenPanel<GuildMainPanel>(session);
 
-			Tab("chat").onClick.Invoke();
+			Tab(session, "chat");
 			GuildChatPanel chat = Shown<GuildChatPanel>(session);
 			GuildChatJoinRequestListItem[] requests = Under<GuildChatJoinRequestListItem>(chat.view);
 			Assert.Equal(new[] { accepted.Id, declined.Id }, requests.Select(request => request.UserId));
@@ -238,7 +238,7 @@ public class GuildTests
 			GuildState guild = GuildServices.CreateGuild(state, player, "Dust Devils", true);
 			Start(session, player);
 			OpenPanel<GuildMainPanel>(session);
-			Tab("bonus").onClick.Invoke();
+			Tab(session, "bonus");
 			GuildBonusPanel bonus = Shown<GuildBonusPanel>(session);
 
 			DonateTokens(session, bonus, 600);
@@ -266,8 +266,8 @@ public class GuildTests
 			int cobalt = player.Cobalt;
 			OpenPanel<GuildExplorerPanel>(session);
 
-			Tab("leaderboard_tabs").onClick.Invoke();
-			Tab("gifts").onClick.Invoke();
+			Tab(session, "leaderboard_tabs");
+			Tab(session, "gifts");
 			GuildGiftPanel gifts = Shown<GuildGiftPanel>(session);
 			GuildGiftView gift = Under<GuildGiftView>(gifts.view).Single(view => view.GiftId == "g1");
 			gift.OnClick();
@@ -275,7 +275,7 @@ public class GuildTests
 			session.RunUntil(() => AppModel.Instance._User.Cobalt == cobalt + 10);
 			Assert.Equal(new[] { "g2" }, Under<GuildGiftView>(gifts.view).Select(view => view.GiftId));
 
-			Tab("leaderboard").onClick.Invoke();
+			Tab(session, "leaderboard");
 			Shown<GuildLeaderboardMenuPanel>(session).OnPlayerRankClicked();
 			GuildLeaderboardPlayerRankPanel rank = Shown<GuildLeaderboardPlayerRankPanel>(session);
 			GuildLeaderboardPlayerRankView view = rank.GetComponentInChildren<GuildLeaderboardPlayerRankView>();
@@ -350,7 +350,7 @@ public class GuildTests
 			GuildServices.AddMember(guild, ann, GuildServices.ROLE_BASIC);
 			Start(session, player);
 			OpenPanel<GuildMainPanel>(session);
-			Tab("chat").onClick.Invoke();
+			Tab(session, "chat");
 			GuildChatPanel chat = Shown<GuildChatPanel>(session);
 
 			Field<InputField>(chat.view, "chatInputField").text = "Howdy";
@@ -420,10 +420,10 @@ public class GuildTests
 		return Object.FindObjectOfType<GuildView>().GetComponentsInChildren<T>(true)[0];
 	}
 
-	// The button of the tab with the pane id.
-	private static Button Tab(string paneId)
+	// Presses the button of the tab with the pane id.
+	private static void Tab(GameSession session, string paneId)
 	{
-		return GameObject.Find(paneId + "TabButton").GetComponent<Button>();
+		session.Press(paneId + "TabButton");
 	}
 
 	// A component of a view's serialized field, found by the field's name.
@@ -448,7 +448,7 @@ public class GuildTests
 
 	private static GuildInfoPanel ShowGuildInfo(GameSession session, GuildExplorerPanel explorer, string name)
 	{
-		Under<GuildExplorerGuildListItem>(explorer.view).Single(item => Field<Text>(item, "textName").text == name).OnPointerClick(null);
+		session.Press(Under<GuildExplorerGuildListItem>(explorer.view).Single(item => Field<Text>(item, "textName").text == name).name);
 		return Shown<GuildInfoPanel>(session);
 	}
 
@@ -474,9 +474,8 @@ public class GuildTests
 	private static void ChooseForMember(GameSession session, GuildMainPanel main, string name, string optionId)
 	{
 		Shown<GuildMainPanel>(session);
-		Rows(main.view).Single(row => Field<Text>(row, "textUserName").text == name).OnPointerClick(null);
-		ContextMenuPopUpView menu = Object.FindObjectOfType<ContextMenuPopUpView>();
-		menu.innerPanel.Find(optionId).GetComponent<Button>().onClick.Invoke();
+		session.Press(Rows(main.view).Single(row => Field<Text>(row, "textUserName").text == name).name);
+		session.Press(optionId);
 	}
 
 	// Opens the element pop-up of the level's element item, shows the next element and accepts it.

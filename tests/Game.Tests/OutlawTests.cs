@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using GameServerStub;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -50,7 +49,7 @@ public class OutlawTests
 			}
 
 			OutlawCardView held = Cards(root).First(card => (card.CustomData as UserOutlaw).Outlaw.Id == "outlaw_tide");
-			held.OnPointerDown(new PointerEventData(null));
+			session.Press(held.name, "OnPointerDown");
 			session.Run(0.6f);
 			OutlawInfoPanel panel = UnityEngine.Object.FindObjectOfType<OutlawInfoPanel>();
 			Assert.Equal("Tide", panel.nameText.text);
@@ -86,7 +85,7 @@ public class OutlawTests
 			session.Run(1f);
 
 			Tap(session, Cards(root).First(card => (card.CustomData as UserOutlaw).Outlaw.Id == "outlaw_cinder"));
-			GameObject.Find("OUTLAW_OPTION_SELL").GetComponent<Button>().onClick.Invoke();
+			session.Press("OUTLAW_OPTION_SELL");
 			UnityEngine.Object.FindObjectOfType<PromptPopUpView>().OnAcceptButtonClick();
 			session.RunUntil(() => user.Outlaws.Count == 1);
 			session.Run(0.2f);
@@ -151,13 +150,13 @@ public class OutlawTests
 			SquadView view = root.squadView;
 
 			// The leader leaves, surge (cost 7) leads; then shade 8, cinder 5 and riptide 5 fill the 25 of level 1.
-			view.GetSquadOutlawCardView(ids["outlaw_blaze"]).OnPointerClick(new PointerEventData(null));
+			session.Press(view.GetSquadOutlawCardView(ids["outlaw_blaze"]).name);
 			foreach (string outlaw in new string[] { "outlaw_shade", "outlaw_cinder", "outlaw_riptide" })
 			{
-				view.GetOutlawCardView(ids[outlaw]).OnPointerClick(new PointerEventData(null));
+				session.Press(view.GetOutlawCardView(ids[outlaw]).name);
 			}
 			Assert.False(view.squadCostWarningPopUpView.gameObject.activeSelf);
-			view.GetOutlawCardView(ids["outlaw_tide"]).OnPointerClick(new PointerEventData(null));
+			session.Press(view.GetOutlawCardView(ids["outlaw_tide"]).name);
 			Assert.True(view.squadCostWarningPopUpView.gameObject.activeSelf);
 
 			root.OnBackButtonClick();
@@ -241,7 +240,7 @@ public class OutlawTests
 			User user = AppModel.Instance._User;
 			GiveToolboxItsButtons();
 			Tap(session, Cards(root).First(card => (card.CustomData as UserOutlaw).Id == builtId));
-			GameObject.Find("OUTLAW_OPTION_FORGE").GetComponent<Button>().onClick.Invoke();
+			session.Press("OUTLAW_OPTION_FORGE");
 			session.Run(1f);
 			Tap(session, Cards(root).First(card => (card.CustomData as UserOutlaw).Outlaw.Id == "outlaw_tide"));
 
@@ -350,13 +349,13 @@ public class OutlawTests
 		Tap(session, Cards(root).First(card => (card.CustomData as UserOutlaw).Id == userOutlawId));
 		bool ready = false;
 		EventManager.AddListener(AppEvent.EVOLUTION_SCENE_READY, (source, data) => ready = true);
-		GameObject.Find("OUTLAW_OPTION_EVOLVE").GetComponent<Button>().onClick.Invoke();
+		session.Press("OUTLAW_OPTION_EVOLVE");
 		session.RunUntil(() => ready);
 	}
 
 	private static void Tap(GameSession session, OutlawCardView card)
 	{
-		card.OnPointerClick(new PointerEventData(null));
+		session.Press(card.name);
 		session.Run(1f);
 	}
 

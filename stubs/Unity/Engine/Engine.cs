@@ -520,8 +520,13 @@ namespace UnityEngine
 			return m.Invoke(c, parameters.Length == 0 ? null : new object[] { ConvertArgument(value, parameters[0].ParameterType) });
 		}
 
+		/// A handler of Unity's event data that is sent anything else gets a new pointer event at the pointer's position.
 		private static object ConvertArgument(object value, Type type)
 		{
+			if (typeof(EventSystems.BaseEventData).IsAssignableFrom(type) && !type.IsInstanceOfType(value))
+			{
+				return new EventSystems.PointerEventData(EventSystems.EventSystem.current) { position = Input.mousePosition };
+			}
 			if (value == null || type.IsInstanceOfType(value))
 			{
 				return value;

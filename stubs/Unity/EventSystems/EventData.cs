@@ -1,4 +1,4 @@
-// Stand-in for Unity's pointer event data handed to the pointer handlers; no pointer input exists, so it carries nothing.
+// Stand-in for Unity's event data handed to the pointer handlers: the pointer's screen position.
 namespace UnityEngine.EventSystems
 {
 	public class BaseEventData
@@ -13,5 +13,8 @@ namespace UnityEngine.EventSystems
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem)
 		{
 		}
+
+		/// Where the pointer is on the screen, in pixels.
+		public Vector2 position { get; set; }
 	}
 }

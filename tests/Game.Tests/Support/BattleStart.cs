@@ -127,23 +127,23 @@ public static class BattleStart
 		return matches.Count >= matchCount && (elementIds.Length == 0 || matches.Exists(match => match.IsElementType && System.Array.IndexOf(elementIds, match.Element.Id) >= 0));
 	}
 
-	/// Drags the grid item at the path's first cell along the path as a pointer does: down on the item, one cell a few frames, up.
+	/// Drags the grid item at the path's first cell along the path with the host's pointer lines: down on the item, one cell a few frames, up.
 	public static void Drag(GameSession session, GridView gridView, List<int> path)
 	{
-		GridItemView itemView = gridView.GetItem(path[0], path[1]);
-		PointAt(gridView, path[0], path[1]);
-		itemView.SendMessage("OnMouseDown");
+		GameHost.RunLine("@down " + PointAt(gridView, path[0], path[1]));
 		for (int i = 2; i < path.Count; i += 2)
 		{
-			PointAt(gridView, path[i], path[i + 1]);
 			session.Run(GameSession.Frame * 2);
+			GameHost.RunLine("@move " + PointAt(gridView, path[i], path[i + 1]));
 		}
-		itemView.SendMessage("OnMouseUp");
+		session.Run(GameSession.Frame * 2);
+		GameHost.RunLine("@up");
 	}
 
-	private static void PointAt(GridView gridView, int column, int row)
+	/// The screen position "X Y" of the grid's cell.
+	private static string PointAt(GridView gridView, int column, int row)
 	{
-		Vector3 position = gridView.gridItemContainer.TransformPoint(gridView.GetItemPositionFromGridCoords(column, row));
-		Input.mousePosition = gridView.backgroundCamera.WorldToScreenPoint(position);
+		Vector3 position = gridView.backgroundCamera.WorldToScreenPoint(gridView.gridItemContainer.TransformPoint(gridView.GetItemPositionFromGridCoords(column, row)));
+		return position.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + position.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
 	}
 }

@@ -87,6 +87,12 @@ public sealed class GameSession : IDisposable
 		}
 	}
 
+	/// Sends the handler to the object of that name as the host's user types it: `SendMessageToObject <name> <handler> x`.
+	public void Press(string name, string handler = "OnPointerClick")
+	{
+		GameHost.RunLine("SendMessageToObject \"" + name + "\" " + handler + " x");
+	}
+
 	public void Dispose()
 	{
 		Console.SetOut(this.console);
