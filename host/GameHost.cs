@@ -109,7 +109,8 @@ public static class GameHost
 
 	/// Runs a typed line. A pointer line moves the pointer to the screen position X Y (pixels from the bottom left) when
 	/// one is given: `@move X Y`; `@down X Y` presses it (OnMouseDown to the object under it); `@up` releases it
-	/// (OnMouseUp to the object pressed). Any other line goes to the debug console.
+	/// (OnMouseUp to the object pressed); `@look` lists what can be pressed, where, and the sprite it shows. Any other
+	/// line goes to the debug console.
 	public static void RunLine(string line)
 	{
 		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -126,18 +127,29 @@ public static class GameHost
 		float y = 0f;
 		bool moves = words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x)
 			&& float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
-		if ((words.Length != 1 && !moves) || (words[0] != "@move" && words[0] != "@down" && words[0] != "@up") || (words[0] == "@move" && !moves))
+		bool known = Array.IndexOf(new string[] { "@move", "@down", "@up", "@look" }, words[0]) >= 0;
+		if (!known || (words.Length == 1 ? words[0] == "@move" : !moves || words[0] == "@look"))
 		{
-			Console.WriteLine("Unknown pointer line: " + line + " (@move X Y, @down [X Y], @up [X Y])");
+			Console.WriteLine("Unknown pointer line: " + line + " (@move X Y, @down [X Y], @up [X Y], @look)");
 			return;
 		}
 		if (moves)
 		{
 			Input.mousePosition = new Vector3(x, y, 0f);
 		}
-		if (words[0] == "@down")
+		List<Vector3> points = new List<Vector3>();
+		List<GameObject> targets = Pressables(points);
+		if (words[0] == "@look")
 		{
-			pressed = ObjectUnderPointer();
+			for (int i = 0; i < targets.Count; i++)
+			{
+				SpriteRenderer shown = Array.Find(UnityEngine.Object.FindObjectsOfType<SpriteRenderer>(), r => r.transform.IsChildOf(targets[i].transform));
+				Console.WriteLine(targets[i].name + " at " + points[i] + (shown != null && shown.sprite != null ? ": " + shown.sprite.name : ""));
+			}
+		}
+		else if (words[0] == "@down")
+		{
+			pressed = Under(targets, points, Input.mousePosition);
 			Console.WriteLine("Pointer down at " + Input.mousePosition + ": " + (pressed != null ? pressed.name : "nothing"));
 			if (pressed != null)
 			{
@@ -151,36 +163,37 @@ public static class GameHost
 		}
 	}
 
-	/// The shown object taking OnMouseDown whose screen position (through the first enabled camera) is nearest to the
-	/// pointer, when the pointer is inside its cell: nearer to it, along each axis, than half the way to the next such object.
-	private static GameObject ObjectUnderPointer()
+	/// The shown objects taking OnMouseDown, and their screen positions through the first enabled camera.
+	private static List<GameObject> Pressables(List<Vector3> points)
 	{
-		Camera camera = Array.Find(UnityEngine.Object.FindObjectsOfType<Camera>(), c => c.enabled);
-		if (camera == null)
-		{
-			return null;
-		}
 		List<GameObject> targets = new List<GameObject>();
-		List<Vector3> points = new List<Vector3>();
+		Camera camera = Array.Find(UnityEngine.Object.FindObjectsOfType<Camera>(), c => c.enabled);
 		foreach (MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 		{
-			if (behaviour.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null && !targets.Contains(behaviour.gameObject))
+			if (camera != null && behaviour.GetType().GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null && !targets.Contains(behaviour.gameObject))
 			{
 				targets.Add(behaviour.gameObject);
 				points.Add(camera.WorldToScreenPoint(behaviour.transform.position));
 			}
 		}
+		return targets;
+	}
+
+	/// The target nearest to the pointer when the pointer is inside its cell: nearer to it, along each axis, than half
+	/// the way to any other target.
+	private static GameObject Under(List<GameObject> targets, List<Vector3> points, Vector3 pointer)
+	{
 		int nearest = -1;
 		for (int i = 0; i < targets.Count; i++)
 		{
-			if (nearest < 0 || Distance(points[i], Input.mousePosition) < Distance(points[nearest], Input.mousePosition))
+			if (nearest < 0 || Distance(points[i], pointer) < Distance(points[nearest], pointer))
 			{
 				nearest = i;
 			}
 		}
 		for (int i = 0; i < targets.Count && nearest >= 0; i++)
 		{
-			if (i != nearest && Distance(points[nearest], Input.mousePosition) > Distance(points[nearest], points[i]) / 2f)
+			if (i != nearest && Distance(points[nearest], pointer) > Distance(points[nearest], points[i]) / 2f)
 			{
 				return null;
 			}

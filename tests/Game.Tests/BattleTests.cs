@@ -61,6 +61,9 @@ public class BattleTests
 			Assert.Equal(new[] { "outlaw_thorn", "outlaw_spark" }, battle.EnemyOutlawGroup.Outlaws.Select(enemy => enemy._Outlaw._Outlaw.Id));
 			BattleEnemyOutlaw[] enemies = battle.EnemyOutlawGroup.Outlaws;
 			int enemyHP = enemies.Sum(enemy => enemy.HP);
+			GameHost.RunLine("@down 620 900");
+			Assert.Contains("Pointer down at (620.0, 900.0, 0.0): nothing", session.Log);
+			GameHost.RunLine("@up");
 
 			BattleStart.Drag(session, battle.gridView, BattleStart.FindDrag(battle.grid, 2, SquadElements));
 			int removed = 0;
