@@ -61,6 +61,9 @@ public class BattleTests
 			Assert.Equal(new[] { "outlaw_thorn", "outlaw_spark" }, battle.EnemyOutlawGroup.Outlaws.Select(enemy => enemy._Outlaw._Outlaw.Id));
 			BattleEnemyOutlaw[] enemies = battle.EnemyOutlawGroup.Outlaws;
 			int enemyHP = enemies.Sum(enemy => enemy.HP);
+			GameHost.RunLine("@down 620 900");
+			Assert.Contains("Pointer down at (620.0, 900.0, 0.0): nothing", session.Log);
+			GameHost.RunLine("@up");
 
 			BattleStart.Drag(session, battle.gridView, BattleStart.FindDrag(battle.grid, 2, SquadElements));
 			int removed = 0;
@@ -104,8 +107,8 @@ public class BattleTests
 	private static BattleActiveAbilityPopUpView TapOutlaw(GameSession session, Battle battle, int index)
 	{
 		BattleOutlawCardView card = battle.battleView.GetOutlawCardView(index);
-		card.OnPointerDown();
-		card.OnPointerUp();
+		session.Press(card.name, "OnPointerDown");
+		session.Press(card.name, "OnPointerUp");
 		session.Run(GameSession.Frame);
 		return Child<BattleActiveAbilityPopUpView>(battle.battleView, "BattleActiveAbilityPopUp");
 	}
@@ -219,7 +222,7 @@ public class BattleTests
 			Mission mission = battle.Mission;
 			while (battle.State != BattleState.VICTORY)
 			{
-				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements));
+				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements) ?? BattleStart.FindDrag(battle.grid, 0));
 			}
 			session.RunUntil(() => GameObject.Find("BattleVictory") != null);
 
@@ -285,7 +288,7 @@ public class BattleTests
 			WaitForTurn(session, battle);
 			while (battle.Mission.CurrentEncounterIndex == 0)
 			{
-				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements));
+				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements) ?? BattleStart.FindDrag(battle.grid, 0));
 			}
 			WaitForTurn(session, battle);
 			session.Run(battle.Mission.CurrentEncounter.time);
