@@ -76,7 +76,6 @@ public class OutlawTests
 		{
 			OutlawSceneRoot root = GoToOutlaws(session);
 			User user = AppModel.Instance._User;
-			GiveToolboxItsButtons();
 
 			Tap(session, Cards(root).First(card => (card.CustomData as UserOutlaw).Outlaw.Id == "outlaw_blaze"));
 			Assert.NotNull(GameObject.Find("OUTLAW_OPTION_FORGE"));
@@ -240,7 +239,6 @@ public class OutlawTests
 		{
 			OutlawSceneRoot root = GoToOutlaws(session);
 			User user = AppModel.Instance._User;
-			GiveToolboxItsButtons();
 			Tap(session, Cards(root).First(card => (card.CustomData as UserOutlaw).Id == builtId));
 			session.Press("OUTLAW_OPTION_FORGE");
 			session.Run(1f);
@@ -328,26 +326,10 @@ public class OutlawTests
 		return cards;
 	}
 
-	/// The toolbox pop-up prefab's button definitions: one button prefab for each button type.
-	private static void GiveToolboxItsButtons()
-	{
-		ToolboxPopUpView prefab = Resources.Load<GameObject>("Prefabs/App/UI/AppToolboxPopUp").GetComponent<ToolboxPopUpView>();
-		List<ToolboxPopUpView.ButtonDefinition> definitions = (List<ToolboxPopUpView.ButtonDefinition>)typeof(ToolboxPopUpView)
-			.GetField("buttonTypes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(prefab);
-		foreach (ToolboxPopUpView.ButtonType type in Enum.GetValues(typeof(ToolboxPopUpView.ButtonType)))
-		{
-			ToolboxPopUpView.ButtonDefinition definition = new ToolboxPopUpView.ButtonDefinition();
-			definition.type = type;
-			definition.prefab = Resources.Load<GameObject>("Prefabs/App/UI/AppToolboxButton" + type);
-			definitions.Add(definition);
-		}
-	}
-
 	/// From the OUTLAW scene through the evolve button of the outlaw's toolbox.
 	private static void GoToEvolution(GameSession session, string userOutlawId)
 	{
 		OutlawSceneRoot root = GoToOutlaws(session);
-		GiveToolboxItsButtons();
 		Tap(session, Cards(root).First(card => (card.CustomData as UserOutlaw).Id == userOutlawId));
 		bool ready = false;
 		EventManager.AddListener(AppEvent.EVOLUTION_SCENE_READY, (source, data) => ready = true);

@@ -1,6 +1,7 @@
 // What the absent prefabs and scenes hold that the game's code reads, from the game's Resources/Prefabs.json: the components
 // a prefab's root carries (by Resources path), the values a component type's placeholders get, and the objects a scene holds.
-// A number sets a number, a list of numbers a vector, a list of names an array of placeholders with those names.
+// A number sets a number, a name an enum value or the asset at that Resources path, a list of numbers a vector, a list of
+// names an array of placeholders with those names, a list of objects a list of serializable class instances with those values.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,21 +80,26 @@ namespace UnityEngine
 
 		private static void SetValues(Component component, Dictionary<string, object> values)
 		{
+			SetValues(component, values, component.gameObject);
+		}
+
+		private static void SetValues(object target, Dictionary<string, object> values, GameObject owner)
+		{
 			foreach (KeyValuePair<string, object> entry in values)
 			{
 				FieldInfo field = null;
-				for (Type t = component.GetType(); t != null && field == null; t = t.BaseType)
+				for (Type t = target.GetType(); t != null && field == null; t = t.BaseType)
 				{
 					field = t.GetField(entry.Key, Members);
 				}
 				if (field != null)
 				{
-					field.SetValue(component, Value(entry.Value, field.FieldType, component.gameObject));
+					field.SetValue(target, Value(entry.Value, field.FieldType, owner));
 				}
 				else
 				{
-					PropertyInfo property = component.GetType().GetProperty(entry.Key);
-					property.SetValue(component, Value(entry.Value, property.PropertyType, component.gameObject));
+					PropertyInfo property = target.GetType().GetProperty(entry.Key);
+					property.SetValue(target, Value(entry.Value, property.PropertyType, owner));
 				}
 			}
 		}
@@ -103,11 +109,30 @@ namespace UnityEngine
 			List<object> list = value as List<object>;
 			if (list == null)
 			{
+				if (type.IsEnum)
+				{
+					return Enum.Parse(type, (string)value);
+				}
+				if (typeof(Object).IsAssignableFrom(type))
+				{
+					return Resources.Load((string)value, type);
+				}
 				return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			if (type == typeof(Vector2))
 			{
 				return new Vector2(Convert.ToSingle(list[0]), Convert.ToSingle(list[1]));
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				System.Collections.IList items = (System.Collections.IList)Activator.CreateInstance(type);
+				foreach (object item in list)
+				{
+					object instance = Activator.CreateInstance(type.GetGenericArguments()[0]);
+					SetValues(instance, (Dictionary<string, object>)item, owner);
+					items.Add(instance);
+				}
+				return items;
 			}
 			Type elementType = type.GetElementType();
 			Array array = Array.CreateInstance(elementType, list.Count);
