@@ -222,7 +222,7 @@ public class BattleTests
 			Mission mission = battle.Mission;
 			while (battle.State != BattleState.VICTORY)
 			{
-				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements) ?? BattleStart.FindDrag(battle.grid, 0));
+				Act(session, battle, BattleStart.FindDrag(battle.grid, 2, SquadElements) ?? BattleStart.FindDrag(battle.grid, 1, SquadElements) ?? BattleStart.FindDrag(battle.grid, 1) ?? BattleStart.FindDrag(battle.grid, 0));
 			}
 			session.RunUntil(() => GameObject.Find("BattleVictory") != null);
 
