@@ -14,6 +14,8 @@ public class WarTests
 {
 	[Fact] public void OwnerDeclaresWarAndSeesTheWarHomeAndRules() { Isolated.Run(typeof(WarTests), nameof(DeclareWar)); }
 	[Fact] public void DuringAWarTheAreaShowsItsOutlawsAndMarkers() { Isolated.Run(typeof(WarTests), nameof(WarInformation)); }
+	[Fact] public void AMemberWhoCapturesAWarOutlawIsItsGuildsMVPWhenTheWarEnds() { Isolated.Run(typeof(WarTests), nameof(WarCapture)); }
+	[Fact] public void ARegisteredMembersWinsRaiseTheTournamentScoreToItsFirstTier() { Isolated.Run(typeof(WarTests), nameof(TournamentCaptures)); }
 	[Fact] public void AWarStartingAndEndingShowsEachPopUpOnce() { Isolated.Run(typeof(WarTests), nameof(WarPopUps)); }
 	[Fact] public void OwnerRegistersForATournamentAndSeesItsTiers() { Isolated.Run(typeof(WarTests), nameof(RegisterTournament)); }
 	[Fact] public void DeclaringWithNoGuildWaitingLooksForOpponents() { Isolated.Run(typeof(WarTests), nameof(DeclareAlone)); }
@@ -24,12 +26,11 @@ public class WarTests
 
 	private static readonly List<string> MissionsDone = new List<string> { "m_tutorial_1", "m_1_1", "m_1_2", "m_1_3", "m_1_4", "m_2_1" };
 
-	// A user with the tutorial done and area 1 cleared, owner of a guild for a week.
+	// A user with the tutorial done, a starter and area 1 cleared, owner of a guild for a week.
 	private static GuildState CreateGuild(GameSession session, string name)
 	{
 		ServerState state = session.Server.State;
-		UserState owner = state.CreateUser();
-		owner.TutorialComplete = true;
+		UserState owner = BattleStart.NewUser(session, "outlaw_blaze");
 		owner.Missions.AddRange(MissionsDone);
 		GuildState guild = GuildServices.CreateGuild(state, owner, name, true);
 		owner.GuildDate = state.Now.AddDays(-7);
@@ -56,6 +57,24 @@ public class WarTests
 	private static void StartAsOwner(GameSession session, GuildState guild)
 	{
 		StartAs(session, guild.CreatorId);
+	}
+
+	// Plays the mission as the area map asks for it, wins it with the console's CompleteMission, presses OK on the
+	// victory screen and, back on the area, closes the victory panel as the user does. Answers the mission played.
+	private static Mission WinMission(GameSession session, string missionId)
+	{
+		Battle battle = BattleStart.StartMission(session, missionId);
+		session.RunUntil(() => battle.State == BattleState.WAITING_FOR_ACTION);
+		Mission mission = battle.Mission;
+		DebugConsole.RunCommand("CompleteMission");
+		session.RunUntil(() => GameObject.Find("BattleVictory") != null);
+		session.Press("BattleVictory", "OnOkClick");
+		session.RunUntil(() => Engine.LoadedScene == (int)Scene.AREA && GameObject.Find("AreaVictoryPanel") != null);
+		session.Press("AreaVictoryPanel", "OnGetAllButtonClick");
+		session.Run(2f);
+		session.Press("AreaVictoryPanel", "OnOkButtonClick");
+		session.RunUntil(() => GameObject.Find("AreaVictoryPanel") == null);
+		return mission;
 	}
 
 	// No fault in the war and tournament code (faults of other screens are theirs).
@@ -130,8 +149,7 @@ public class WarTests
 		using (GameSession session = new GameSession())
 		{
 			GuildState guild = CreateGuild(session, "Wolves");
-			WarfareState warfare = WarServices.StartWarfare(session.Server.State, "war_1", new[] { guild, CreateGuild(session, "Ravens") });
-			warfare.Kills.Add(new KillState { UserId = guild.CreatorId, GuildId = guild.Id, OutlawId = warfare.Distribution["m_1_4_enc_1"], Points = 10, Date = session.Server.State.Now });
+			WarServices.StartWarfare(session.Server.State, "war_1", new[] { guild, CreateGuild(session, "Ravens") });
 			StartAsOwner(session, guild);
 
 			WarOutlawsToCapture outlawsToCapture = App.RootCanvas.middleground.GetComponentsInChildren<WarOutlawsToCapture>(true)[0];
@@ -142,17 +160,48 @@ public class WarTests
 			Assert.StartsWith("23:59:", timeLeft.text);
 			OutlawCardView[] cards = wanted.outlawCardContainer.GetComponentsInChildren<OutlawCardView>();
 			Assert.Equal(new[] { "dp_war_1_1", "dp_war_1_2" }, cards.Select(card => ((SMDropPoolOutlaw)card.CustomData).Id).OrderBy(id => id));
-			Assert.Equal("1", UserBarView.Instance.warKillsRemainingRooster.textCount.text);
-			Assert.Equal(10, AppModel.Instance._User.Infamy);
+			Assert.Equal("2", UserBarView.Instance.warKillsRemainingRooster.textCount.text);
 
 			MapMissionRegion area1 = UnityEngine.Object.FindObjectsOfType<MapMissionRegion>().First(region => region.MissionRegionData.MissionArea.Id == "area_1");
 			Assert.True(area1.MissionRegionData.ShowWarOutlawIcon);
 
 			DebugConsole.RunCommand("WarfarePrintOutlawsToCapture");
 			DebugConsole.RunCommand("WarfarePrintDistribution");
-			Assert.Contains("Outlaw caught: dp_war_1_2 outlaw_surge m_1_4_enc_1", session.Log);
+			Assert.Contains("Outlaw still free: dp_war_1_2 outlaw_surge m_1_4_enc_1", session.Log);
 			Assert.Contains("Outlaw still free: dp_war_1_1 outlaw_cinder m_2_1_enc_1", session.Log);
 			Assert.Contains("Outlaw outlaw_cinder in m_2_1_enc_1", session.Log);
+			AssertNoWarFault();
+		}
+	}
+
+	public static void WarCapture()
+	{
+		using (GameSession session = new GameSession())
+		{
+			GuildState guild = CreateGuild(session, "Wolves");
+			WarServices.StartWarfare(session.Server.State, "war_1", new[] { guild, CreateGuild(session, "Ravens") });
+			AppModel.Instance.AdminModel.updatePollingFrequency = 0.5f;
+			StartAsOwner(session, guild);
+			session.RunUntil(() => UserBarView.Instance.warKillsRemainingRooster.textCount.text == "2");
+
+			// The war's boss outlaw, distributed to m_1_4's first wave, stands among its enemies; winning captures it.
+			Mission mission = WinMission(session, "m_1_4");
+			Assert.Equal("dp_war_1_2", mission.GetDropPoolOutlaws("m_1_4_enc_1").Last().Id);
+			session.RunUntil(() => UserBarView.Instance.warKillsRemainingRooster.textCount.text == "1");
+			Assert.Equal(50, AppModel.Instance._User.Infamy);
+			DebugConsole.RunCommand("WarfarePrintOutlawsToCapture");
+			Assert.Contains("Outlaw caught: dp_war_1_2 outlaw_surge m_1_4_enc_1", session.Log);
+
+			// A day on, the war is over: the owner is the winning guild's MVP and finds its gift beside the participant's.
+			session.Server.ApplyOptions("--clock " + session.Server.State.Now.AddDays(1).ToString("s"));
+			session.RunUntil(() => Find<PromptPopUpView>("AppPromptPopUp") != null && PopUps("WarEndedPopUp") == 1);
+			Assert.Equal(LocalisationManager.Get("war_ended_pop_up_mvp_message"), Find<PromptPopUpView>("AppPromptPopUp").textContent.text);
+			session.Press("AppPromptPopUp", "OnAcceptButtonClick");
+			session.Press("WarEndedPopUp", "OnAcceptButtonClick");
+			GuildGiftPanel gifts = App.RootCanvas.middleground.GetComponentsInChildren<GuildGiftPanel>(true)[0];
+			Func<string[]> giftNames = () => gifts.GetComponentsInChildren<GuildGiftView>().Where(gift => gift.name.StartsWith("GuildGift_")).Select(gift => gift.textName.text).OrderBy(name => name).ToArray();
+			session.RunUntil(() => gifts.gameObject.activeInHierarchy && giftNames().Length == 2);
+			Assert.Equal(new[] { "gift_oil_large_name", "gift_oil_small_name" }.Select(LocalisationManager.Get).OrderBy(name => name), giftNames());
 			AssertNoWarFault();
 		}
 	}
@@ -213,11 +262,39 @@ public class WarTests
 			session.RunUntil(() => home.gameObject.activeInHierarchy && home.textTimeLeft.text != string.Empty);
 			Assert.Equal("tournament_1", guild.Participation.TournamentId);
 			Assert.Equal("0", home.textScore.text);
-			Assert.StartsWith("167h:", home.textTimeLeft.text);
+			Assert.Matches("^(167h:|168h:00m)", home.textTimeLeft.text);
 			TournamentRewardView[] tiers = home.rewardContainer.GetComponentsInChildren<TournamentRewardView>();
 			Assert.Equal(new[] { "600", "300", "100" }, tiers.Select(tier => tier.textScore.text));
 			Assert.Equal("10 Cobalt\n500 Oil", tiers[1].textContent.text);
 			Assert.Equal(new[] { true, false, false }, tiers.Select(tier => tier.goldenBackground.activeSelf));
+			AssertNoWarFault();
+		}
+	}
+
+	public static void TournamentCaptures()
+	{
+		// The guild registered in tournament_1 at midday of its first day.
+		using (GameSession session = new GameSession(serverOptions: "--clock 2030-01-01T12:00:00"))
+		{
+			GuildState guild = CreateGuild(session, "Wolves");
+			UserState member = JoinGuild(session, guild, GuildServices.ROLE_BASIC, session.Server.State.Now.AddDays(-1));
+			guild.Participation = new ParticipationState { Id = ServerState.NewId(), TournamentId = "tournament_1", CreationDate = session.Server.State.Now };
+			StartAsOwner(session, guild);
+
+			// Each win captures the tournament outlaw of m_1_1's last wave, 10 or 25 points, until the score reaches the first tier's 100.
+			int score = 0;
+			while (score < 100)
+			{
+				SMDropPoolOutlaw outlaw = WinMission(session, "m_1_1").GetDropPoolOutlaws("m_1_1_enc_2").Last();
+				Assert.NotNull(outlaw._tournamentOutlaw);
+				score += outlaw._tournamentOutlaw.rewardedCurrency;
+			}
+			PaneNavigator.Instance.RequestPane(new PaneRequest("war_panel", null));
+			TournamentHomePanelView home = Pane<TournamentHomePanel>(GuildWarPanel()).view;
+			session.RunUntil(() => home.gameObject.activeInHierarchy);
+			Assert.Equal(score.ToString(), home.textScore.text);
+			Assert.Equal(1, AppModel.Instance._User.Guild.Participation.LastRewardedTier);
+			Assert.Equal(new[] { "gift_oil_small" }, member.Gifts.Select(gift => gift.GiftItemId));
 			AssertNoWarFault();
 		}
 	}

@@ -60,8 +60,9 @@ namespace GameServerStub
 		}
 
 		// Spends the mission's energy and answers what Mission reads: {mission, seed, encounters: [{encounter,
-		// outlaws: [drop pool outlaw ids], outlawDrops: [indexes], oilDrop, cobaltDrop}]}, the drops picked with the
-		// encounters' ratios from the seed. The reply is kept as the user's started mission.
+		// outlaws: [drop pool outlaw ids], outlawDrops: [indexes], oilDrop, cobaltDrop}]}, the enemies of each encounter's
+		// drop pool with the war and tournament outlaws of the user's guild, the drops picked with the encounters' ratios
+		// from the seed. The reply is kept as the user's started mission.
 		private static object MissionStart(ServiceCall call)
 		{
 			StaticModel model = call.State.StaticModel;
@@ -87,11 +88,17 @@ namespace GameServerStub
 			List<object> encounters = new List<object>();
 			List<int> lastDrops = null;
 			int outlawDropCount = 0;
+			int encounterCount = mission.GetProperty("_encounters").GetArrayLength();
 			foreach (JsonElement encounterId in mission.GetProperty("_encounters").EnumerateArray())
 			{
 				JsonElement encounter = model.Find("SMEncounter", encounterId.GetString()).Value;
 				string dropPool = encounter.GetProperty("_dropPool").GetString();
 				List<string> outlaws = model.All("SMDropPoolOutlaw").Where(o => o.GetProperty("_dropPool").GetString() == dropPool).Select(o => o.GetProperty("_id").GetString()).ToList();
+
+				// The war outlaw distributed to the encounter, and a tournament outlaw in the last encounter, join its enemies.
+				string warOutlaw = WarServices.WarOutlaw(call.State, user, encounterId.GetString());
+				string tournamentOutlaw = encounters.Count == encounterCount - 1 ? WarServices.TournamentOutlaw(call.State, user, random) : null;
+				outlaws.AddRange(new[] { warOutlaw, tournamentOutlaw }.Where(id => id != null));
 
 				List<int> drops = new List<int>();
 				double outlawRatio = Double(encounter, "outlawDropRatio");

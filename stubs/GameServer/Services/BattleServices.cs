@@ -30,7 +30,8 @@ namespace GameServerStub
 		// Ends the started mission. A victory gives the mission's XP (with the levels it reaches: energy refilled, the
 		// level's reward), the borrowed leader's tokens, and every encounter's drops; a defeat gives the drops of the
 		// encounters before topCompleteEncounterIndex. Drops: the enemies at outlawDrops as their drop outlaws, the oil
-		// of the enemy at oilDrop and the cobalt of the enemy at cobaltDrop.
+		// of the enemy at oilDrop and the cobalt of the enemy at cobaltDrop. The war and tournament outlaws among the
+		// beaten enemies are captured.
 		private static object MissionComplete(ServiceCall call)
 		{
 			UserState user = call.User;
@@ -45,6 +46,7 @@ namespace GameServerStub
 			string missionId = (string)started["mission"];
 
 			int index = 0;
+			List<string> beaten = new List<string>();
 			foreach (IDictionary encounter in (IEnumerable)started["encounters"])
 			{
 				if (index++ >= encounterCount)
@@ -56,6 +58,7 @@ namespace GameServerStub
 				{
 					outlaws.Add((string)outlaw);
 				}
+				beaten.AddRange(outlaws);
 				foreach (object drop in (IEnumerable)encounter["outlawDrops"])
 				{
 					JsonElement dropPoolOutlaw = model.Find("SMDropPoolOutlaw", outlaws[Convert.ToInt32(drop)]).Value;
@@ -81,7 +84,9 @@ namespace GameServerStub
 				user.ConsecutiveLoses++;
 			}
 			user.StartedMission = null;
-			return new Dictionary<string, object> { { "user", user.ToJson() } };
+			Dictionary<string, object> reply = new Dictionary<string, object> { { "user", user.ToJson() } };
+			WarServices.RecordCaptures(call.State, user, beaten, reply);
+			return reply;
 		}
 
 		// Leaving gives nothing: the started mission is dropped.

@@ -145,6 +145,113 @@ namespace GameServerStub
 			return warfare != null && !warfare.Resolved;
 		}
 
+		// A participation is active from its registration for its tournament's duration.
+		private static bool IsActive(ServerState state, ParticipationState participation)
+		{
+			return participation != null && participation.Active
+				&& state.Now < participation.CreationDate.AddMinutes(StaticModel.Int(state.StaticModel.Find("SMTournament", participation.TournamentId).Value, "duration"));
+		}
+
+		////////////////////
+		// BATTLES
+		////////////////////
+
+		// The drop pool outlaw that the unresolved warfare of the user's guild distributes to the encounter, or null.
+		public static string WarOutlaw(ServerState state, UserState user, string encounterId)
+		{
+			GuildState guild = GuildOf(state, user);
+			if (guild == null || guild.Warfare == null)
+			{
+				return null;
+			}
+			ResolveIfOver(state, guild.Warfare);
+			string outlawId;
+			return IsActive(guild.Warfare) && guild.Warfare.Distribution.TryGetValue(encounterId, out outlawId) ? outlawId : null;
+		}
+
+		// One of the tournament's drop pool outlaws, picked with the mission's random, while the participation of the
+		// user's guild is active; else null.
+		public static string TournamentOutlaw(ServerState state, UserState user, Random random)
+		{
+			GuildState guild = GuildOf(state, user);
+			if (guild == null || !IsActive(state, guild.Participation))
+			{
+				return null;
+			}
+			List<string> dropPools = Ids(state.StaticModel.Find("SMTournament", guild.Participation.TournamentId).Value, "_dropPools");
+			List<string> outlaws = state.StaticModel.All("SMDropPoolOutlaw").Where(outlaw => dropPools.Contains(Text(outlaw, "_dropPool"))).Select(outlaw => Text(outlaw, "_id")).ToList();
+			return outlaws.Count > 0 ? outlaws[random.Next(outlaws.Count)] : null;
+		}
+
+		// Records the user's captures among the beaten enemies: a war outlaw's rewardedInfamy in the unresolved warfare
+		// of the user's guild, a tournament outlaw's rewardedCurrency in its active participation, where each tier whose
+		// score is reached gives its reward gifts to the guild's members. The reply gets the warfare and participation.
+		public static void RecordCaptures(ServerState state, UserState user, IEnumerable<string> outlawIds, Dictionary<string, object> reply)
+		{
+			GuildState guild = GuildOf(state, user);
+			if (guild == null)
+			{
+				return;
+			}
+			if (guild.Warfare != null)
+			{
+				ResolveIfOver(state, guild.Warfare);
+			}
+			bool inTournament = IsActive(state, guild.Participation);
+			foreach (string outlawId in outlawIds)
+			{
+				JsonElement outlaw = state.StaticModel.Find("SMDropPoolOutlaw", outlawId).Value;
+				JsonElement? warOutlaw = state.StaticModel.Find("SMWarOutlaw", Text(outlaw, "_warOutlaw"));
+				JsonElement? tournamentOutlaw = state.StaticModel.Find("SMTournamentOutlaw", Text(outlaw, "_tournamentOutlaw"));
+				if (warOutlaw.HasValue && IsActive(guild.Warfare))
+				{
+					guild.Warfare.Kills.Add(new KillState { UserId = user.Id, GuildId = guild.Id, OutlawId = outlawId, Points = StaticModel.Int(warOutlaw.Value, "rewardedInfamy"), Date = state.Now });
+				}
+				if (tournamentOutlaw.HasValue && inTournament)
+				{
+					guild.Participation.Kills.Add(new KillState { UserId = user.Id, GuildId = guild.Id, OutlawId = outlawId, Points = StaticModel.Int(tournamentOutlaw.Value, "rewardedCurrency"), Date = state.Now });
+				}
+			}
+			if (inTournament)
+			{
+				RewardTiers(state, guild);
+			}
+			if (guild.Warfare != null)
+			{
+				reply["warfare"] = WarfareJson(guild.Warfare);
+			}
+			if (guild.Participation != null)
+			{
+				reply["participation"] = ParticipationJson(guild.Participation);
+			}
+		}
+
+		// Each tier of the tournament above the last rewarded one whose score the participation has reached becomes the last
+		// rewarded tier, and its _reward gifts go to the guild's members.
+		private static void RewardTiers(ServerState state, GuildState guild)
+		{
+			ParticipationState participation = guild.Participation;
+			int score = participation.Kills.Sum(kill => kill.Points);
+			IEnumerable<JsonElement> rewards = state.StaticModel.All("SMTournamentReward")
+				.Where(reward => Text(reward, "_tournament") == participation.TournamentId)
+				.OrderBy(reward => StaticModel.Int(reward, "tier"));
+			foreach (JsonElement reward in rewards)
+			{
+				int tier = StaticModel.Int(reward, "tier");
+				if (tier > participation.LastRewardedTier && score >= StaticModel.Int(reward, "score"))
+				{
+					participation.LastRewardedTier = tier;
+					foreach (UserState member in guild.Members)
+					{
+						foreach (string giftItemId in Ids(reward, "_reward"))
+						{
+							GuildServices.GiveGift(state, member, giftItemId);
+						}
+					}
+				}
+			}
+		}
+
 		////////////////////
 		// SERVICES
 		////////////////////
