@@ -818,7 +818,8 @@ namespace UnityEngine
 
 		/// Fills each null serialized field as a prefab would have it: engine objects with placeholders named after the field,
 		/// serializable classes with new instances, strings blank, a string array with one blank string (a list of names the
-		/// game picks from is never empty), other arrays and lists empty.
+		/// game picks from is never empty), other arrays and lists empty. The engine's own references to other components
+		/// (a toggle's group) stay empty, as a prefab leaves them unless it sets them.
 		internal static void FillSerializedFields(object target, int depth, GameObject owner)
 		{
 			if (depth >= MaxPlaceholderDepth)
@@ -827,7 +828,7 @@ namespace UnityEngine
 			}
 			foreach (FieldInfo field in SerializedFields(target.GetType()))
 			{
-				if (field.GetValue(target) != null)
+				if (field.GetValue(target) != null || (field.DeclaringType.Assembly == typeof(Engine).Assembly && typeof(Component).IsAssignableFrom(field.FieldType)))
 				{
 					continue;
 				}

@@ -1,7 +1,9 @@
 // What the absent prefabs and scenes hold that the game's code reads, from the game's Resources/Prefabs.json: the components
-// a prefab's root carries (by Resources path), the values a component type's placeholders get, and the objects a scene holds.
-// A number sets a number, a name an enum value or the asset at that Resources path, a list of numbers a vector, a list of
-// names an array of placeholders with those names, a list of objects a list of serializable class instances with those values.
+// a prefab's root carries (by Resources path) and its children (by that path and theirs below the root), the values a
+// component type's placeholders get, and the objects a scene holds.
+// A number sets a number, a name an enum value, a component on the object at that path below the root, or the asset at that
+// Resources path, a list of numbers a vector, a list of names an array of placeholders with those names, a list of objects
+// a list of serializable class instances with those values.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,13 +30,19 @@ namespace UnityEngine
 			return data.TryGetValue(name, out section) ? (Dictionary<string, object>)section : new Dictionary<string, object>();
 		}
 
-		/// Adds the components the prefab at the Resources path carries, with their values.
+		/// Adds the components the prefab at the Resources path carries, with their values, and those of its children.
 		internal static void ApplyPrefab(GameObject prefab, string path)
 		{
-			object components;
-			if (Section("prefabs").TryGetValue(path, out components))
+			foreach (KeyValuePair<string, object> entry in Section("prefabs"))
 			{
-				AddComponents(prefab, (Dictionary<string, object>)components);
+				if (entry.Key == path)
+				{
+					AddComponents(prefab, (Dictionary<string, object>)entry.Value);
+				}
+				else if (entry.Key.StartsWith(path + "/"))
+				{
+					AddComponents(prefab.transform.Find(entry.Key.Substring(path.Length + 1)).gameObject, (Dictionary<string, object>)entry.Value);
+				}
 			}
 		}
 
@@ -112,6 +120,10 @@ namespace UnityEngine
 				if (type.IsEnum)
 				{
 					return Enum.Parse(type, (string)value);
+				}
+				if (typeof(Component).IsAssignableFrom(type))
+				{
+					return owner.transform.root.Find((string)value).GetComponent(type);
 				}
 				if (typeof(Object).IsAssignableFrom(type))
 				{

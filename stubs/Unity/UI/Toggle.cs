@@ -1,10 +1,12 @@
-// Stand-in for Unity's UI Toggle: holds isOn, raises onValueChanged when it changes, and keeps its ToggleGroup to one on.
+// Stand-in for Unity's UI Toggle: holds isOn, raises onValueChanged when it is set anew, keeps its ToggleGroup to one on;
+// a click (OnPointerClick) toggles it when it is active and interactable.
 using System;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Toggle : Selectable
+	public class Toggle : Selectable, IPointerClickHandler
 	{
 		[Serializable]
 		public class ToggleEvent : UnityEvent<bool>
@@ -12,7 +14,7 @@ namespace UnityEngine.UI
 		}
 
 		[SerializeField] private bool m_IsOn;
-		private ToggleGroup m_Group;
+		[SerializeField] private ToggleGroup m_Group;
 		private ToggleEvent m_OnValueChanged = new ToggleEvent();
 
 		public ToggleEvent onValueChanged
@@ -48,10 +50,36 @@ namespace UnityEngine.UI
 			set { this.Set(value); }
 		}
 
-		// As Unity: in an active group, turning on turns the others off, and the last toggle on cannot be turned off.
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			if (this.IsActive() && this.IsInteractable())
+			{
+				this.isOn = !this.isOn;
+			}
+		}
+
+		// As Unity: an enabled toggle is in its group, a disabled one out of it.
+		private void OnEnable()
+		{
+			this.group = this.m_Group;
+		}
+
+		private void OnDisable()
+		{
+			if (this.m_Group != null)
+			{
+				this.m_Group.UnregisterToggle(this);
+			}
+		}
+
+		// As Unity: in an active group, turning on turns the others off, and the last toggle on cannot be turned off;
+		// the event fires whenever the value is set to a new one, also when the group keeps the toggle on.
 		private void Set(bool value)
 		{
-			bool previous = this.m_IsOn;
+			if (this.m_IsOn == value)
+			{
+				return;
+			}
 			this.m_IsOn = value;
 			if (this.m_Group != null && this.IsActive())
 			{
@@ -61,10 +89,7 @@ namespace UnityEngine.UI
 					this.m_Group.NotifyToggleOn(this);
 				}
 			}
-			if (previous != this.m_IsOn)
-			{
-				this.m_OnValueChanged.Invoke(this.m_IsOn);
-			}
+			this.m_OnValueChanged.Invoke(this.m_IsOn);
 		}
 	}
 }
