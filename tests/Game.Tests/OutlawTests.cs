@@ -27,18 +27,15 @@ public class OutlawTests
 
 			foreach (OutlawSortingOption option in Enum.GetValues(typeof(OutlawSortingOption)))
 			{
-				root.OnSortingPressed();
-				// The sorting panel with the option's toggle on, as its prefab holds one per option.
-				OutlawSortingPopUpView popUp = UnityEngine.Object.FindObjectOfType<OutlawSortingPopUpView>();
-				ToggleGroup toggleGroup = popUp.GetComponentInChildren<ToggleGroup>();
-				GameObject toggleGO = new GameObject(option.ToString());
-				toggleGO.transform.SetParent(toggleGroup.transform, false);
-				toggleGO.AddComponent<OutlawSortingToggle>().sortingOption = option;
-				Toggle toggle = toggleGO.AddComponent<Toggle>();
-				toggle.group = toggleGroup;
-				toggle.isOn = true;
-				popUp.OnToggleSelected(true);
-				popUp.OnClosePressed();
+				session.Press("OutlawSceneRoot", "OnSortingPressed");
+				session.Run(0.1f);
+				// The sorting panel lists a toggle for each option, the current one on; the user presses the option's and closes.
+				Toggle[] toggles = UnityEngine.Object.FindObjectOfType<OutlawSortingPopUpView>().GetComponentsInChildren<Toggle>();
+				Assert.Equal(Enum.GetValues(typeof(OutlawSortingOption)).Length, toggles.Length);
+				Assert.Equal(new[] { "SortBy" + OutlawOptionsManager.CurrentSortingOption }, toggles.Where(t => t.isOn).Select(t => t.name));
+				session.Press("SortBy" + option);
+				session.Press("OutlawSortingPanel", "OnToggleSelected", "true");
+				session.Press("OutlawSortingPanel", "OnClosePressed");
 				session.Run(0.1f);
 
 				List<UserOutlaw> order = Cards(root).Select(card => card.CustomData as UserOutlaw).ToList();

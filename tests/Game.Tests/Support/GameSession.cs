@@ -89,10 +89,11 @@ public sealed class GameSession : IDisposable
 		}
 	}
 
-	/// Sends the handler to the object of that name as the host's user types it: `SendMessageToObject <name> <handler> x`.
-	public void Press(string name, string handler = "OnPointerClick")
+	/// Sends the handler to the object of that name as the host's user types it: `SendMessageToObject <name> <handler> x`
+	/// (or another argument).
+	public void Press(string name, string handler = "OnPointerClick", string argument = "x")
 	{
-		GameHost.RunLine("SendMessageToObject \"" + name + "\" " + handler + " x");
+		GameHost.RunLine("SendMessageToObject \"" + name + "\" " + handler + " " + argument);
 	}
 
 	public void Dispose()
