@@ -77,8 +77,7 @@ namespace GameServerStub
 			warfare.Guilds.AddRange(guilds);
 			warfare.RewardId = state.StaticModel.All("SMWarReward").Where(reward => Ids(reward, "_wars").Contains(warId)).Select(reward => Text(reward, "_id")).FirstOrDefault();
 
-			List<string> dropPools = Ids(war, "_dropPools");
-			List<JsonElement> outlaws = state.StaticModel.All("SMDropPoolOutlaw").Where(outlaw => dropPools.Contains(Text(outlaw, "_dropPool"))).ToList();
+			List<JsonElement> outlaws = DropPoolOutlaws(state, war);
 			List<JsonElement> missions = warfare.Guilds
 				.SelectMany(guild => guild.Members)
 				.SelectMany(user => user.Missions).Distinct()
@@ -178,9 +177,8 @@ namespace GameServerStub
 			{
 				return null;
 			}
-			List<string> dropPools = Ids(state.StaticModel.Find("SMTournament", guild.Participation.TournamentId).Value, "_dropPools");
-			List<string> outlaws = state.StaticModel.All("SMDropPoolOutlaw").Where(outlaw => dropPools.Contains(Text(outlaw, "_dropPool"))).Select(outlaw => Text(outlaw, "_id")).ToList();
-			return outlaws.Count > 0 ? outlaws[random.Next(outlaws.Count)] : null;
+			List<JsonElement> outlaws = DropPoolOutlaws(state, state.StaticModel.Find("SMTournament", guild.Participation.TournamentId).Value);
+			return outlaws.Count > 0 ? Text(outlaws[random.Next(outlaws.Count)], "_id") : null;
 		}
 
 		// Records the user's captures among the beaten enemies: a war outlaw's rewardedInfamy in the unresolved warfare
@@ -457,6 +455,13 @@ namespace GameServerStub
 				}
 			}
 			return null;
+		}
+
+		// The drop pool outlaws of a war's or tournament's _dropPools.
+		private static List<JsonElement> DropPoolOutlaws(ServerState state, JsonElement smEvent)
+		{
+			List<string> dropPools = Ids(smEvent, "_dropPools");
+			return state.StaticModel.All("SMDropPoolOutlaw").Where(outlaw => dropPools.Contains(Text(outlaw, "_dropPool"))).ToList();
 		}
 
 		private static string Text(JsonElement obj, string field)
