@@ -41,7 +41,7 @@ public class TournamentRewardView : MonoBehaviour {
 		goldenBackground.SetActive(position == TIER_POSITION.TOP);
 
 		// Icon
-		if (reward._reward.Length > 0) {
+		if (reward._reward != null && reward._reward.Length > 0) {
 			SMGiftItem giftItem = reward._reward[0];
 			if (giftItem._image != null) {
 				icon.sprite = TokenAssetManager.LoadAsset<Sprite>(giftItem._image.Id);
