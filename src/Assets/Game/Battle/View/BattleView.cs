@@ -205,6 +205,7 @@ public class BattleView : MonoBehaviour
 
             outlawView.HideAndDestroy();
         }
+        enemyOutlawViews.Clear();
 
         if (coffinTweenFlow.duration == 0f)
         {
