@@ -177,6 +177,8 @@ public class ToolboxPopUpView : MonoBehaviour {
 			return;
 		}
 		
+		int remaining = buttons.Count;
+		
 		foreach (var button in buttons)
 		{
 			var tween1 = button.anchoredPositionTo(buttonAnimationOutSetting.duration, sourceAnchoredPosition);
@@ -187,7 +189,7 @@ public class ToolboxPopUpView : MonoBehaviour {
 			var flow = new GoTweenFlow();
 			flow.insert(0.0f, tween1);
 			flow.insert(0.0f, tween2);
-			flow.setOnCompleteHandler(tween => { OnCloseComplete(); tween.destroy(); });
+			flow.setOnCompleteHandler(tween => { if (--remaining == 0) OnCloseComplete(); tween.destroy(); });
 			flow.play();
 			
 			button.GetComponent<Image>().CrossFadeAlpha(0.0f, buttonAnimationOutSetting.duration, false);
