@@ -66,14 +66,18 @@ public class FocusScreenItemPanelView : MonoBehaviour
 			BoxCollider colliderComponent = focusedGO.GetComponent<BoxCollider>();
 			goBounds = colliderComponent.bounds;
 			Camera cam = GameObject.Find("MainCamera").GetComponent<Camera>();
-			goBounds = new Bounds(cam.WorldToScreenPoint(goBounds.center), cam.WorldToScreenPoint(goBounds.extents) / 2);
+			Vector3 screenMax = cam.WorldToScreenPoint(goBounds.max);
+			goBounds = new Bounds(cam.WorldToScreenPoint(goBounds.min), Vector3.zero);
+			goBounds.Encapsulate(screenMax);
 		}
 		else if (focusedGO.GetComponent<MeshRenderer>() != null)
 		{
 			MeshRenderer meshRenderer = focusedGO.GetComponent<MeshRenderer>();
 			goBounds = meshRenderer.bounds;
 			Camera cam = GameObject.Find("MainCamera").GetComponent<Camera>();
-			goBounds = new Bounds(cam.WorldToScreenPoint(goBounds.center), cam.WorldToScreenPoint(goBounds.extents) / 2);
+			Vector3 screenMax = cam.WorldToScreenPoint(goBounds.max);
+			goBounds = new Bounds(cam.WorldToScreenPoint(goBounds.min), Vector3.zero);
+			goBounds.Encapsulate(screenMax);
 		}
 		else
 		{
