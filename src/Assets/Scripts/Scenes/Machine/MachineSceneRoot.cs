@@ -163,6 +163,7 @@ public class MachineSceneRoot : MonoBehaviour
             // Parse Drops
             drops = new List<Drop>();
             List<object> dropsData = data["drops"] as List<object>;
+            revealAll = false;
             machineView.ShowOpenAllButton(false);
 
             List<string> outlawIds = new List<string>();
