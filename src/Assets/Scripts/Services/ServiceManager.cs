@@ -729,6 +729,13 @@ public class ServiceManager
 					EventManager.AddListener("AppEvent.REFRESH_ERROR", OnRefreshError);
 					RefreshManager.Refresh(serverVersion);
 				}
+				else
+				{
+					if(ShouldShowSoftLoadingPanel(serviceCallCallback.ServiceName))
+						ViewUtils.HideSoftLoadingPanel();
+
+					EventManager.DispatchEvent(Thread.CurrentThread, "AppEvent.SERVICE_ERROR", new Dictionary<string,object>{{"error", new ServiceError(new ServiceRequest(), serviceCallCallback.ServiceName, statusCode)}});
+				}
 				break;
 				
 			case STATUS_CODE_FORBIDDEN:
