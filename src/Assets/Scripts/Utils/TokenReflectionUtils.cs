@@ -24,6 +24,12 @@ public class TokenReflectionUtils {
 				
 				FieldInfo fieldInfo = type.GetField(currentPath);
 				
+				if(fieldInfo == null) {
+					
+					return null;
+					
+				}
+				
 				if(fieldInfo != null) {
 					
 					currentObj = fieldInfo.GetValue(currentObj);
