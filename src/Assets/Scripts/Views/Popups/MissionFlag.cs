@@ -75,6 +75,7 @@ public class MissionFlag : MonoBehaviour
         {
             this.scaleTween.destroy();
         }
+        MissionFlag.deferredCardStack.Remove(this);
     }
 
     public void Init(MissionData missionData)
@@ -214,6 +215,7 @@ public class MissionFlag : MonoBehaviour
         {
             this.HideOutlawCard();
             this.deferCardCreation = true;
+            MissionFlag.deferredCardStack.Remove(this);
             MissionFlag.deferredCardStack.AddFirst(this);
             this.time = 0f;
         }
