@@ -44,6 +44,7 @@ public class NewIconView : MonoBehaviour
 
     private void StartLightTween()
     {
+        DestroyLightTween();
         glowTween = Go.to(spikeGlow, spinDuration, new GoTweenConfig().colorProp("color", new Color(255, 255, 255, 0)).setIterations(-1, GoLoopType.PingPong));
         glowTopTween = Go.to(shineTop, spinDuration, new GoTweenConfig().colorProp("color", new Color(255, 255, 255, 0)).setIterations(-1, GoLoopType.PingPong));
         spinTween = Go.to(sirenSpinner.transform, spinDuration, new GoTweenConfig()
