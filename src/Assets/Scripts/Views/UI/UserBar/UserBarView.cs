@@ -486,7 +486,10 @@ public class UserBarView : MonoBehaviour
 			StartCoroutine(EnableButtonDelay(targetButton.name, weldTime));
 		}
 		else
-			EnableButton(targetButton.name);
+		{
+			targetButton.Locked = false;
+			EnableButton(targetButton.ButtonName);
+		}
 	}
 
 	IEnumerator<YieldInstruction> EnableButtonDelay(string buttonName, float delay)
