@@ -76,6 +76,7 @@ public class WarHomePanelView : MonoBehaviour
                 warLightLeft.SetActive(false);
                 warLightRight.SetActive(false);
                 UpdateManager.CallUpdateService(true);
+                hasWarfare = false;
             }
 
             lastUpdateTime = Time.time;
