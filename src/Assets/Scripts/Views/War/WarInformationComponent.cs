@@ -14,6 +14,7 @@ public class WarInformationComponent : MonoBehaviour
                 gameObject.SetActive(false); 
                 return;
             }
+            return;
         }
 
         if (warfare.HasComplete && _HideWhenWarIsComplete)
