@@ -87,10 +87,11 @@ public class WarOutlawsToCapture : WarInformationComponent
 
     public override void Reset()
     {
-        Vector3 pos = transform.position;
+        RectTransform rectTransform = (RectTransform)transform;
+        Vector2 pos = rectTransform.anchoredPosition;
         
         pos.y = COLLAPSED_BOTTOM_PANEL_POSITION_Y;
-        transform.position = pos;
+        rectTransform.anchoredPosition = pos;
 
         IsPanelExpanded = false;
     }
