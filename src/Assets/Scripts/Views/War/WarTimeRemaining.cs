@@ -29,6 +29,7 @@ public class WarTimeRemaining : WarInformationComponent
 
     public override void Reset()
     {
+        warfare = null;
         if (textTimeLeft != null)
         {
             textTimeLeft.text = string.Empty;
