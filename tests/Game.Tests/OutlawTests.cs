@@ -231,11 +231,24 @@ public class OutlawTests
 			stored = user;
 			builtId = Award(server, user, "outlaw_blaze", true).Id;
 			Award(server, user, "outlaw_tide");
-			Award(server, user, "outlaw_thorn");
+			Award(server, user, "outlaw_thorn").Level = 6;
 		}))
 		{
 			OutlawSceneRoot root = GoToOutlaws(session);
 			User user = AppModel.Instance._User;
+
+			// Forging thorn at level 6 costs more oil than the user has: the option warns, and the next tap opens the toolbox again.
+			OutlawCardView thorn = Cards(root).First(card => (card.CustomData as UserOutlaw).Outlaw.Id == "outlaw_thorn");
+			Tap(session, thorn);
+			session.Press("OUTLAW_OPTION_FORGE");
+			session.Run(1f);
+			session.Press("AppPromptPopUp", "OnAcceptButtonClick");
+			session.Run(1f);
+			Tap(session, thorn);
+			Assert.NotNull(GameObject.Find("OUTLAW_OPTION_FORGE"));
+			UnityEngine.Object.FindObjectOfType<ToolboxPopUpView>().OnBlackoutClick();
+			session.Run(1f);
+
 			Tap(session, Cards(root).First(card => (card.CustomData as UserOutlaw).Id == builtId));
 			session.Press("OUTLAW_OPTION_FORGE");
 			session.Run(1f);

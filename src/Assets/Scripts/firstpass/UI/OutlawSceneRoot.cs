@@ -338,7 +338,10 @@ public class OutlawSceneRoot : MonoBehaviour
       forgeUserOutlaw = userOutlaw;
       numberOfAffordableOutlaws = GetMaxNumberOutlawsUserCanAfford();
       if (numberOfAffordableOutlaws == 0)
+      {
          ShowWarningIfNotEnoughOil(); //If user can not make forge with minimum cost
+         forgeUserOutlaw = null;
+      }
       else
       {
          outlawView.ShowForgePanel();
