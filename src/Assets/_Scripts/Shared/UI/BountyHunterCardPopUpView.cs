@@ -78,6 +78,7 @@ public class BountyHunterCardPopUpView : MonoBehaviour {
                    GuildFlag guildFlag = null,
                    string guildName = null) {
     this.selectUserNameMode = selectUserNameMode;
+    this.guildId = guildId;
 
     this.textUserName.text = userName;
     this.textLevel.text = level.ToString();
@@ -165,7 +166,7 @@ public class BountyHunterCardPopUpView : MonoBehaviour {
       this.textUserName.gameObject.SetActive(true);
       this.userNameInputField.gameObject.SetActive(false);
       this.levelContainer.SetActive(true);
-      this.guildInfoContainer.SetActive(true);
+      this.guildInfoContainer.SetActive(!string.IsNullOrEmpty(this.guildId));
       this.guildUserRankIconView.gameObject.SetActive(true);
       this.acceptButton.gameObject.SetActive(false);
     }
