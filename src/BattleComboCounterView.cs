@@ -161,9 +161,7 @@ public class BattleComboCounterView : MonoBehaviour {
                 drainAudioSource.clip = clip;
                 drainAudioSource.loop = true;
             }
-            else {
-                drainAudioSource.Play();
-            }
+            drainAudioSource.Play();
         }
 
         GoTweenCollectionConfig flowConfig = new GoTweenCollectionConfig();
