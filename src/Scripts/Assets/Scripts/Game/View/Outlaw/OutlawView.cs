@@ -223,6 +223,9 @@ public class OutlawView : MonoBehaviour {
 	}
 
 	public void ShowForgePanel() {
+		if (topBarTween != null) {
+			topBarTween.destroy();
+		}
 		topBarTween = new GoTweenFlow();
 
 		GoTween transformTween = topBarRectTransform.anchoredPositionTo(0.5f, new Vector2(0f, TopBarLowerPosition), false);
@@ -243,6 +246,9 @@ public class OutlawView : MonoBehaviour {
 	}
 
 	public void HideForgePanel() {
+		if (topBarTween != null) {
+			topBarTween.destroy();
+		}
 		topBarTween = new GoTweenFlow();
 
 		GoTween transformTween = topBarRectTransform.anchoredPositionTo(0.5f, new Vector2(0, TopBarUpperPosition), false);
@@ -299,6 +305,7 @@ public class OutlawView : MonoBehaviour {
 	public void RemoveOutlawCardView(UserOutlaw userOutlaw) {
 		OutlawCardView outlawCardView = GetOutlawCardView(userOutlaw);
 		if (outlawCardView != null) {
+			virtualisedScrollRect.RemoveItem(outlawCardView.GetComponent<VirtualisedListItem>());
 			Destroy(outlawCardView.gameObject);
 			outlawCardViews.Remove(userOutlaw.Id);
 		}
