@@ -286,11 +286,16 @@ public class BattleTests
 			BattleStart.StartToArea(session, user);
 			Battle battle = BattleStart.LoadMission(session, user, "m_1_1", 0);
 			WaitForTurn(session, battle);
+			session.Run(battle.Mission.CurrentEncounter.time / 2f);
 			while (battle.Mission.CurrentEncounterIndex == 0)
 			{
 				Act(session, battle, BattleStart.FindDrag(battle.grid, 1, SquadElements) ?? BattleStart.FindDrag(battle.grid, 0));
 			}
+			// The second wave's time starts anew, not from the time spent on the first.
 			WaitForTurn(session, battle);
+			session.Run(battle.Mission.CurrentEncounter.time / 2f + 1f);
+			Act(session, battle, BattleStart.FindDrag(battle.grid, 0));
+			Assert.Equal(BattleState.WAITING_FOR_ACTION, battle.State);
 			session.Run(battle.Mission.CurrentEncounter.time);
 			Act(session, battle, BattleStart.FindDrag(battle.grid, 0));
 			Assert.Equal(BattleState.DEFEAT, battle.State);

@@ -295,6 +295,8 @@ public class Battle
         startEncounterOil = Mission.Oil;
         startEncounterCobalt = Mission.Cobalt;
         totalTime = encounter.time;
+        time = 0;
+        lastUpdatedTime = -1;
         timeOut = false;
         showTimer = totalTime > 0;
 
