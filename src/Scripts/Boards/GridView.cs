@@ -230,7 +230,7 @@ public class GridView : MonoBehaviour
             switch (item._Type)
             {
             case GridItemType.ELEMENT:
-              if ((item as GridElementItem).Element.Id == element.Id)
+              if (element != null && (item as GridElementItem).Element.Id == element.Id)
               {
                 gridItems.Add(itemView);
               }
@@ -239,7 +239,7 @@ public class GridView : MonoBehaviour
               gridItems.Add(itemView);
               break;
             case GridItemType.BOMB:
-              if ((item as GridBombItem).Element.Id == element.Id)
+              if (element != null && (item as GridBombItem).Element.Id == element.Id)
               {
                 gridItems.Add(itemView);
               }
