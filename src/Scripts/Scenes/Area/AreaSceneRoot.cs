@@ -765,7 +765,7 @@ public class AreaSceneRoot : MonoBehaviour
 
                 if (missionArea.index < warMissionAreaIndex)
                 {
-                    break;
+                    continue;
                 }
 
                 foreach (SMMission mission in missionArea._missions)
