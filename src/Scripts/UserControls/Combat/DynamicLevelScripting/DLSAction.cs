@@ -131,13 +131,14 @@ public class DLSAction
         }
         else
         {
-            CoroutineManager.Instance.ExternalStartCoroutine(this.DelayedCall(this.delay));
+            CoroutineManager.Instance.ExternalStartCoroutine(this.DelayedCall(this.delay, this.eventData));
         }
     }
 
-    private IEnumerator DelayedCall(float delay)
+    private IEnumerator DelayedCall(float delay, Dictionary<string, object> data)
     {
         yield return new WaitForSeconds(delay);
+        this.eventData = data;
         this.InternalCall();
     }
 
