@@ -9,6 +9,7 @@ public class DLSCall
 {
     private string actionAlias;
     private object[] param;
+    private object[] paramTokens;
     private string flagName;
     private float delay;
 
@@ -16,14 +17,16 @@ public class DLSCall
     {
         this.actionAlias = actionAlias;
         this.param = param;
+        this.paramTokens = param;
         this.flagName = flagName;
         this.delay = delay;
     }
 
     public void Call(Dictionary<string, object> eventData)
     {
-        if (this.param != null)
+        if (this.paramTokens != null)
         {
+            this.param = (object[])this.paramTokens.Clone();
             int paramCount = this.param.Length;
             for (int i = 0; i < paramCount; ++i)
             {
