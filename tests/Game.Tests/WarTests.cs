@@ -176,7 +176,8 @@ public class WarTests
 
 	public static void WarCapture()
 	{
-		using (GameSession session = new GameSession())
+		// The server's clock runs two hours ahead of the device's; the game reckons the war's dates by the offset.
+		using (GameSession session = new GameSession(serverOptions: "--clock " + DateTime.UtcNow.AddHours(2).ToString("s")))
 		{
 			GuildState guild = CreateGuild(session, "Wolves");
 			WarServices.StartWarfare(session.Server.State, "war_1", new[] { guild, CreateGuild(session, "Ravens") });

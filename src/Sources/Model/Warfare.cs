@@ -111,6 +111,7 @@ public class Warfare
 		if (data.ContainsKey("distributionDate"))
 		{
 			LastDistributionDate = TimeUtils.ParseTime(data["distributionDate"] as string, "yyyy-MM-dd'T'HH:mm:ss.fff'Z'");
+			LastDistributionDate = LastDistributionDate.Add(AppModel.Instance.TimeOffset);
 		}
 
 		Contributions = new Dictionary<string, WarfareContribution>();
