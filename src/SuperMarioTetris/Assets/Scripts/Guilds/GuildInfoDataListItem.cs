@@ -8,6 +8,7 @@ public class GuildInfoDataListItem : MonoBehaviour
 
 	public void Init(string label, string data)
 	{
+		labelText.text = label;
 		dataText.text = data;
 	}
 }
