@@ -21,6 +21,7 @@ public class GuildChatPanel : GuildPanel
 	{
 		this.AddListener(GuildEvent.JOIN_REQUEST_ACCEPTED, this.OnJoinRequestAccepted);
 		this.AddListener(GuildEvent.JOIN_REQUEST_DECLINED, this.OnJoinRequestDeclined);
+		this.AddListener("AppEvent.SERVICE_ERROR", this.OnServiceError);
 	}
 
 	public override void OnDisable()
@@ -252,6 +253,16 @@ public class GuildChatPanel : GuildPanel
 		{
 			this.Enable();
 		});
+	}
+
+	private void OnServiceError(object source, Dictionary<string, object> data)
+	{
+		ServiceError serviceError = data["error"] as ServiceError;
+
+		if (serviceError.ServiceName == ServiceManager.SERVICE_NAME_GUILD_CHAT_TOPIC_UPDATE)
+		{
+			this.Enable();
+		}
 	}
 
 	////////////////////
