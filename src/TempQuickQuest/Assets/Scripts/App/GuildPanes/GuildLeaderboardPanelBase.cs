@@ -194,6 +194,7 @@ public abstract class GuildLeaderboardPanelBase<TEntry, TView, TListItem> : Guil
 		pageItems.Clear();
 		
 		bottomPageIndex = topPageIndex = pageToAdd = pageIndex;
+		isUp = false;
 		LoadPage(pageToAdd);
 	}
 
