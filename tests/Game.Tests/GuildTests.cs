@@ -136,7 +136,9 @@ public class GuildTests
 			session.RunUntil(() => Shown(info) && closed.Requests.Any(request => request.User == player));
 			info.OnBackButtonClick();
 
+			open.Donations[open.CreatorId] = 7;
 			info = ShowGuildInfo(session, explorer, "Iron Riders");
+			Assert.Equal("7", Field<Text>(Rows(info.view).Single(), "textDonations").text);
 			Assert.True(Field<Button>(info.view, "joinButton").gameObject.activeSelf);
 			info.OnJoinButtonClick();
 			GuildMainPanel main = Shown<GuildMainPanel>(session);

@@ -15,7 +15,7 @@ public class GuildInfoPanelView : GuildInfoPanelViewBase
 
     public override GuildUserListItem AddGuildUserView(string id, string userNameText, string levelText, string infamyText, string donationText, UserOutlaw leaderOutlaw, GuildUserType userType, bool isFacebookFriend, bool inWarfare)
     {
-        GuildUserListItem infoPanelGuildUserItem = base.AddGuildUserView(id, userNameText, levelText, donationText, infamyText, leaderOutlaw, userType, isFacebookFriend, inWarfare);
+        GuildUserListItem infoPanelGuildUserItem = base.AddGuildUserView(id, userNameText, levelText, infamyText, donationText, leaderOutlaw, userType, isFacebookFriend, inWarfare);
 
         return infoPanelGuildUserItem;
     }
