@@ -40,7 +40,7 @@ public class EventManager {
 
 		lock (handlersLock) {
 			if (eventHandlersMap.ContainsKey(eventName)) {
-				List<EventHandlerDelegate> handlers = eventHandlersMap[eventName];
+				List<EventHandlerDelegate> handlers = new List<EventHandlerDelegate>(eventHandlersMap[eventName]);
 
 				// Iterate in reverse to handle cases when
 				// a view listener has been added during
