@@ -236,7 +236,13 @@ public class WarDeclarationPanel : GuildPanel {
 	private void Update() {
 		if (coolingDown) {
 			if (Time.time - lastUpdateTime >= 1) {
-				UpdateCoolingDownText();
+				if (endCoolDownDate <= DateTime.Now) {
+					coolingDown = false;
+					view.HideMessage();
+					view.EnableActionButton();
+				} else {
+					UpdateCoolingDownText();
+				}
 				lastUpdateTime = Time.time;
 			}
 		}
