@@ -24,7 +24,7 @@ public class Battle3DView : MonoBehaviour
         {
             get
             {
-                return screenDimensions.y / screenDimensions.x;
+                return screenDimensions.x / screenDimensions.y;
             }
         }
     }
