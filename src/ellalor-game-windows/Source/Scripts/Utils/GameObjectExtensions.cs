@@ -47,7 +47,7 @@ public static class GameObjectExtensions
 		while (parentTransform != null && parentTransform.GetComponent<T>() == null)
 			parentTransform = parentTransform.parent;
 		
-		return parentTransform.GetComponent<T> ();
+		return parentTransform != null ? parentTransform.GetComponent<T> () : null;
 	}
 
 	//Returns any children of the calling GameObject that has a given tag.
