@@ -331,7 +331,7 @@ public class BattleOutlawCardView : MonoBehaviour
     {
         if (GridView.IsDragEnabled && _enabled && isDown)
         {
-            if (ForceTouchManager.instance.Enabled && ForceTouchManager.instance.HasForceTouch)
+            if (!hasForceTouched && ForceTouchManager.instance.Enabled && ForceTouchManager.instance.HasForceTouch)
             {
                 hasForceTouched = true;
 
