@@ -306,12 +306,12 @@ public class ServiceManager
 	
 	// 8.17.	/battle/mission/complete 
 	
-	public static void CallBattleMissionCompleteService(System.Action<IServiceRequest, IServiceResponse, object, object> callback, bool victory, int tokens, int a, double b, int topCompleteEncounterIndex)
+	public static void CallBattleMissionCompleteService(System.Action<IServiceRequest, IServiceResponse, object, object> callback, bool victory, int tokens, int randomItemCount, double randomItemValuesSum, int topCompleteEncounterIndex)
 	{
 		ServiceCall(SERVICE_NAME_BATTLE_MISSION_COMPLETE, callback, new Dictionary<string, object>{{"victory", victory}, 
 																								 {"tokens", tokens},
-																								 {"timespan", a},
-																								 {SERVICE_NAME_TIME, b},
+																								 {"timespan", randomItemCount},
+																								 {SERVICE_NAME_TIME, randomItemValuesSum},
 																								 {"topCompleteEncounterIndex", topCompleteEncounterIndex}});
 	}
 	
@@ -862,7 +862,7 @@ public class ServiceManager
 
 			if (refreshServiceCallCallback != null)
 			{
-				int staticModelVersion = (int)AppModel.Instance.AdminModel.staticModelVersion;
+				int staticModelVersion = AppModel.Instance.AdminModel.staticModelVersion;
 
 				refreshServiceCallCallback.RemoveHeader("staticModelVersion");
 				refreshServiceCallCallback.AddHeader("staticModelVersion", Json.Serialize(staticModelVersion));

@@ -241,7 +241,7 @@ public class ForgeSceneRoot : MonoBehaviour
                 forgeView.RemoveOutlawCardView(userOutlaw.Id);
             }
 
-            builtUserOutlaw = user.Outlaws[builtUserOutlaw.Id] as UserOutlaw;
+            builtUserOutlaw = user.Outlaws[builtUserOutlaw.Id];
             forgeView.builtOutlawCardView.SetCustomData(builtUserOutlaw);
 
             int newLevel = builtUserOutlaw.Level;

@@ -72,9 +72,9 @@ public class VictoryCoffinView : VictoryRewardView
         body.GetComponent<MeshFilter>().sharedMesh = obj.transform.FindChild("CoffinBottom").GetComponent<MeshFilter>().sharedMesh;
         cover.GetComponent<MeshFilter>().sharedMesh = obj.transform.FindChild("CoffinCover").GetComponent<MeshFilter>().sharedMesh;
 
-        var material = TokenAssetManager.LoadAsset<Texture2D>(string.Format("drop_coffin_txt_{0}", Mathf.Min(rarity, 7)));
-        body.GetComponent<MeshRenderer>().material.SetTexture("_MainTex", material);
-        cover.GetComponent<MeshRenderer>().material.SetTexture("_MainTex", material);
+        var texture = TokenAssetManager.LoadAsset<Texture2D>(string.Format("drop_coffin_txt_{0}", Mathf.Min(rarity, 7)));
+        body.GetComponent<MeshRenderer>().material.SetTexture("_MainTex", texture);
+        cover.GetComponent<MeshRenderer>().material.SetTexture("_MainTex", texture);
     }
 
     public void Appear()

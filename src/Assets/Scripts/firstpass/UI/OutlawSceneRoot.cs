@@ -223,8 +223,8 @@ public class OutlawSceneRoot : MonoBehaviour
 
    int GetOilCostForOutlawGroup(int numberOfOutlaws)
    {
-      int oilCostPerSpentForge = Convert.ToInt32(AppModel.Instance.GetConfigObject("oilCostPerSpentOutlaw"));
-      int oilPerOutlaw = forgeUserOutlaw.Level * oilCostPerSpentForge;
+      int oilCostPerSpentOutlaw = Convert.ToInt32(AppModel.Instance.GetConfigObject("oilCostPerSpentOutlaw"));
+      int oilPerOutlaw = forgeUserOutlaw.Level * oilCostPerSpentOutlaw;
       int finalOilCost = oilPerOutlaw * numberOfOutlaws;
       return Mathf.CeilToInt(finalOilCost * (1.0f - (Convert.ToSingle(AppModel.Instance.GetConfigObject("multipleBuildOutlawOilDiscount")) * (numberOfOutlaws - 1))));
    }

@@ -756,14 +756,14 @@ public class UserBarView : MonoBehaviour
 				energyRecoveryRate = Convert.ToInt32(AppModel.Instance.GetConfigObject("energyRecoveryRate")) / 1000;
 			}
 			int currentFrameTime = Mathf.RoundToInt(Time.realtimeSinceStartup - updateEnergyTime);
-			int minutesUntilEnergyIncrease = energyRecoveryRate - Mathf.RoundToInt(energyTime) - currentFrameTime;
-			if (minutesUntilEnergyIncrease != lastTimeLeft)
+			int secondsUntilEnergyIncrease = energyRecoveryRate - Mathf.RoundToInt(energyTime) - currentFrameTime;
+			if (secondsUntilEnergyIncrease != lastTimeLeft)
 			{
-				int minutesLeft = minutesUntilEnergyIncrease / 60;
-				int secondsLeft = minutesUntilEnergyIncrease % 60;
+				int minutesLeft = secondsUntilEnergyIncrease / 60;
+				int secondsLeft = secondsUntilEnergyIncrease % 60;
 				string minStr = (minutesLeft > 9) ? minutesLeft.ToString() : "0" + minutesLeft;
 				string secStr = (secondsLeft > 9) ? secondsLeft.ToString() : "0" + secondsLeft;
-				if (minutesUntilEnergyIncrease > 0)
+				if (secondsUntilEnergyIncrease > 0)
 				{
 					textEnergyTime.text = LocalisationManager.Format("energy_next", minStr, secStr);
 				}
@@ -771,7 +771,7 @@ public class UserBarView : MonoBehaviour
 				{
 					textEnergyTime.text = LocalisationManager.Get("energy_updating");
 				}
-				lastTimeLeft = minutesUntilEnergyIncrease;
+				lastTimeLeft = secondsUntilEnergyIncrease;
 			}
 		}
 	}
