@@ -984,9 +984,9 @@ public class Battle
             float comboMultiplier = combo * adminModel.comboActionMultiplier;
             if (totalHealedHP > 0)
             {
-                float damage = (1.0f + comboMultiplier) * totalHealedHP;
-                tweenFlow.insert(0, battleView.SetTextHealedHP(Mathf.CeilToInt(damage)));
-                totalHealedHP = Mathf.FloorToInt(damage);
+                float healedHP = (1.0f + comboMultiplier) * totalHealedHP;
+                tweenFlow.insert(0, battleView.SetTextHealedHP(Mathf.CeilToInt(healedHP)));
+                totalHealedHP = Mathf.FloorToInt(healedHP);
             }
             foreach (int outlawIndex in OutlawGroup.Outlaws.Keys)
             {

@@ -40,14 +40,14 @@ public class Guild
 	{
 		get
 		{
-			var index = 0;
+			var count = 0;
 			foreach(var user in Users.Values)
 			{
 				if ( user._Type == (int)GuildUserType.ELDER ) {
-					index++;
+					count++;
 				}
 			}
-			return index;
+			return count;
 		}
 	}
 

@@ -638,17 +638,17 @@ public class AreaSceneRoot : MonoBehaviour
             bool showMapPointsForThisAndPastMissions = i == 1
                     && !missionComplete;
 
-            bool isLastAvailableMission = i == (missionCount - 1);
+            bool lastMissionInArea = i == (missionCount - 1);
 
             MissionData missionData;
 
             if (user.TutorialComplete) {
                 if (missionAvailable) {
-                    missionData = new MissionData(mission, missionComplete, bossOutlaw, missionElements, showMapPointsForThisAndPastMissions, isLastAvailableMission, false, true, true, true);
+                    missionData = new MissionData(mission, missionComplete, bossOutlaw, missionElements, showMapPointsForThisAndPastMissions, lastMissionInArea, false, true, true, true);
                 }
                 else
                 {
-                    missionData = new MissionData(mission, false, bossOutlaw, missionElements, false, isLastAvailableMission, missionRegion.MissionRegionData.Hidden, false, false, !missionRegion.MissionRegionData.Hidden);
+                    missionData = new MissionData(mission, false, bossOutlaw, missionElements, false, lastMissionInArea, missionRegion.MissionRegionData.Hidden, false, false, !missionRegion.MissionRegionData.Hidden);
                 }
 
                 if (!missionData.Beaten && missionAvailable)
@@ -659,20 +659,20 @@ public class AreaSceneRoot : MonoBehaviour
                 }
             } else {
                 if (missionAvailable && !missionComplete) {
-                    missionData = new MissionData(mission, missionComplete, bossOutlaw, missionElements, showMapPointsForThisAndPastMissions, isLastAvailableMission, false, true, true, true);
+                    missionData = new MissionData(mission, missionComplete, bossOutlaw, missionElements, showMapPointsForThisAndPastMissions, lastMissionInArea, false, true, true, true);
                 } else {
-                    missionData = new MissionData(mission, missionComplete, bossOutlaw, missionElements, false, isLastAvailableMission, missionRegion.MissionRegionData.Hidden, false, missionComplete, false);
+                    missionData = new MissionData(mission, missionComplete, bossOutlaw, missionElements, false, lastMissionInArea, missionRegion.MissionRegionData.Hidden, false, missionComplete, false);
                 }
             }
 
-            Transform clone, defaultActive;
+            Transform scrollTargetTransform, frustumTestTransform;
 
-            missionRegion.AddMissionFlag(missionData, out clone, out defaultActive);
+            missionRegion.AddMissionFlag(missionData, out scrollTargetTransform, out frustumTestTransform);
 
             if(missionData.IsLatestMission)
             {
                 areaView.AddOffScreenMapMarkerEntry(
-                    new MissionMapOffScreenMarkerEntry(clone, defaultActive)
+                    new MissionMapOffScreenMarkerEntry(scrollTargetTransform, frustumTestTransform)
                 );
             }
         }

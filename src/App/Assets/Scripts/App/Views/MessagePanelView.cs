@@ -88,14 +88,14 @@ public class MessagePanelView : MonoBehaviour {
 			rectTransform.anchoredPosition = initialPosition;
 			isAnimating = true;
 			
-    		GoTween _G = Go.to(rectTransform, 
+    		GoTween showTween = Go.to(rectTransform, 
                 ANIMATION_DURATION, 
                 new GoTweenConfig()
                     .vector2Prop("anchoredPosition", finalPosition)
                     .setUpdateType(GoUpdateType.TimeScaleIndependentUpdate)
 			);
-            _G.setOnCompleteHandler(OnShowComplete);
-			_G.easeType = GoEaseType.BackOut;
+            showTween.setOnCompleteHandler(OnShowComplete);
+			showTween.easeType = GoEaseType.BackOut;
 
 		} else {
 			isAnimating = false;
@@ -135,14 +135,14 @@ public class MessagePanelView : MonoBehaviour {
 	private void InternalClose() {
         if (!closing) {
             closing = true;
-    		GoTween _G = Go.to(rectTransform, 
+    		GoTween closeTween = Go.to(rectTransform, 
                 ANIMATION_DURATION, 
                 new GoTweenConfig()
                     .vector2Prop("anchoredPosition", this.initialPosition)
                     .setUpdateType(GoUpdateType.TimeScaleIndependentUpdate)
 			);
-            _G.easeType = GoEaseType.BackOut;
-            _G.setOnCompleteHandler(OnClose);
+            closeTween.easeType = GoEaseType.BackOut;
+            closeTween.setOnCompleteHandler(OnClose);
         }
 	}
 

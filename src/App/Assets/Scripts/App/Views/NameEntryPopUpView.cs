@@ -40,9 +40,9 @@ public class NameEntryPopUpView : MonoBehaviour {
         userNameInputField.gameObject.SetActive(true);
         acceptButton.gameObject.SetActive(true);
 
-        var _G = innerPanelRectTransform.localPositionFrom(0.6f, new Vector3(0, 500), true);
-        _G.setOnCompleteHandler(OnAppearComplete);
-        _G.easeType = GoEaseType.BackOut;
+        var appearTween = innerPanelRectTransform.localPositionFrom(0.6f, new Vector3(0, 500), true);
+        appearTween.setOnCompleteHandler(OnAppearComplete);
+        appearTween.easeType = GoEaseType.BackOut;
 
         EventManager.AddListener("AppEvent.SERVICE_ERROR", OnServiceError);
     }
@@ -85,9 +85,9 @@ public class NameEntryPopUpView : MonoBehaviour {
         closedIcon.gameObject.SetActive(true);
         background.CrossFadeAlpha(0f, 0.5f, false);
 
-        GoTweenChain _GTC = new GoTweenChain();
+        GoTweenChain foldTweenChain = new GoTweenChain();
 
-        GoTweenFlow _GTF = new GoTweenFlow();
+        GoTweenFlow foldTweenFlow = new GoTweenFlow();
 
         var innerPanelIn = innerPanelRectTransform.scaleTo(0.25f, Vector3.zero);
         innerPanelIn.easeType = GoEaseType.QuadOut;
@@ -99,19 +99,19 @@ public class NameEntryPopUpView : MonoBehaviour {
 
         var closedIconCanvasGroupFadeIn = Go.to(this, 0.5f, new GoTweenConfig().floatProp("ClosedIconCanvasGroupAlpha", 1f));
 
-        _GTF.insert(0, innerPanelIn);
-        _GTF.insert(0, closedIconIn);
-        _GTF.insert(0, innerPanelCanvasGroupFadeOut);
-        _GTF.insert(0, closedIconCanvasGroupFadeIn);
+        foldTweenFlow.insert(0, innerPanelIn);
+        foldTweenFlow.insert(0, closedIconIn);
+        foldTweenFlow.insert(0, innerPanelCanvasGroupFadeOut);
+        foldTweenFlow.insert(0, closedIconCanvasGroupFadeIn);
 
         var closedIconMove = closedIconRectTransform.anchoredPositionTo(1, new Vector2(10 + closedIcon.sprite.rect.width / 2, -10 - closedIcon.sprite.rect.height / 2));
         closedIconMove.easeType = GoEaseType.QuadOut;
 
-        _GTC.append(_GTF);
-        _GTC.append(closedIconMove);
+        foldTweenChain.append(foldTweenFlow);
+        foldTweenChain.append(closedIconMove);
 
-        _GTC.play();
-        _GTC.setOnCompleteHandler(OnFoldTweenChainComplete);
+        foldTweenChain.play();
+        foldTweenChain.setOnCompleteHandler(OnFoldTweenChainComplete);
     }
 
     private void OnFoldTweenChainComplete(AbstractGoTween tween) {

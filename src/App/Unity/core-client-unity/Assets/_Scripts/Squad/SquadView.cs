@@ -203,9 +203,9 @@ public class SquadView : MonoBehaviour {
 		}
 	}
 
-    public void SetTextSpaceCost(int index, string spaceCostTest)
+    public void SetTextSpaceCost(int index, string spaceCostText)
     {
-        textSpaceCost[index].text = spaceCostTest;
+        textSpaceCost[index].text = spaceCostText;
     }
 
     public void DisableBackButon()
@@ -331,13 +331,13 @@ public class SquadView : MonoBehaviour {
 		}
 	}
 
-	public void UpdateCards(int getAvailableSpaceCost)
+	public void UpdateCards(int availableSpaceCost)
     {
         foreach (var item in outlawCardViews)
         {
             UserOutlaw userOutlaw = item.Value.CustomData as UserOutlaw;
 
-            if (userOutlaw.Outlaw.spaceCost > getAvailableSpaceCost)
+            if (userOutlaw.Outlaw.spaceCost > availableSpaceCost)
             {
                 item.Value.ShowDisabled();
             }

@@ -30,11 +30,11 @@ public class PrizeSpinner : MonoBehaviour {
         {
             spriteList.Add(TokenAssetManager.LoadAsset<Sprite>(pair.Value._image.Id));
         }
-        float spec = SPIN_TIME;
+        float spinTime = SPIN_TIME;
         foreach(Reel reel in reels)
         {
-            reel.Init(spec, spriteList);
-            spec++;
+            reel.Init(spinTime, spriteList);
+            spinTime++;
         }
     }
     #endregion
