@@ -528,7 +528,7 @@ public class GridView : MonoBehaviour
     }
     Vector3[] points = new Vector3[3] { position, center, destination };
     GoSpline path = new GoSpline(points);
-    GoTween tween = Go.to( 
+    Go.to( 
       itemView.transform, 0.1f, 
       new GoTweenConfig().positionPath(path, false).
         setEaseType(GoEaseType.Linear));

@@ -55,7 +55,7 @@ public class MachineCanView :CanView, IMachineDrop
 		GetComponent<Animator> ().enabled = false;
         isAppearAnimationComplete = true;
 
-        GoTween _G = transform.localPositionTo(1, new Vector3(POSITION_X[index], POSITION_Y[index], POSITION_Z), false)
+        transform.localPositionTo(1, new Vector3(POSITION_X[index], POSITION_Y[index], POSITION_Z), false)
 			.setOnCompleteHandler(OnMoveTweenComplete);
         transform.scaleTo(1, SCALE, false);
 

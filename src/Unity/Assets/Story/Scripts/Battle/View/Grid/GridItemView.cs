@@ -95,12 +95,12 @@ public class GridItemView : MonoBehaviour
 	public GoTweenFlow FallIn(float fallHeight, float dropTime, GoEaseType moveEaseType, GoEaseType scaleEaseType)
 	{
 		GoTweenFlow goTweenFlow = new GoTweenFlow();
-		GoTween goTween = base.transform.positionFrom(dropTime, new Vector3(base.transform.position.x, fallHeight, base.transform.position.z));
-		goTween.easeType = moveEaseType;
-		GoTween goTween2 = base.transform.scaleFrom(dropTime / 3f, DROP_SCALE);
-		goTween2.easeType = scaleEaseType;
-		goTweenFlow.insert(0f, goTween);
-		goTweenFlow.insert(0f, goTween2);
+		GoTween moveTween = base.transform.positionFrom(dropTime, new Vector3(base.transform.position.x, fallHeight, base.transform.position.z));
+		moveTween.easeType = moveEaseType;
+		GoTween dropScaleTween = base.transform.scaleFrom(dropTime / 3f, DROP_SCALE);
+		dropScaleTween.easeType = scaleEaseType;
+		goTweenFlow.insert(0f, moveTween);
+		goTweenFlow.insert(0f, dropScaleTween);
 		return goTweenFlow;
 	}
 
@@ -145,8 +145,8 @@ public class GridItemView : MonoBehaviour
 		goTweenChain.append(goTween2);
 		goTweenChain.append(goTween3);
 		goTweenChain.appendDelay(0.1f);
-		goTween.setOnInitHandler((Action<AbstractGoTween>)OnDestroyAnimationInit);
-		goTween3.setOnCompleteHandler((Action<AbstractGoTween>)OnDestroyAnimationComplete);
+		goTween.setOnInitHandler(OnDestroyAnimationInit);
+		goTween3.setOnCompleteHandler(OnDestroyAnimationComplete);
 		destroyTween = goTweenChain;
 		return goTweenChain;
 	}
@@ -178,14 +178,14 @@ public class GridItemView : MonoBehaviour
 		{
 			destroyingItems.Remove(this);
 		}
-		string text = "Heal";
+		string effectSuffix = "Heal";
 		if (item._Type == GridItemType.ELEMENT)
 		{
-			text = GameObjectUtils.GetPrefabSuffixForElement((item as GridElementItem).Element);
+			effectSuffix = GameObjectUtils.GetPrefabSuffixForElement((item as GridElementItem).Element);
 		}
 		if (item._Type == GridItemType.ELEMENT || item._Type == GridItemType.HEAL)
 		{
-			SetParticleSystem(string.Format("Battle/BattleGridItemEffect{0}", text), "BattleGridItemEffect");
+			SetParticleSystem(string.Format("Battle/BattleGridItemEffect{0}", effectSuffix), "BattleGridItemEffect");
 		}
 		else if (item._Type == GridItemType.BOMB)
 		{
@@ -199,12 +199,12 @@ public class GridItemView : MonoBehaviour
 	{
 		StopFlashAnimation();
 		this.item = item;
-		string text = "Heal";
+		string effectSuffix = "Heal";
 		if (item._Type == GridItemType.ELEMENT)
 		{
-			text = GameObjectUtils.GetPrefabSuffixForElement((item as GridElementItem).Element);
+			effectSuffix = GameObjectUtils.GetPrefabSuffixForElement((item as GridElementItem).Element);
 		}
-		SetParticleSystem(string.Format("Battle/BattleGridItemEffect{0}", text), "BattleGridItemEffect");
+		SetParticleSystem(string.Format("Battle/BattleGridItemEffect{0}", effectSuffix), "BattleGridItemEffect");
 		UpdateAsset();
 	}
 
@@ -280,9 +280,9 @@ public class GridItemView : MonoBehaviour
 			break;
 		}
 		Sprite sprite = TokenAssetManager.LoadAsset<Sprite>(id, true);
-		Sprite sprite2 = TokenAssetManager.LoadAsset<Sprite>(id + "_flash", true);
+		Sprite flashSprite = TokenAssetManager.LoadAsset<Sprite>(id + "_flash", true);
 		spriteRenderer.sprite = sprite;
-		flashSpriteRenderer.sprite = sprite2;
+		flashSpriteRenderer.sprite = flashSprite;
 	}
 
 	private void OnMouseDown()
