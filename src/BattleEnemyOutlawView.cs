@@ -350,26 +350,26 @@ public class BattleEnemyOutlawView : MonoBehaviour {
 	}
 
 	private void InitDamageText(int damage, SMElement element) {
-		GameObject gameObject = BattleView.DamageTextPool.Get();
-		if (gameObject.gameObject.Equals(null)) {
+		GameObject damageTextObject = BattleView.DamageTextPool.Get();
+		if (damageTextObject.gameObject.Equals(null)) {
 			return;
 		}
-		gameObject.SetActive(true);
-		gameObject.transform.parent = transform;
-		gameObject.transform.localPosition = Vector3.zero;
+		damageTextObject.SetActive(true);
+		damageTextObject.transform.parent = transform;
+		damageTextObject.transform.localPosition = Vector3.zero;
 		float scale = .7f + (damage / (BattleOutlawGroup.Instance.AverageAttack * 10f)) * ATTACK_ICON_ANIMATION_DURATION;
-		gameObject.transform.localScale = new Vector3(scale, scale, 1f);
+		damageTextObject.transform.localScale = new Vector3(scale, scale, 1f);
 		GoTweenFlow tweenFlow = new GoTweenFlow();
-		tweenFlow.customData = gameObject;
+		tweenFlow.customData = damageTextObject;
 		tweenFlow.setOnCompleteHandler(OnAlphaOutComplete);
-		Text damageText = gameObject.GetComponent<Text>();
+		Text damageText = damageTextObject.GetComponent<Text>();
 		damageText.text = damage.ToString("n0");
 		damageText.color = new Color(element.colorR, element.colorG, element.colorB, 0f);
 		GoTween alphaInTween = Go.to(damageText, .3f, new GoTweenConfig().colorProp("color", new Color(element.colorR, element.colorG, element.colorB, 1f)));
 		alphaInTween.easeType = GoEaseType.QuadIn;
 		GoTween alphaOutTween = Go.to(damageText, .7f, new GoTweenConfig().colorProp("color", new Color(element.colorR, element.colorG, element.colorB, 0f)));
 		alphaOutTween.easeType = GoEaseType.QuadOut;
-        GoTween moveTween = GoKitTweenExtensions.positionTo(gameObject.GetComponent<RectTransform>(), 2f, new Vector3(UnityEngine.Random.Range(-50f, ATTACK_ANIMATION_POSITION_OFFSET), 100f), true);
+        GoTween moveTween = GoKitTweenExtensions.positionTo(damageTextObject.GetComponent<RectTransform>(), 2f, new Vector3(UnityEngine.Random.Range(-50f, ATTACK_ANIMATION_POSITION_OFFSET), 100f), true);
         moveTween.easeType = GoEaseType.QuintOut;
 		tweenFlow.insert(0f, alphaInTween);
 		tweenFlow.insert(0f, moveTween);

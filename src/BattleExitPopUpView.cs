@@ -22,14 +22,14 @@ public class BattleExitPopUpView : MonoBehaviour {
 		textHeader.text = headerText;
 		textContent.text = contentText;
 		textSubcontent.text = subcontentText;
-		Dictionary<string, List<int>>.Enumerator fractionNameIndicesEnumerator = mission.DroppedOutlaws.GetEnumerator();
-		while (fractionNameIndicesEnumerator.MoveNext()) {
-			string fractionName = fractionNameIndicesEnumerator.Current.Key;
-			List<SMDropPoolOutlaw> dorpPoolOutlaws = mission.GetDropPoolOutlaws(fractionName);
-			List<int> indices = fractionNameIndicesEnumerator.Current.Value;
+		Dictionary<string, List<int>>.Enumerator encounterIdIndicesEnumerator = mission.DroppedOutlaws.GetEnumerator();
+		while (encounterIdIndicesEnumerator.MoveNext()) {
+			string encounterId = encounterIdIndicesEnumerator.Current.Key;
+			List<SMDropPoolOutlaw> dropPoolOutlaws = mission.GetDropPoolOutlaws(encounterId);
+			List<int> indices = encounterIdIndicesEnumerator.Current.Value;
 			for (int i = 0; i < indices.Count; i++) {
 				int index = indices[i];
-				SMDropPoolOutlaw dropPoolOutlaw = dorpPoolOutlaws[index];
+				SMDropPoolOutlaw dropPoolOutlaw = dropPoolOutlaws[index];
 
 				GameObject coffinObject = GameObjectUtils.InstantiatePrefab("Battle/BattleExitCoffin", "BattleExitCoffin", coffinContainer);
 				BattleExitCoffinView coffinView = coffinObject.GetComponent<BattleExitCoffinView>();

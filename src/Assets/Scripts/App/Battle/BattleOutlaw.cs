@@ -254,35 +254,35 @@ public class BattleEnemyOutlawGroup
 
     public List<int> GetAliveOutlawIndexes()
     {
-        List<int> aliveOO = new List<int>();
+        List<int> aliveIndexes = new List<int>();
         for(int i = 0, l = Outlaws.Length; i < l; i++) {
             if(Outlaws[i].IsAlive) {
-                aliveOO.Add(i);
+                aliveIndexes.Add(i);
             }
         }
-        return aliveOO;
+        return aliveIndexes;
     }
 
     public List<int> GetAliveOutlawIndexes(SMElement element)
     {
-        List<int> aliveOO = new List<int>();
+        List<int> aliveIndexes = new List<int>();
         for(int i = 0, l = Outlaws.Length; i < l; i++) {
             if(Outlaws[i].IsAlive && Outlaws[i]._Outlaw._Outlaw._element.Id == element.Id) {
-                aliveOO.Add(i);
+                aliveIndexes.Add(i);
             }
         }
-        return aliveOO;
+        return aliveIndexes;
     }
 
     public List<int> GetDeadOutlawIndexes()
     {
-        List<int> deadOO = new List<int>();
+        List<int> deadIndexes = new List<int>();
         for(int i = 0, l = Outlaws.Length; i < l; i++) {
             if(!Outlaws[i].IsAlive) {
-                deadOO.Add(i);
+                deadIndexes.Add(i);
             }
         }
-        return deadOO;
+        return deadIndexes;
     }
 
     public int GetRandomAliveOutlawIndex()

@@ -390,9 +390,9 @@ public class Battle3DView : MonoBehaviour
 
         newEnvObj.transform.localScale = new Vector3(39.37008f, 39.37008f, 39.37008f);
 
-        GameObject obj2 = (GameObject)newEnvObj.gameObject.transform.GetChild(0).gameObject;
+        GameObject childModelObject = newEnvObj.gameObject.transform.GetChild(0).gameObject;
 
-        environmentObjects.Add(new EnvironmentObject(newEnvObj, speed, obj2));
+        environmentObjects.Add(new EnvironmentObject(newEnvObj, speed, childModelObject));
     }
 }
 
