@@ -40,8 +40,8 @@ public class BattleSceneRoot : MonoBehaviour
 
         if (this.camera3D.rect.y > 0)
         {
-            float fullHeight = 640f / ViewUtils.ScreenWidth * ViewUtils.ScreenHeight;
-            float actualHeight = (fullHeight - 960f) / 2;
+            float fullHeight = ViewUtils.REF_WIDTH / ViewUtils.ScreenWidth * ViewUtils.ScreenHeight;
+            float actualHeight = (fullHeight - ViewUtils.REF_HEIGHT) / 2;
             BattleView.VerticalCameraOffset = new Vector2(0, -actualHeight);
         }
 
@@ -75,12 +75,12 @@ public class BattleSceneRoot : MonoBehaviour
         // Adapt camera to designed aspect ratio.
         if (this.camera3D != null)
         {
-            CameraUtils.AdaptCamera(this.camera3D, 0.6666667f, true);
+            CameraUtils.AdaptCamera(this.camera3D, ViewUtils.REF_ASPECT_RATIO, true);
         }
 
         if (this.backgroundCamera != null)
         {
-            CameraUtils.AdaptCamera(this.backgroundCamera, 0.6666667f, false);
+            CameraUtils.AdaptCamera(this.backgroundCamera, ViewUtils.REF_ASPECT_RATIO, false);
         }
     }
 

@@ -225,9 +225,9 @@ public class Battle
         {
             grid.FillNoMatches();
         }
-        for (i = 0; i < 6; i++)
+        for (i = 0; i < Grid.COLUMNS; i++)
         {
-            for (int j = 0; j < 5; j++)
+            for (int j = 0; j < Grid.ROWS; j++)
             {
                 gridView.AddItem(i, j, grid.GetItem(i, j), false);
             }
@@ -1183,7 +1183,7 @@ public class Battle
         {
             defenseBonusFactor = battleEnemyOutlaw._Outlaw._Outlaw._element.defenseBonusFactor;
         }
-        float defense = (float)battleEnemyOutlaw._Outlaw.Defense / (float)adminModel.maxDefense;
+        float defense = (float)battleEnemyOutlaw._Outlaw.Defense / adminModel.maxDefense;
         defense = Mathf.Max(defense, 0.0f);
         float multiplierElementBonus = 1.0f;
         if (guildElements != null)
@@ -1799,9 +1799,9 @@ public class Battle
     {
         grid.Restore();
 
-        for(int column=0;column<6;column++)
+        for(int column=0;column<Grid.COLUMNS;column++)
         {
-            for (int row = 0; row < 5; row++)
+            for (int row = 0; row < Grid.ROWS; row++)
             {
                 GridItemView itemView = gridView.GetItem(column, row);
                 GridItem item = grid.GetItem(column, row);

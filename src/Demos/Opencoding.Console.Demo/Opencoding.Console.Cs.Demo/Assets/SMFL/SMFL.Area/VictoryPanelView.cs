@@ -444,7 +444,7 @@ public class VictoryPanelView : EpicPanelView {
 	private void RevealAll() {
 		foreach (VictoryCoffinView view in coffinViews) {
 			if (view is VictoryCoffinView) {
-				((VictoryCoffinView) view).SkipShowOutlawInfoPanel = true;
+				view.SkipShowOutlawInfoPanel = true;
 			}
 			view.Reveal();
 		}
