@@ -29,7 +29,7 @@ public static class OutlawCardSpriteCache
 		Return (smOutlaw.Id, outlawCardView);
 	}
 	
-	//Determines whether any cached sprite instance for the given smOutlawId contained in the outlawCardSpriteCacheMap dictionary
+	//Determines whether any cached sprite instance for the given smOutlawId contained in the spriteCacheMap dictionary
 	public static bool Contains (string smOutlawId)
 	{
 		return spriteCacheMap.ContainsKey (smOutlawId) && spriteCacheMap [smOutlawId].Count > 0;

@@ -188,8 +188,8 @@ public class MachineSceneRoot : MonoBehaviour
                     case "Outlaw":
                         if (drop.Subtype == "Rarity")
                         {
-                            List<object> ouData = dropData["outlawIds"] as List<object>;
-                            foreach (object outlawId in ouData)
+                            List<object> outlawIdsData = dropData["outlawIds"] as List<object>;
+                            foreach (object outlawId in outlawIdsData)
                             {
                                 outlawIds.Add(outlawId as string);
                             }

@@ -11,11 +11,11 @@ public class WantedOutlawsView : MonoBehaviour
 
     private Dictionary<string, OutlawCardView> outlawCardViews = new Dictionary<string, OutlawCardView>();
 
-    public void AddOutlawCardView(SMDropPoolOutlaw userOutlaw, bool isCaptured)
+    public void AddOutlawCardView(SMDropPoolOutlaw dropPoolOutlaw, bool isCaptured)
     {
-        RemoveOutlawCardViewWithId(userOutlaw.Id);
+        RemoveOutlawCardViewWithId(dropPoolOutlaw.Id);
 
-        var outlaw = userOutlaw._outlaw;
+        var outlaw = dropPoolOutlaw._outlaw;
         var element = outlaw._element;
 
         var outlawCardGO = GameObjectUtils.InstantiatePrefab("Shared/SharedOutlawCard", "SharedEmptyOutlawCard");
@@ -23,7 +23,7 @@ public class WantedOutlawsView : MonoBehaviour
 
         outlawCardView.Init(outlaw._image.Id, element._minicardBackgroundImage.Id, element._minicardForegroundImage.Id, outlaw.portraitZoom, outlaw.portraitReg);
 
-		outlawCardView.SetCustomData(userOutlaw);
+		outlawCardView.SetCustomData(dropPoolOutlaw);
 
         if (isCaptured)
         {
@@ -35,7 +35,7 @@ public class WantedOutlawsView : MonoBehaviour
         virtualisedScrollRect.AddItem(virtualisedListItem);
 
         outlawCardView.transform.SetParent(outlawCardContainer, false);
-        outlawCardViews.Add(userOutlaw.Id, outlawCardView);
+        outlawCardViews.Add(dropPoolOutlaw.Id, outlawCardView);
 
         outlawCardContainerScrollRect.verticalNormalizedPosition = 0f;
     }

@@ -86,7 +86,7 @@ public class WarEndedPopUpView : EpicPanelView
 		bool containsRewards = false;
 		bool hasGifts = false;
 
-		int MUITop2LimitPosition = warfare.Reward._participantReward.Length;
+		int participantRewardCount = warfare.Reward._participantReward.Length;
 
 		List<WarfareGuild> warWinnersOrderedList = warfare.RankedGuilds;
 
@@ -95,7 +95,7 @@ public class WarEndedPopUpView : EpicPanelView
 			if(warWinnersOrderedList[i].Id == user.Guild.Id)
 			{
 				// Check if user has gifts in top2
-				if(i < MUITop2LimitPosition)
+				if(i < participantRewardCount)
 				{
 					containsRewards = true;
 				}
