@@ -254,10 +254,21 @@ public class OutlawTests
 			session.Run(1f);
 			Tap(session, Cards(root).First(card => (card.CustomData as UserOutlaw).Outlaw.Id == "outlaw_tide"));
 
-			bool built = false;
-			EventManager.AddListener("ForgeEvent.OUTLAW_BUILT", (source, data) => built = true);
+			// The oil was spent on another device: the build fails with an error, the scene takes taps again, and the next build completes once.
+			int built = 0;
+			EventManager.AddListener("ForgeEvent.OUTLAW_BUILT", (source, data) => built++);
+			stored.Oil -= 450;
 			root.OnForgeButtonClick();
-			session.RunUntil(() => built);
+			session.RunUntil(() => GameObject.Find("ErrorPopUp") != null);
+			session.Press("ErrorPopUp", "OnAcceptButtonClick");
+			session.Run(1f);
+			Assert.False(UserBarView.Instance.Disabled);
+			Opencoding.Console.DebugConsole.RunCommand("AddUserOil 450");
+			session.Run(1f);
+			root.OnForgeButtonClick();
+			session.RunUntil(() => built > 0);
+			session.Run(3f);
+			Assert.Equal(1, built);
 
 			// Tide's 40 XP (xPWorthBase 40 at level 1) take blaze from level 1 to 5, for 100 oil.
 			Assert.Equal(5, user.Outlaws[builtId].Level);

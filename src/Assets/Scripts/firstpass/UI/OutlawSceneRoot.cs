@@ -630,6 +630,11 @@ public class OutlawSceneRoot : MonoBehaviour
             Enable();
             UpdateUI();
             break;
+         case "forge/outlaw/build":
+            outlawView.forgePanelView.OnLevelUpAnimationComplete -= OnLevelUpAnimationComplete;
+            ViewUtils.ShowErrorPopUp(String.Empty, LocalisationManager.Get("non_fatal_error"));
+            Enable();
+            break;
       }
    }
    #endregion
